@@ -1,0 +1,18 @@
+using System.ComponentModel.DataAnnotations.Schema;
+using Microsoft.EntityFrameworkCore;
+
+namespace Minotor.Boundary.Data.Models;
+
+/// <summary>
+/// Owned type: EF Core saves and loads these rows only as part of a WifiProfileRecord's Networks
+/// list.
+/// </summary>
+[Owned]
+public record WifiProfileNetworkRecord(
+    [property: Column("wifi_profile_id")] long WifiProfileId,
+    [property: Column("idx")] int Index)
+{
+    public WifiProfileRecord? WifiProfile { get; set; }
+    public Domain.WifiNetwork? Network { get; set; }
+    public Domain.WifiNetworkBehaviour? Behaviour { get; set; }
+}

@@ -1,0 +1,14 @@
+using Minotor.Boundary.Domain.M500;
+
+namespace Minotor.Boundary.WebAPI.Models.M500.Device
+{
+    /// <summary>
+    /// Metric id and its upload status.
+    /// </summary>
+    public class UploadMetricResponseModel
+    {
+        public string? MetricId { get; set; }
+
+        public AssetStatus Status { get; set; }
+    }
+}

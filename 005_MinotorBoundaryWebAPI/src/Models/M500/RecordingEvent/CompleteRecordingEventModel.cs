@@ -1,0 +1,13 @@
+using Minotor.Boundary.Domain.M500;
+
+namespace Minotor.Boundary.WebAPI.Models.M500.RecordingEvent
+{
+    /// <summary>
+    /// Final status sent for a recording event by its id.
+    /// </summary>
+    public class CompleteRecordingEventModel
+    {
+        public string RecordingEventId { get; set; }
+        public RecordingEventStatus Status { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+using Minotor.Boundary.Domain.M500;
+
+namespace Minotor.Boundary.WebAPI.Models.M500.RecordingEvent
+{
+    /// <summary>
+    /// Upload state after an asset is sent.
+    /// </summary>
+    public class UploadAssetResponseModel
+    {
+        public string? AssetId { get; set; }
+        public RecordingEventAssetStatus Status { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Minotor.Boundary.WG.Messages
+{
+    public class LiveStreamingStoppedMessage : LiveStreamingMessageBase<BaseLiveStreamingData>
+    {
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace Minotor.Boundary.WG.Messages
+{
+    public class RatfCreateCommandData : DeviceCommandData
+    {
+        public const string DefaultDateTimeFormat = "yyyy-MM-ddTHH:mm:ssZ";
+        public RatfCreateCommandData(DateTime startTime, DateTime endTime) : base(DeviceCommandType.RatfCreate)
+        {
+            StartTime = startTime.ToString(DefaultDateTimeFormat);
+            EndTime = endTime.ToString(DefaultDateTimeFormat);
+        }
+        
+        public string StartTime { get; }
+        public string EndTime { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Minotor.Boundary.WG.Messages
+{
+    public class RatfIntervalsCommand : DeviceCommandMessage
+    {
+        public RatfIntervalsCommand() : base(DeviceCommandType.RatfIntervals)
+        {
+        }
+    }
+}

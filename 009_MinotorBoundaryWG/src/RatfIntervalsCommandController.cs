@@ -1,0 +1,60 @@
+using System;
+using Minotor.Boundary.Agent.Contracts;
+using Minotor.Boundary.WG.Exceptions;
+
+namespace Minotor.Boundary.WG
+{
+    public class RatfIntervalsCommandController : IRatfIntervalsCommandController
+    {
+        public const int DefaultExpiryTimeout = 8;
+
+        private readonly int _expiryTimeout;
+        private (ExternalAgentCommandModel, Action<ExternalAgentCommandResponseModel>, DateTime)? _pendingData;
+        private readonly object _rootSync = new object();
+
+        public RatfIntervalsCommandController(int expiryTimeout = DefaultExpiryTimeout)
+        {
+            _expiryTimeout = expiryTimeout;
+        }
+
+        public void Cache(ExternalAgentCommandModel command, Action<ExternalAgentCommandResponseModel> onResponse)
+        {
+            lock (_rootSync)
+            {
+                EvictIfExpired();
+                if (_pendingData.HasValue)
+                {
+                    throw new RatfException(
+                        $"Failed to cache command {command.Type}: Unprocessed pending command {_pendingData.Value.Item1.Type}");
+                }
+
+                _pendingData = (command, onResponse, DateTime.UtcNow);
+            }
+        }
+
+        public void Process(ExternalAgentRatfCommandResponseModel? model = null)
+        {
+            lock (_rootSync)
+            {
+                EvictIfExpired();
+                if (!_pendingData.HasValue)
+                {
+                    throw new RatfException("No command pending processing defined");
+                }
+
+                var response = ExternalAgentCommandResponseModel.GetSuccess(_pendingData.Value.Item1.Id!.Value);
+                response.Ratf = model;
+                _pendingData.Value.Item2.Invoke(response);
+                _pendingData = null;
+            }
+        }
+
+        private void EvictIfExpired()
+        {
+            if (_pendingData.HasValue && DateTime.UtcNow.Subtract(_pendingData.Value.Item3).TotalMilliseconds > (_expiryTimeout * 1000))
+            {
+                _pendingData = null;
+            }
+        }
+    }
+}

@@ -1,0 +1,52 @@
+using AutoMapper;
+using DeviceConfigMappingProfile = Minotor.Boundary.DeviceConfig;
+using DomainInternalConfig = Minotor.Boundary.Domain.WG.Configuration;
+
+namespace Minotor.Boundary.Services.WG.Mutators
+{
+    /// <summary>
+    /// Fills the shared recording and officer-network fields used by every body-worn profile
+    /// variant.
+    /// </summary>
+    internal static class BwcCommonConfigMappingProfileHelper
+	{
+		internal const string Auto = "Auto";
+		internal const string None = "None";
+		internal const string DefaultApnType = "Internet";
+		private const int DefaultMaxEventTime = 0;
+
+		internal static void UpdateCommonOfficerNetworkProperties(DomainInternalConfig.OfficerNetwork officerNetwork, DeviceConfigMappingProfile.Bodyworn.BwcCommonProfileConfig deviceConfig)
+		{
+			officerNetwork.SmartControlEnabled = deviceConfig.SmartControlEnabled;
+			officerNetwork.RadioCollaboration = deviceConfig.APXRadioIntegration;
+		}
+
+		internal static void UpdateCommonRecordingProperties(DeviceConfigMappingProfile.Bodyworn.BwcCommonProfileConfig src, ResolutionContext ctx, DomainInternalConfig.Bodyworn.BwcCommonRecordingProperties dest)
+		{
+			dest.RecordStartConfirmation = src.CameraStartConfirmation;
+			// Hold times are sent as seconds with an "s" suffix, so 3 becomes "3s".
+			dest.StartRecordButtonHoldTime = $"{src.CameraStartButtonHoldSecs}s";
+			dest.StopRecordButtonHoldTime = $"{src.CameraStopButtonHoldSecs}s";
+
+			dest.VideoRecordingSettings = ctx.Mapper.Map<DomainInternalConfig.Recording.RecordingProperties.VideoSettings>(src);
+
+			dest.Events = new DomainInternalConfig.Recording.RecordingProperties.EventSettings
+			{
+				PreEvent = DeviceConfigMappingProfileHelper.FormatDuration(src.PreEventRecording, "s"),
+				PeriodicAlert = DeviceConfigMappingProfileHelper.FormatDuration(src.RecReminderAlerts, "s"),
+				AllowSnapshots = src.AllowSnapshots,
+				AllowBookmarks = src.AllowBookmarks,
+				MaxEventTime =  DeviceConfigMappingProfileHelper.FormatDuration(DefaultMaxEventTime, "s"),
+				AllowPriorityUpload = src.CameraAllowPriorityUpload,
+			};
+
+			// Runs after Events and VideoRecordingSettings are assigned; the lines below come
+			// after it so that their values take effect last.
+			DeviceConfigMappingProfileHelper.Update(dest, src, ctx);
+			dest.RecordStopConfirmation = src.CameraStopConfirmation;
+			// Needs VideoRecordingSettings.CameraSettings to be non-null, which the VideoSettings
+			// map always provides.
+			dest.VideoRecordingSettings.CameraSettings.EnableHdr = src.EnableHdr;
+		}
+	}
+}
