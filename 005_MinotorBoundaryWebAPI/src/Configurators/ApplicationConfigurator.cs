@@ -3,7 +3,6 @@ using Asp.Versioning.ApiExplorer;
 using Minotor.Boundary.Agent;
 using Minotor.Boundary.Clients;
 using Minotor.Boundary.Configuration;
-using Minotor.Boundary.Data.Contexts;
 using Minotor.Boundary.Data.Repositories;
 using Minotor.Boundary.Domain;
 using Minotor.Boundary.Services;
@@ -14,7 +13,6 @@ using Minotor.Boundary.WebAPI.Filters;
 using Minotor.Boundary.WebAPI.Infrastructure;
 using Minotor.Boundary.WebAPI.Models;
 using Minotor.Boundary.WG;
-using Minotor.Boundary.WG.Clients.EmapiClient;
 using Microsoft.AspNetCore.Authentication.Certificate;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Diagnostics.HealthChecks;
@@ -33,7 +31,6 @@ using System;
 using System.Net.Http.Headers;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
-using VWGDomain = Minotor.Boundary.WG.Domain;
 
 namespace Minotor.Boundary.WebAPI.Configurators
 {
@@ -42,7 +39,7 @@ namespace Minotor.Boundary.WebAPI.Configurators
         public static IApplicationBuilder BindServices(this WebApplication app)
         {
             //do not remove. this shadow code will ensure service binder is initialized properly
-            var serviceBinder = app.Services.GetService<ServiceBinder>();            
+            var serviceBinder = app.Services.GetRequiredService<ServiceBinder>();            
             
 
             return app;

@@ -1,0 +1,8 @@
+namespace Minotor.Boundary.WebAPI.Models.EMAPI;
+
+public enum Status
+{
+    Success,
+    Error,
+    Failure
+}

@@ -1,0 +1,6 @@
+namespace Minotor.Boundary.WebAPI.Models;
+
+public enum GeneralErrorCode
+{
+    Undefined
+}

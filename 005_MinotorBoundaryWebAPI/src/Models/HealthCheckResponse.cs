@@ -1,0 +1,3 @@
+namespace Minotor.Boundary.WebAPI.Models;
+
+public record HealthCheckResponse(string Time);

@@ -1,0 +1,8 @@
+using System.Security.Cryptography.X509Certificates;
+
+namespace Minotor.Boundary.Services;
+
+public interface IServerCertificateProvider
+{
+    X509Certificate2 GetCertificate();
+}

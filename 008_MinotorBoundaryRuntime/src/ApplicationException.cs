@@ -1,0 +1,26 @@
+using System;
+
+namespace Minotor.Boundary
+{
+    /// <summary>
+    /// Base of the application's own errors; ErrorKey and ErrorArgs travel to the error responses.
+    /// </summary>
+    public class ApplicationException : Exception
+    {
+        public ApplicationException()
+        {
+        }
+
+        public ApplicationException(string message) : base(message)
+        {
+        }
+
+        public ApplicationException(string message, Exception innerException) : base(message, innerException)
+        {
+        }
+
+        public string ErrorKey { get; set; }
+
+        public string[] ErrorArgs { get; set; }
+    }
+}

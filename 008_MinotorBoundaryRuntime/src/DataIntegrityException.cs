@@ -1,0 +1,9 @@
+namespace Minotor.Boundary
+{
+    public class DataIntegrityException : ApplicationException
+    {
+        public DataIntegrityException(string message) : base(message)
+        {
+        }
+    }
+}

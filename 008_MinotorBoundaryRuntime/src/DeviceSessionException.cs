@@ -1,0 +1,9 @@
+namespace Minotor.Boundary
+{
+    public class DeviceSessionException : ApplicationException
+    {
+        public DeviceSessionException(string message) : base(message)
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Minotor.Boundary.Serialization
+{
+    public class SerializationException : ApplicationException
+    {
+        public SerializationException(string message, Exception innerException) : base(message, innerException)
+        {
+        }
+    }
+}

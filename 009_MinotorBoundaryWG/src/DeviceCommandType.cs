@@ -1,0 +1,14 @@
+namespace Minotor.Boundary.WG
+{
+    public enum DeviceCommandType
+    {
+        CheckOut,
+        StateCapture,
+        RemoteRecording,
+        RatfCreate,
+        RatfIntervals,
+        LiveStreamingInitiate,
+        LiveStreamingSdpAnswer,
+        LiveStreamingStop
+    }
+}

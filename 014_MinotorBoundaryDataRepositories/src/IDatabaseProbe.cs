@@ -1,0 +1,6 @@
+namespace Minotor.Boundary.Data.Repositories;
+
+public interface IDatabaseProbe
+{
+    bool CanConnect();
+}
