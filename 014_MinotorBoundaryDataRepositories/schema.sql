@@ -197,23 +197,16 @@ CREATE TABLE IF NOT EXISTS device_image (
 -- Dependent and join tables.
 -- ---------------------------------------------------------------------------------------------
 
--- "CertificateId1": shadow foreign key EF adds today because PssDbContext.cs:428-432 configures
--- HasMany(CertificateTypes).WithOne() without naming the existing inverse navigation
--- StoredCertificateTypeMappingRecord.Certificate, so EF builds a second relationship. Any query
--- that loads CertificateTypes or Certificate selects it. Nullable and unused by the code's data;
--- once the mapping is mended to WithOne(x => x.Certificate) it can be dropped.
 CREATE TABLE IF NOT EXISTS certificate_type_mapping (
     certificate_id bigint NOT NULL,
-    certificate_type smallint NOT NULL,          -- StoredCertificateType
-    "CertificateId1" bigint,
+    certificate_type smallint NOT NULL,          -- StoredCertificateType: 0 VmsCerts, 1 VmaRetention
     CONSTRAINT pk_certificate_type_mapping PRIMARY KEY (certificate_id, certificate_type),
-    CONSTRAINT fk_certificate_type_mapping_certificate_id FOREIGN KEY (certificate_id) REFERENCES certificate (id) ON DELETE CASCADE,
-    CONSTRAINT fk_certificate_type_mapping_certificateid1 FOREIGN KEY ("CertificateId1") REFERENCES certificate (id)
+    CONSTRAINT fk_certificate_type_mapping_certificate_id FOREIGN KEY (certificate_id) REFERENCES certificate (id) ON DELETE CASCADE
 );
 
 CREATE TABLE IF NOT EXISTS pss_role_permission (
     role_id bigint NOT NULL,
-    permission smallint NOT NULL,                -- Permission
+    permission smallint NOT NULL,                -- Permission: 0 VIEW_DEVICE_USERS_AND_GROUPS, 1 DownloadNewPolicy
     CONSTRAINT pk_pss_role_permission PRIMARY KEY (role_id, permission),
     CONSTRAINT fk_pss_role_permission_role_id FOREIGN KEY (role_id) REFERENCES pss_role (id) ON DELETE CASCADE
 );
@@ -330,7 +323,7 @@ CREATE TABLE IF NOT EXISTS device (
     deleted smallint NOT NULL,                   -- DeviceDeleted: 0 Visible, 1 Forgotten, 2 Elsewhere
     device_type smallint NOT NULL,               -- AuditDeviceType: 16 M500, 17 V700, 20 M500E, 21 SVX
     firmware_auto_upgrade_enabled boolean NOT NULL,
-    assignment_state smallint NOT NULL,          -- DeviceAssignmentState
+    assignment_state smallint NOT NULL,          -- DeviceAssignmentState: 0 Unassigned, 1 Assigned
     vehicle_config_changed_time timestamp with time zone,
     vehicle_config_change_sequence_number integer,
     device_profile_id bigint,
@@ -355,7 +348,6 @@ CREATE TABLE IF NOT EXISTS device (
 -- create them.
 -- ---------------------------------------------------------------------------------------------
 
-CREATE INDEX IF NOT EXISTS ix_certificate_type_mapping_certificateid1 ON certificate_type_mapping ("CertificateId1");
 CREATE INDEX IF NOT EXISTS ix_device_device_profile_id ON device (device_profile_id);
 CREATE INDEX IF NOT EXISTS ix_device_vehicle_network_profile_id ON device (vehicle_network_profile_id);
 CREATE INDEX IF NOT EXISTS ix_device_assigned_operator_id ON device (assigned_operator_id);

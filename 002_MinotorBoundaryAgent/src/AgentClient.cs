@@ -106,8 +106,8 @@ namespace Minotor.Boundary.Agent
 
 		public async Task CreateFeedAsync()
 		{
-			// Asks for a feed with capacity 500. This value is sent as is and is not validated
-			// here.
+			// Asks for a feed with a minimum event time of 500 ms. This value is sent as is and is
+			// not validated here.
 			var request = new CreateFeedRequestModel(500);
 			var response = await PostJsonAsync<CreateFeedRequestModel, CreateFeedResponseModel>(FeedPath, request);
 			_feedId = response.FeedId;

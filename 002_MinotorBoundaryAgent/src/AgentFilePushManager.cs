@@ -282,7 +282,7 @@ namespace Minotor.Boundary.Agent
                     default:
                         deviceLogger.LogError("{0}: invalid state for {1} {2}", recordingEventId,
                             actionForLog, eventUpload.State);
-                        throw new AgentException("Invalid state for $" + actionForLog);
+                        throw new AgentException("Invalid state for " + actionForLog);
                 }
             }
 

@@ -8,7 +8,7 @@ using Microsoft.Extensions.Logging;
 using Minotor.Boundary.Agent.Contracts;
 using Minotor.Boundary.Agent.Feed;
 using Minotor.Boundary.Agent.Models;
-using Minotor.Boundary.Clients.Messages.AcceptMessage;
+using Minotor.Boundary.Clients.Messages;
 using Minotor.Boundary.Configuration;
 using Minotor.Boundary.Domain;
 using Minotor.Boundary.Domain.WG;
@@ -54,7 +54,7 @@ namespace Minotor.Boundary.Agent
         private CancellationTokenSource _feedPollingCancel;
 
         public AgentStatusManager(
-            ConfigurationBuilder configurationBuilder,
+            Configuration.ConfigurationBuilder configurationBuilder,
             ILogger<AgentStatusManager> logger,
             IAgentClient agentClient,
             AgentFeedProcessorFactory feedProcessorFactory,
@@ -126,7 +126,7 @@ namespace Minotor.Boundary.Agent
             }
             catch (Exception e)
             {
-                await _errorHandler.HandleAsync(ErrorType.AP_AGENT_ERROR, e);
+                await _errorHandler.HandleAsync(ErrorType.AgentError, e);
             }
         }
 
@@ -160,24 +160,32 @@ namespace Minotor.Boundary.Agent
             await _agentClient.SubscribeAsync();
             _logger.LogDebug("AgentStatusManager agent subscribed");
 
-            _feedPollingCancel = new CancellationTokenSource();
+            var feedPollingCancel = _feedPollingCancel = new CancellationTokenSource();
             // A processing failure is logged and returns null for that feed, so one bad feed does
             // not stop polling.
-            await _agentClient.PollFeedAsync(1, async rawFeed =>
+            try
             {
-                _logger.LogDebug("Received feed: " + rawFeed);
+                await _agentClient.PollFeedAsync(1, async rawFeed =>
+                {
+                    _logger.LogDebug("Received feed: " + rawFeed);
 
-                try
-                {
-                    var processor = _feedProcessorFactory.CreateDefault();
-                    return await processor.ProcessAsync(rawFeed);
-                }
-                catch (Exception e)
-                {
-                    _logger.LogError(e, $"Error occurred while trying to process Agent feed: {e.Message}");
-                    return null;
-                }
-            }, _feedPollingCancel.Token);
+                    try
+                    {
+                        var processor = _feedProcessorFactory.CreateDefault();
+                        return await processor.ProcessAsync(rawFeed);
+                    }
+                    catch (Exception e)
+                    {
+                        _logger.LogError(e, $"Error occurred while trying to process Agent feed: {e.Message}");
+                        return null;
+                    }
+                }, feedPollingCancel.Token);
+            }
+            catch (OperationCanceledException) when (feedPollingCancel.IsCancellationRequested)
+            {
+                // The feed was torn down (ResetAgent), so polling stops and the caller registers again.
+                _logger.LogInformation("Polling feed cancelled");
+            }
         }
 
         /// <summary>
@@ -348,7 +356,7 @@ namespace Minotor.Boundary.Agent
                 : DeviceStreamState.unavailable;
 
             // The WS stream is reported available only when WebRTC streaming is available and the
-            // session also advertises TransferVideoApi.
+            // session also advertises LiveStreamingVmex.
             var wsStreamState = (streamState == DeviceStreamState.available && IsDeviceVmexStreamingCapable(serialNumber)) ?
                 DeviceStreamState.available :
                 DeviceStreamState.unavailable;
@@ -539,9 +547,22 @@ namespace Minotor.Boundary.Agent
                     // Clearing _registered and the sequence number makes later
                     // TrySendStatusBackground calls hold their updates until RegisterAsync runs
                     // again. Cancelling the feed token ends PollFeedAsync, so the loop in
-                    // Initialise re-registers. The rethrow leaves _sending true, and only a later
-                    // SendStatusBackground call sets it again.
+                    // Initialise re-registers.
                     ResetAgent();
+                    lock (_sendMutex)
+                    {
+                        _sending = false;
+                    }
+                    throw;
+                }
+                catch (Exception)
+                {
+                    // A network error or timeout must not leave _sending set, or no status is sent
+                    // again.
+                    lock (_sendMutex)
+                    {
+                        _sending = false;
+                    }
                     throw;
                 }
 
@@ -606,7 +627,7 @@ namespace Minotor.Boundary.Agent
         private bool IsDeviceVmexStreamingCapable(string serialNumber)
         {
             var deviceSession = _deviceSessionRegistry.GetDeviceSessionBySerialNumber(serialNumber);
-            return deviceSession != null && deviceSession.SessionCapabilities != null && deviceSession.SessionCapabilities.Contains(SessionCapability.TransferVideoApi);
+            return deviceSession != null && deviceSession.SessionCapabilities != null && deviceSession.SessionCapabilities.Contains(SessionCapability.LiveStreamingVmex);
         }
 
         private static BatteryStatus GetBatteryStatus(bool docked, bool fullyCharged, int percentage)

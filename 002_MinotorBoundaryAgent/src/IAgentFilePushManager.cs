@@ -11,8 +11,6 @@ using System.Threading.Tasks;
 /// </summary>
 public interface IAgentFilePushManager
 {
-    Task UploadSingleFileAsync(RecordingEvent recordingEvent);
-
     Task<CreatePushResult> CreateMultifilePushAsync(RecordingEvent recordingEvent);
 
     /// <summary>

@@ -1,6 +1,5 @@
 using Minotor.Boundary.Agent.Models;
 using Minotor.Boundary.Domain.WG;
-using Minotor.Boundary.Services.Contracts.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -48,7 +47,7 @@ namespace Minotor.Boundary.Agent
             TotalSize = totalSize;
         }
 
-        public void AddAssets(IEnumerable<RecordingEventAsset> assets, int? stream)
+        public void AddAssets(IEnumerable<RecordingEventAsset> assets, int? stream = null)
         {
             foreach (var asset in assets)
             {

@@ -13,6 +13,6 @@ public record WifiProfileNetworkRecord(
     [property: Column("idx")] int Index)
 {
     public WifiProfileRecord? WifiProfile { get; set; }
-    public Domain.WifiNetwork? Network { get; set; }
-    public Domain.WifiNetworkBehaviour? Behaviour { get; set; }
+    public WifiNetwork? Network { get; set; }
+    public WifiNetworkBehaviour? Behaviour { get; set; }
 }

@@ -73,10 +73,18 @@ public class CriticalApplicationErrorHandler : IApplicationErrorHandler
         // handler exits the process.
         if (_notifiableErrorTypes.Contains(errorType))
         {
-            await _errorNotifier.NotifyAsync(errorType, errorDetails);
+            try
+            {
+                await _errorNotifier.NotifyAsync(errorType, errorDetails);
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError(ex, $"Unable to send notification of {errorType}: {ex.Message}");
+            }
         }
 
-        // Runs for every error type; only the notification step depends on the notifiable list.
+        // Runs for every error type, also when the notification failed; only the notification
+        // step depends on the notifiable list.
         this.HandleError(_errorTypeMapper.Map(errorType));
     }
 }

@@ -31,11 +31,11 @@ public class DeviceParIdentityFactory : IDeviceParIdentityFactory
 
         var deviceParIdentity = new DeviceParIdentityRecord(
             Id: idValue,
-            Rv: 0,
+            Version: 0,
             IdentityToken: idTokenValue,
             DeviceId: device.Id,
-            UserId: device.DeviceType.IsVehicle() ? null : device.AssignedOperator.Id,
-            TokenUpdate: DateTime.UtcNow);
+            UserId: device.DeviceType.IsVehicle() ? null : device.AssignedOperator?.Id,
+            GenerationTime: DateTime.UtcNow);
 
         // Ensure we only have one identity record per device by chance
         var matchingRecords = await _deviceParIdentityRepository.GetAsync(x => x.DeviceId == device.Id);

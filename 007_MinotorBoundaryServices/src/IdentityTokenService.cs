@@ -97,6 +97,12 @@ public class IdentityTokenService : IIdentityTokenService
 
     private async Task<string> CreateAndFormatToken(DeviceRecord device)
     {
+        // As for an existing record: a body-worn device with no assigned operator gets no token.
+        if (!device.DeviceType.IsVehicle() && device.AssignedOperator == null)
+        {
+            return null;
+        }
+
         var record = await _deviceParIdentityFactory.CreateParIdentityTokenAsync(device);
         return FormatToken(record);
     }

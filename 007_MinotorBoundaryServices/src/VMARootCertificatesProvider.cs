@@ -4,6 +4,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using Minotor.Boundary.Data.Models;
 using Minotor.Boundary.Data.Repositories;
+using Minotor.Boundary.Domain;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Minotor.Boundary.Services;
@@ -51,7 +52,7 @@ public class VMARootCertificatesProvider : ITrustedCertificatesProvider
         var certificates = await repository.GetAsync(
             x =>
                 x.CertificateTypes != null &&
-                x.CertificateTypes.Any(y => y.Type == CertificateType.VmsCerts) &&
+                x.CertificateTypes.Any(y => y.Type == StoredCertificateType.VmsCerts) &&
                 x.PrivateKeyId != null &&
                 x.WithdrawnOn == null);
 

@@ -31,6 +31,31 @@ namespace Minotor.Boundary.WG
             // AutoReset is off so expiry fires once per Start; Process stops it when the device
             // answers first.
             _timer = new Timer(expiryTimeout) { AutoReset = false };
+            // Subscribed once; expiry answers whatever command is pending at the time.
+            _timer.Elapsed += (_, __) =>
+            {
+                // The timer fires on a thread-pool thread, so the lock keeps it from racing a
+                // Process call that stops the timer too late.
+                lock (_rootSync)
+                {
+                    if (_pendingData != null)
+                    {
+                        _logger.LogError($"Live Streaming command '{_pendingData.Value.command.Type}' has expired");
+
+                        _pendingData.Value.onResponse(
+                            ExternalAgentCommandResponseModel.GetFailure(
+                                _pendingData.Value.command.Id.Value,
+                                new ErrorModel
+                                {
+                                    ErrorKey = "errorLiveStreamingTimeout",
+                                    ErrorArgs = new string[] { _pendingData.Value.command.Type.ToString() },
+                                }
+                            )
+                        );
+                        _pendingData = null;
+                    }
+                }
+            };
         }
 
         public void Cache(ExternalAgentCommandModel command, Action<ExternalAgentCommandResponseModel> onResponse)
@@ -45,34 +70,6 @@ namespace Minotor.Boundary.WG
                     );
 
                 _pendingData = (command, onResponse, DateTime.UtcNow);
-
-                // A new handler is attached on every Cache and none is removed, so each earlier
-                // handler also runs on a later expiry; the null check inside means only the first
-                // to take the lock answers.
-                _timer.Elapsed += (_, __) =>
-                {
-                    // The timer fires on a thread-pool thread, so the lock keeps it from racing a
-                    // Process call that stops the timer too late.
-                    lock (_rootSync)
-                    {
-                        if (_pendingData != null)
-                        {
-                            _logger.LogError($"Live Streaming command '{_pendingData.Value.command.Type}' has expired");
-
-                            _pendingData.Value.onResponse(
-                                ExternalAgentCommandResponseModel.GetFailure(
-                                    _pendingData.Value.command.Id.Value,
-                                    new ErrorModel
-                                    {
-                                        ErrorKey = "errorLiveStreamingTimeout",
-                                        ErrorArgs = new string[] { _pendingData.Value.command.Type.ToString() },
-                                    }
-                                )
-                            );
-                            _pendingData = null;
-                        }
-                    }
-                };
 
                 _timer.Start();
             }

@@ -56,11 +56,15 @@ namespace Minotor.Boundary.WG
         {
 	        if (deviceSession.WebSocketSession == null)
 		        throw new DeviceSessionException("Session of device with s/n '" + deviceSession.Device.SerialNumber + "' is not bound to WebSocket session");
+            // Computed before either loop starts, so a failure here leaves no loop running.
+            int keepAliveTimeout = GetKeepAliveTimeout(deviceSession);
+            // Both loops and the ping-pong stop on the caller's token and on this controller's own.
+            cancellationToken = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, _cancellationTokenSource.Token).Token;
             // Completes as soon as either loop ends, so a closed socket ends polling without
             // waiting on the handler loop.
             return Task.WhenAny(
                 ReadMessageAsync(deviceSession, cancellationToken),
-                HandleMessageAsync(deviceSession, cancellationToken)
+                HandleMessageAsync(deviceSession, keepAliveTimeout, cancellationToken)
             );
         }
 
@@ -79,8 +83,7 @@ namespace Minotor.Boundary.WG
                         var content = await session.ReceiveTextAsync(cancellationToken);
                         _messageQueue.Enqueue(content);
                         // AutoResetEvent can merge several Set calls into one wake-up; the handler
-                        // loop then takes only one message per wake, so queued messages can lag
-                        // until the next frame arrives.
+                        // loop therefore drains the whole queue on each wake.
                         _messageQueueEvent.Set();
                     }
                     catch (System.Net.WebSockets.WebSocketException ex)
@@ -103,10 +106,9 @@ namespace Minotor.Boundary.WG
             }, cancellationToken);
         }
 
-        private Task HandleMessageAsync(DeviceSession deviceSession, CancellationToken cancellationToken)
+        private Task HandleMessageAsync(DeviceSession deviceSession, int keepAliveTimeout, CancellationToken cancellationToken)
         {
             var session = deviceSession.WebSocketSession;
-            int keepAliveTimeout = GetKeepAliveTimeout(deviceSession);
 
             _logger.LogDebug($"Applied EMAPI KeepAlive timeout of {keepAliveTimeout} msec");
 
@@ -119,50 +121,49 @@ namespace Minotor.Boundary.WG
             {
                 while (!cancellationToken.IsCancellationRequested && !_cancellationTokenSource.IsCancellationRequested)
                 {
-                    try
+                    // Wakes on a queued message or on cancellation, then handles every queued message.
+                    WaitHandle.WaitAny(new[] { _messageQueueEvent, cancellationToken.WaitHandle });
+                    while (!cancellationToken.IsCancellationRequested && _messageQueue.TryDequeue(out string content))
                     {
-                        // Waits with no timeout and ignores both tokens, so after cancellation
-                        // this loop stays blocked until one more message is queued.
-                        _messageQueueEvent.WaitOne();
-                        if (!_messageQueue.TryDequeue(out string content))
-                            continue;
-
-                        // Keep-alive frames are checked before JSON parsing, since they are not
-                        // taken as device messages.
-                        if (pingPongHandler.CanHandle(content))
+                        try
                         {
-                            // Not awaited, so a slow ping-pong reply does not hold up the next
-                            // message.
-                            HandlePingPong(pingPongHandler, deviceSession, content, cancellationToken);
-                            continue;
-                        }
-
-                        var messageBase = _jsonSerializer.Deserialize<BaseDeviceMessage>(content);
-
-                        if (messageBase != null)
-                        {
-                            var messageHandler = _messageHandlerFactory.Create(messageBase.Type, session);
-                            if (messageHandler == null)
+                            // Keep-alive frames are checked before JSON parsing, since they are not
+                            // taken as device messages.
+                            if (pingPongHandler.CanHandle(content))
                             {
-                                _logger.LogError("Unable to handle message: " + content);
+                                // Not awaited, so a slow ping-pong reply does not hold up the next
+                                // message.
+                                HandlePingPong(pingPongHandler, deviceSession, content, cancellationToken);
                                 continue;
                             }
 
-                            _logger.LogInformation($"Handling message of type {messageBase.Type}...");
-                            // Awaited, so device messages are handled one at a time in arrival
-                            // order.
-                            await messageHandler.HandleAsync(content, deviceSession);
+                            var messageBase = _jsonSerializer.Deserialize<BaseDeviceMessage>(content);
+
+                            if (messageBase != null)
+                            {
+                                var messageHandler = _messageHandlerFactory.Create(messageBase.Type, session);
+                                if (messageHandler == null)
+                                {
+                                    _logger.LogError("Unable to handle message: " + content);
+                                    continue;
+                                }
+
+                                _logger.LogInformation($"Handling message of type {messageBase.Type}...");
+                                // Awaited, so device messages are handled one at a time in arrival
+                                // order.
+                                await messageHandler.HandleAsync(content, deviceSession);
+                            }
+                            else
+                            {
+                                // Caught just below and logged; a message that does not parse does not
+                                // end the session.
+                                throw new DeviceSessionException("Invalid device message: " + content);
+                            }
                         }
-                        else
+                        catch (Exception ex)
                         {
-                            // Caught just below and logged; a message that does not parse does not
-                            // end the session.
-                            throw new DeviceSessionException("Invalid device message: " + content);
+                            _logger.LogError(ex, "Error occurred: " + ex.Message);
                         }
-                    }
-                    catch (Exception ex)
-                    {
-                        _logger.LogError(ex, "Error occurred: " + ex.Message);
                     }
                 }
             }, cancellationToken);
@@ -214,17 +215,17 @@ namespace Minotor.Boundary.WG
         {
 	        switch (deviceSession.Device.DeviceType)
 	        {
-		        case DeviceType.CAD:
+		        case DeviceType.m500:
+		        case DeviceType.m500WP:
+		        case DeviceType.m500e:
 			        return _configuration.EMAPI.KeepAliveTimeoutVehicle * 1000;
-				case DeviceType.Vehicle:
-			        return _configuration.EMAPI.KeepAliveTimeoutVehicle * 1000;
-		        case DeviceType.Rsu:
-		        case DeviceType.Camera:
-		        case DeviceType.ANPR:
+		        case DeviceType.v300:
+		        case DeviceType.v700:
+		        case DeviceType.svx:
 			        // Devices available for checkout get their own keep-alive timeout.
 			        return deviceSession.AvailableForCheckout ? _configuration.EMAPI.KeepAliveTimeoutCheckout * 1000 : _configuration.EMAPI.KeepAliveTimeoutDefault * 1000;
 		        default:
-			        throw new DeviceSessionException($"Unsupported device type: {deviceSession.Device.DeviceType}");
+			        return _configuration.EMAPI.KeepAliveTimeoutDefault * 1000;
 	        }
         }
     }

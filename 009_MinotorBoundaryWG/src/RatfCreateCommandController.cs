@@ -30,8 +30,7 @@ namespace Minotor.Boundary.WG
         {
             lock (_rootSync)
             {
-                // An expired command is dropped without calling its onResponse, so its caller gets
-                // no reply.
+                // An expired command is answered as a failure and dropped.
                 EvictIfExpired();
 
                 if (_pendingData != null)
@@ -54,11 +53,11 @@ namespace Minotor.Boundary.WG
 
                 var (command, onResponse, _) = _pendingData.Value;
 
-                // A reply with no RATF data counts as a failure with VideoPrepareEmpty, yet is
+                // A reply with no RATF data counts as a failure with RATF_CREATE_FAILED, yet is
                 // still answered through onResponse.
                 var response =
                     ratf == null
-                    ? ExternalAgentCommandResponseModel.GetFailure(command.Id.Value, new ErrorModel { ErrorCode = Code.VideoPrepareEmpty })
+                    ? ExternalAgentCommandResponseModel.GetFailure(command.Id.Value, new ErrorModel { ErrorCode = Code.RATF_CREATE_FAILED })
                     : ExternalAgentCommandResponseModel.GetSuccess(command.Id.Value);
 
                 response.Ratf = ratf;
@@ -71,7 +70,7 @@ namespace Minotor.Boundary.WG
 
         /// <summary>
         /// Must be called under _rootSync. With the default 8, a command older than 8000 ms is
-        /// dropped.
+        /// answered as a failure and dropped.
         /// </summary>
         private void EvictIfExpired()
         {
@@ -80,7 +79,11 @@ namespace Minotor.Boundary.WG
                 var elapsed = DateTime.UtcNow.Subtract(_pendingData.Value.timestamp).TotalMilliseconds;
 
                 if (elapsed > _expiryTimeout * 1000)
+                {
+                    var (command, onResponse, _) = _pendingData.Value;
+                    onResponse(ExternalAgentCommandResponseModel.GetFailure(command.Id.Value, new ErrorModel { ErrorCode = Code.RATF_CREATE_FAILED }));
                     _pendingData = null;
+                }
             }
         }
     }

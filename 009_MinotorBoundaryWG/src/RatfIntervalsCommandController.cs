@@ -53,6 +53,9 @@ namespace Minotor.Boundary.WG
         {
             if (_pendingData.HasValue && DateTime.UtcNow.Subtract(_pendingData.Value.Item3).TotalMilliseconds > (_expiryTimeout * 1000))
             {
+                var command = _pendingData.Value.Item1;
+                _pendingData.Value.Item2.Invoke(ExternalAgentCommandResponseModel.GetFailure(command.Id!.Value,
+                    new ErrorModel { ErrorKey = "errorRatfTimeout", ErrorArgs = new string[] { command.Type.ToString() } }));
                 _pendingData = null;
             }
         }

@@ -10,5 +10,7 @@ namespace Minotor.Boundary.WG
         }
 
         public Device Device { get; }
+
+        public DeviceRegistration DeviceRegistration { get; set; }
     }
 }

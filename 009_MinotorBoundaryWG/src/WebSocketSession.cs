@@ -19,6 +19,7 @@ namespace Minotor.Boundary.WG
         private readonly WebSocket _webSocket;
         private readonly IJsonSerializer _jsonSerializer;
         private readonly ILogger<WebSocketSession> _logger;
+        private readonly SemaphoreSlim _sendLock = new SemaphoreSlim(1, 1);
 
         public WebSocketSession(WebSocket webSocket, IJsonSerializer jsonSerializer, ILogger<WebSocketSession> logger, int bufferSize = DefaultBufferSize)
         {
@@ -66,12 +67,21 @@ namespace Minotor.Boundary.WG
                 throw new WebSocketException(WebSocketError.ConnectionClosedPrematurely);
             }
 
-            await _webSocket.SendAsync(
-                new ArraySegment<byte>(data),
-                WebSocketMessageType.Binary,
-                WebSocketMessageFlags.EndOfMessage,
-                cancellationToken
-            );
+            // One send at a time: ping-pong, agent commands and debug commands share the socket.
+            await _sendLock.WaitAsync(cancellationToken);
+            try
+            {
+                await _webSocket.SendAsync(
+                    new ArraySegment<byte>(data),
+                    WebSocketMessageType.Binary,
+                    WebSocketMessageFlags.EndOfMessage,
+                    cancellationToken
+                );
+            }
+            finally
+            {
+                _sendLock.Release();
+            }
         }
 
         public async Task<string> ReceiveTextAsync(CancellationToken cancellationToken)

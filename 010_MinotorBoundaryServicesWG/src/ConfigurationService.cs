@@ -66,12 +66,12 @@ public class ConfigurationService : IConfigurationService
             return new List<OfficerDetails>();
         }
 
-        // The cache is keyed by deviceConfigurationId, not by operator. A null from the cache
-        // counts as a miss, and so does caching being turned off.
+        // The cache is keyed by the assigned operator's uuid. A null from the cache counts as a
+        // miss, and so does caching being turned off.
         IList<UserOrGroupRecord> allUsers = null;
         if (_cachingEnabled)
         {
-            allUsers = _officerDetailsCache.GetUsers(deviceConfigurationId);
+            allUsers = _officerDetailsCache.GetUsers(device.AssignedOperator.Uuid);
         }
 
         if (allUsers == null)
@@ -80,7 +80,7 @@ public class ConfigurationService : IConfigurationService
             if (_cachingEnabled)
             {
                 // The fetched list is cached even when it is empty.
-                _officerDetailsCache.CacheUsers(deviceConfigurationId, allUsers);
+                _officerDetailsCache.CacheUsers(device.AssignedOperator.Uuid, allUsers);
             }
         }
 

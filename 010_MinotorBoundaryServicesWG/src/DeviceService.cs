@@ -183,6 +183,25 @@ public class DeviceService : IDeviceService
         return firmwareDetails;
     }
 
+    public async Task<Guid> CreateMetricAsync(Guid deviceId, string filename)
+    {
+        _logger.LogInformation($"Creating Metric of device id: {deviceId} ...");
+
+        var did = GetDid(deviceId);
+        // Same two steps as a state capture: the returned id addresses the later upload.
+        var file = await _fileUploadService.CreateFileUploadAsync(did, filename, null);
+        return file.Id;
+    }
+
+    public async Task<AssetStatus> UploadMetricAsync(Guid deviceId, Guid metricId, string filename, Stream stream)
+    {
+        _logger.LogInformation($"Uploading Metric '{metricId}' of device id: {deviceId} ...");
+
+        // The whole push (create, put, complete) has finished once this returns.
+        await _fileUploadService.UploadFileAsync(metricId, stream, stream.Length);
+        return AssetStatus.Completed;
+    }
+
     public async Task<Guid> CreateStateCaptureAsync(Guid deviceId, string fileName)
     {
         _logger.LogInformation($"Creating State Capture of device id: {deviceId} ...");
@@ -199,6 +218,12 @@ public class DeviceService : IDeviceService
         _logger.LogInformation($"Uploading State Capture '{stateCaptureId}' of device id: {deviceId} ...");
         // The upload is addressed only by stateCaptureId; deviceId appears only in the log.
         return _fileUploadService.UploadFileAsync(stateCaptureId, stream, size);
+    }
+
+    public Task UpdateStateCaptureAsync(Guid deviceId, Guid stateCaptureId, string uri)
+    {
+        _logger.LogInformation($"Updating State Capture '{stateCaptureId}' of device id: {deviceId} with Uri: {uri} ...");
+        return _fileUploadService.UpdateFileUploadAsync(stateCaptureId, uri);
     }
 
     public Task UpdateDevicePresenceAsync(

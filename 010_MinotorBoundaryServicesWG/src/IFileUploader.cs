@@ -11,5 +11,9 @@ namespace Minotor.Boundary.Services.WG
         /// </summary>
         Task<FileUpload> CreateFileUploadAsync(string did, string sourceFilename, string targetFilename = null);
         Task UploadFileAsync(System.Guid fileUploadId, Stream stream, long size);
+        /// <summary>
+        /// Records the Uri the device reports for a pending upload.
+        /// </summary>
+        Task UpdateFileUploadAsync(System.Guid fileUploadId, string uri);
     }
 }

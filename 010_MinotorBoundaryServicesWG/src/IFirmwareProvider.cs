@@ -14,5 +14,9 @@ namespace Minotor.Boundary.Services.WG
         /// </summary>
         Task<FirmwareDetails> GetDefaultFirmwareAsync(string did, DeviceType deviceType);
         Task<FirmwareDetails> GetDefaultFirmwareAsync(string deviceType);
+        /// <summary>
+        /// Null when no image has that id.
+        /// </summary>
+        Task<FirmwareDetails> GetFirmwareAsync(System.Guid firmwareId);
     }
 }

@@ -42,7 +42,7 @@ PYNZw3WULYBjaGsy7SuFFvuYFTPrTK5L+tNflB7OHJfPprlwBjgNJhSWQwteJA8=
     {
     }
 
-    protected override (string pem, X509Certificate2 certificate)[] LoadCertificates(Configuration.Configuration configuration)
+    protected override (string encodedCertificate, X509Certificate2 certificate)[] LoadCertificates(Configuration.Configuration configuration)
     {
         // Each PEM string stays paired with its parsed certificate. A malformed PEM makes
         // CreateFromPem throw, so the load fails instead of skipping the entry.

@@ -6,7 +6,7 @@ namespace Minotor.Boundary.Agent.Contracts;
 /// </summary>
 public record ErrorModel
 {
-    public Code ErrorCode;
+    public Code? ErrorCode;
 
     public string ErrorKey;
 

@@ -22,11 +22,11 @@ namespace Minotor.Boundary.DeviceConfig
 		{
 			switch (deviceType)
 			{
-				case AuditDeviceType.MobileVehicle:
-				case AuditDeviceType.MobileVehicleSupervisorEdition:
+				case AuditDeviceType.M500:
+				case AuditDeviceType.M500E:
 					return CreateVehicleAssignmentInfo(assignmentState, deviceProfileUuid, vehicleAssociationChangedTime, defaultOwnerUuid, assignedOperatorUuid, vehicleNetworkProfileUuid);
-				case AuditDeviceType.BodyWornCamera:
-				case AuditDeviceType.BodyWornCameraSupervisorEdition:
+				case AuditDeviceType.V700:
+				case AuditDeviceType.SVX:
 					return CreateBwcAssignmentInfo(assignmentState, deviceProfileUuid, vehicleAssociationChangedTime, assignedOperatorUuid, wifiProfileUuid);
 				default:
 					throw new ArgumentOutOfRangeException(nameof(deviceType), $"Unknown device type: {deviceType}");

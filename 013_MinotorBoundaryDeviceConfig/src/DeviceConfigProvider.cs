@@ -162,7 +162,7 @@ namespace Minotor.Boundary.DeviceConfig
 				await _entityRepositoryFactory
 					.Create<StoredCertificateRecord>()
 					.FindAsync(x => x.CertificateTypes != null
-									 && x.CertificateTypes.Any(y => y.Type == CertificateType.VmaRetention)
+									 && x.CertificateTypes.Any(y => y.Type == StoredCertificateType.VmaRetention)
 									 && x.WithdrawnOn == null);
 
 			var certAuth = retentionCertificateRecord != null

@@ -81,7 +81,8 @@ public abstract class DatabaseConnectionStringBuilderBase : IDatabaseConnectionS
             // Only the text before the first "=" is compared, so values containing "=" still match
             // on their key.
             string key = keyValuePart.Trim().Split("=")[0].Trim();
-            if (string.Equals(key, "password", StringComparison.InvariantCultureIgnoreCase))
+            if (string.Equals(key, "password", StringComparison.InvariantCultureIgnoreCase) ||
+                string.Equals(key, "pwd", StringComparison.InvariantCultureIgnoreCase))
             {
                 // An unsanitised string that already carries a password is returned unchanged, so
                 // the Password setting never overrides it.
@@ -116,9 +117,8 @@ public abstract class DatabaseConnectionStringBuilderBase : IDatabaseConnectionS
     /// <exception cref="ApplicationException"></exception>
     protected bool HandlePart(string keyValuePart, bool sanitised, StringBuilder connectionStringBuilder)
     {
-        // Exactly one "=" is required, so a value that itself contains "=" is rejected with an
-        // exception.
-        string[] pair = keyValuePart.Split("=");
+        // Split at the first "=" only, so a value may itself contain "=".
+        string[] pair = keyValuePart.Split("=", 2);
         if (pair.Length != 2)
         {
             throw new ApplicationException($"Invalid connection string part: {keyValuePart}");
@@ -137,12 +137,18 @@ public abstract class DatabaseConnectionStringBuilderBase : IDatabaseConnectionS
             return true;
         }
 
-        connectionStringBuilder.Append($"{ConvertJdbcKeyToAdoNet(pair[0])}={pair[1]};");
+        // Keys with no ADO.NET counterpart convert to null and are dropped.
+        string key = ConvertJdbcKeyToAdoNet(pair[0].Trim());
+        if (key != null)
+        {
+            connectionStringBuilder.Append($"{key}={pair[1]};");
+        }
         return false;
     }
 
     /// <summary>
-    /// Dialect-specific conversions from JBDC keys to ADO.NET keys, called as part of HandlePart
+    /// Dialect-specific conversions from JBDC keys to ADO.NET keys, called as part of HandlePart;
+    /// null drops the key
     /// </summary>
     protected abstract string ConvertJdbcKeyToAdoNet(string input);
 }

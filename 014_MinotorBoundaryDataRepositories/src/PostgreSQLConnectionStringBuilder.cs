@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using Npgsql;
 
 namespace Minotor.Boundary.Data.Repositories;
 
@@ -67,7 +68,8 @@ public class PostgreSQLConnectionStringBuilder : DatabaseConnectionStringBuilder
                 continue;
             }
 
-            string keyValuePart = keyValueParameter.Trim();
+            // Query values are URL-encoded, e.g. "password=p%26ss" gives "p&ss".
+            string keyValuePart = Uri.UnescapeDataString(keyValueParameter.Trim());
 
             // Password is marked handled if any query part supplied one.
             passwordHandled |= HandlePart(keyValuePart, sanitised, connectionStringBuilder);
@@ -83,7 +85,16 @@ public class PostgreSQLConnectionStringBuilder : DatabaseConnectionStringBuilder
 
     protected override string ConvertJdbcKeyToAdoNet(string part)
     {
-        // Postgres stays the same, except "user" -> "Username"
-        return part.ToLower() == "user" ? "Username" : part;
+        // Postgres stays the same, except "user" -> "Username" and "currentSchema" -> "Search Path";
+        // JDBC-only keys that Npgsql does not know (e.g. "ssl") are dropped
+        switch (part.ToLower())
+        {
+            case "user":
+                return "Username";
+            case "currentschema":
+                return "Search Path";
+        }
+
+        return new NpgsqlConnectionStringBuilder().ContainsKey(part) ? part : null;
     }
 }

@@ -423,12 +423,12 @@ namespace Minotor.Boundary.Data.Repositories
                     x.Type
                 });
 
-            // WithOne has no back navigation, so a type mapping row does not reach its
-            // certificate; CertificateId alone links it.
+            // The mapping row's Certificate navigation is the inverse, so CertificateId is the
+            // only link column.
             modelBuilder.Entity<StoredCertificateRecord>()
                 .ToTable("certificate")
                 .HasMany(x => x.CertificateTypes)
-                .WithOne()
+                .WithOne(x => x.Certificate)
                 .HasForeignKey(x => x.CertificateId);
         }
     }

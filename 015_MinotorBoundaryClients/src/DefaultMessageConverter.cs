@@ -22,8 +22,9 @@ namespace Minotor.Boundary.Clients
         /// </summary>
         public byte[] EncodeMessage<T>(GridMessageType messageType, T message)
         {
-            byte[] buffer = new byte[8192];
             byte[] typeBytes = Encoding.UTF8.GetBytes(messageType.ToString());
+            var messageBytes = Encoding.UTF8.GetBytes(_jsonSerializer.Serialize(message));
+            byte[] buffer = new byte[sizeof(int) + typeBytes.Length + messageBytes.Length];
             // The length is made big-endian whatever the host order, so the leading bytes are the
             // high-order ones.
             byte[] typeLengthBytes = BitConverter.GetBytes(typeBytes.Length);
@@ -45,7 +46,6 @@ namespace Minotor.Boundary.Clients
             Buffer.BlockCopy(typeBytes, 0, buffer, offset, typeBytes.Length);
 
             offset += typeBytes.Length;
-            var messageBytes = Encoding.UTF8.GetBytes(_jsonSerializer.Serialize(message));
             Buffer.BlockCopy(messageBytes, 0, buffer, offset, messageBytes.Length);
             offset += messageBytes.Length;
 

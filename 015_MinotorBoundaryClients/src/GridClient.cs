@@ -17,11 +17,12 @@ using System.Net.Sockets;
 using System.Runtime.ExceptionServices;
 using Microsoft.Extensions.DependencyInjection;
 using Minotor.Boundary.Services.Logging;
+using Minotor.Boundary.Runtime;
 
 namespace Minotor.Boundary.Clients
 {
 
-    public class GridClient : IGridClient
+    public class GridClient : IGridClient, IErrorNotifier
     {        
         private readonly IServiceInfoBuilder _serviceInfoBuilder;
         private readonly IMessageConverter _messageConverter;
@@ -162,6 +163,11 @@ namespace Minotor.Boundary.Clients
             return SendMessageAsync(errorMessage);
         }
 
+        public Task NotifyAsync(ErrorType errorType, string errorDetails)
+        {
+            return NotifyOfErrorAsync(errorType, errorDetails);
+        }
+
         private Func<CancellationToken, Task<GridConnectResult>> BuildConnect()
         {
             UriBuilder uriBuilder = new UriBuilder
@@ -196,7 +202,7 @@ namespace Minotor.Boundary.Clients
                 _connected = true;
 
                 await Task.WhenAll(SendHelloAsync(uri, _configuration.Core.LocalToVideoManager),
-                    ReceiveAcceptAsync(_clientWebSocket)
+                    ReceiveAcceptAsync(_clientWebSocket, token)
                         .ContinueWith(t => result = t.Result, token));
 
                 await SendReadyAsync();
@@ -238,11 +244,12 @@ namespace Minotor.Boundary.Clients
             return SendMessageAsync(helloMessage);
         }
 
-        private async Task<GridConnectResult> ReceiveAcceptAsync(IClientWebSocket clientWebSocket)
+        private async Task<GridConnectResult> ReceiveAcceptAsync(IClientWebSocket clientWebSocket, CancellationToken cancellationToken)
         {
             _logger.LogInformation("Listening for BOUNDARY_ACCEPT message...");
             byte[] buffer = new byte[8192];
-            await clientWebSocket.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None);
+            WebSocketReceiveResult receiveResult = await clientWebSocket.ReceiveAsync(new ArraySegment<byte>(buffer), cancellationToken);
+            buffer = await ReceiveRestOfMessageAsync(clientWebSocket, buffer, receiveResult, cancellationToken);
 
             (GridMessageType messageType, string messageContent) = _messageConverter.DecodeMessage(buffer);
 
@@ -288,17 +295,17 @@ namespace Minotor.Boundary.Clients
         {
             switch (wgDeviceType)
             {
-                case DeviceType.BWC:
+                case DeviceType.v700:
                     return BoundaryRegisterDeviceType.BWC;
-                case DeviceType.BWCPLATFORM:
+                case DeviceType.svx:
                     return BoundaryRegisterDeviceType.BWC;
-                case DeviceType.UNIT_EXPLORER:
+                case DeviceType.m500:
                     return BoundaryRegisterDeviceType.VEHICLE;
-                case DeviceType.BWS:
+                case DeviceType.m500WP:
                     return BoundaryRegisterDeviceType.VEHICLE;
-                case DeviceType.VICS_STORAGE_UNIT:
+                case DeviceType.m500e:
                     return BoundaryRegisterDeviceType.VEHICLE;
-                case DeviceType.HUB:
+                case DeviceType.v300:
                     return BoundaryRegisterDeviceType.BWC;
                 default:
                     return (BoundaryRegisterDeviceType?)null;
@@ -465,6 +472,7 @@ namespace Minotor.Boundary.Clients
                     _logger.LogDebug("Listening for Grid messages...");
                     WebSocketReceiveResult result = await clientWebSocket.ReceiveAsync(new ArraySegment<byte>(buffer), cancellationSource.Token);
                     ThrowIfConnectionClosed(result);
+                    buffer = await ReceiveRestOfMessageAsync(clientWebSocket, buffer, result, cancellationSource.Token);
 
                     try
                     {
@@ -496,6 +504,26 @@ namespace Minotor.Boundary.Clients
             {
                 throw new GridConnectionClosedByPeerException($"Grid session closed with status: {result.CloseStatus} ({result.CloseStatusDescription})");
             }
+        }
+
+        /// <summary>
+        /// Reads the further fragments of a message until EndOfMessage and returns only the
+        /// received bytes.
+        /// </summary>
+        private static async Task<byte[]> ReceiveRestOfMessageAsync(IClientWebSocket clientWebSocket, byte[] buffer,
+            WebSocketReceiveResult result, CancellationToken cancellationToken)
+        {
+            using var message = new System.IO.MemoryStream();
+            message.Write(buffer, 0, result.Count);
+
+            while (!result.EndOfMessage)
+            {
+                result = await clientWebSocket.ReceiveAsync(new ArraySegment<byte>(buffer), cancellationToken);
+                ThrowIfConnectionClosed(result);
+                message.Write(buffer, 0, result.Count);
+            }
+
+            return message.ToArray();
         }
 
         private async Task<DateTime?> ProcessMessageAsync(IClientWebSocket clientWebSocket, byte[] buffer, DateTime? lastKeepAliveReceivedOn)

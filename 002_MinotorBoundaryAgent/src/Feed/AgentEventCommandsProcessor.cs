@@ -31,10 +31,10 @@ public class AgentEventCommandsProcessor : AgentFeedProcessorBase<AgentEventComm
         {
             _logger.LogDebug($"Handling Agent event command {command.Type}...");
 
-            var commandProcessor = _commandProcessorFactory.Create(command.Type);
-
             try
             {
+                var commandProcessor = _commandProcessorFactory.Create(command.Type);
+
                 // Processors report their outcome through this callback, and every response goes
                 // to the status manager.
                 await commandProcessor.ProcessAsync(command,
@@ -46,7 +46,14 @@ public class AgentEventCommandsProcessor : AgentFeedProcessorBase<AgentEventComm
             catch (System.Exception e)
             {
                 // A thrown exception becomes a failure response with args [command type, message],
-                // and the loop continues with the next command. This needs command.Id to be set.
+                // and the loop continues with the next command. A command without an Id cannot be
+                // answered.
+                if (command.Id == null)
+                {
+                    _logger.LogError(e, $"Failed to process Agent command {command.Type} without an Id");
+                    continue;
+                }
+
                 _agentStatusManager.CommandComplete(ExternalAgentCommandResponseModel.GetFailure(command.Id.Value,
                     new ErrorModel
                     {

@@ -14,8 +14,8 @@ public class DeviceAssignmentHandlerFactory
     }
 
     /// <summary>
-    /// Two device types map to each handler. Any other type throws AgentException, which surfaces
-    /// in GetAssign as a failed command.
+    /// Vehicle kinds map to one handler and body-worn kinds to the other. Any other type throws
+    /// AgentException, which surfaces in GetAssign as a failed command.
     /// </summary>
     public virtual IDeviceAssignmentHandler Create(DeviceType deviceType)
     {
@@ -23,12 +23,14 @@ public class DeviceAssignmentHandlerFactory
 
         switch (deviceType)
         {
-            case DeviceType.VehicleGateway:
-            case DeviceType.VehicleGatewayPss3:
+            case DeviceType.m500:
+            case DeviceType.m500WP:
+            case DeviceType.m500e:
                 return scope.ServiceProvider.GetRequiredService<VehicleAssignmentHandler>();
                 
-            case DeviceType.BwcVioSystem:
-            case DeviceType.BwcPss3:
+            case DeviceType.v300:
+            case DeviceType.v700:
+            case DeviceType.svx:
                 return scope.ServiceProvider.GetRequiredService<BwcAssignmentHandler>();
 
             default:

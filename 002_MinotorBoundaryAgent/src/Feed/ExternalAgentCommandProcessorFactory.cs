@@ -24,37 +24,37 @@ public class ExternalAgentCommandProcessorFactory
         // GetRequiredService throws InvalidOperationException for an unregistered type.
         switch (commandType)
         {
-            case CommandType.GetStateCapture:
+            case CommandType.GET_STATE_CAPTURE:
                 return serviceProvider.GetRequiredService<GetStateCaptureCommandProcessor>();
                 
-            case CommandType.RatfIntervals:
+            case CommandType.GET_RATF_INTERVALS:
                 return serviceProvider.GetRequiredService<RatfIntervalsCommandProcessor>();
 
-            case CommandType.RatfCreate:
+            case CommandType.RATF_CREATE:
                 return serviceProvider.GetRequiredService<RatfCreateCommandProcessor>();
 
-            case CommandType.GetAssign:
+            case CommandType.ASSIGN:
                 return serviceProvider.GetRequiredService<GetAssignCommandProcessor>();
 
-            case CommandType.GetUnassign:
+            case CommandType.UNASSIGN:
                 return serviceProvider.GetRequiredService<GetUnassignCommandProcessor>();
 
-            case CommandType.WsStream:
+            case CommandType.WS_STREAM_CONNECT:
                 return serviceProvider.GetRequiredService<WsStreamCommandProcessor>();
 
-            case CommandType.WebRtcInitiate:
+            case CommandType.WEB_RTC_INITIATE:
                 return serviceProvider.GetRequiredService<WebRtcInitiateCommandProcessor>();
             
-            case CommandType.WebRtcSdpAnswer:
+            case CommandType.WEB_RTC_SDP_ANSWER:
                 return serviceProvider.GetRequiredService<WebRtcSdpAnswerCommandProcessor>();
 
-            case CommandType.WebRtcStop:
+            case CommandType.WEB_RTC_STOP:
                 return serviceProvider.GetRequiredService<WebRtcStopCommandProcessor>();
             
-            case CommandType.RemoteRecordingStart:
+            case CommandType.REC_CTL_START:
                 return serviceProvider.GetRequiredService<RemoteRecordingStartCommandProcessor>();
 
-            case CommandType.RemoteRecordingStop:
+            case CommandType.REC_CTL_STOP:
                 return serviceProvider.GetRequiredService<RemoteRecordingStopCommandProcessor>();
 
             // An unmapped type throws ArgumentOutOfRangeException with the type in the message.

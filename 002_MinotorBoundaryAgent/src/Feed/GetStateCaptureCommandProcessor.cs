@@ -22,18 +22,17 @@ public class GetStateCaptureCommandProcessor : ExternalAgentCommandProcessorWith
     }
 
     /// <summary>
-    /// Success is reported without waiting for any captured state from the device.
+    /// Success is reported once the command is sent, without waiting for any captured state from
+    /// the device. A failed send throws and is answered as a failure by the feed processor.
     /// </summary>
-    protected override Task ProcessWithDeviceSessionAsync(ExternalAgentCommandModel command,
+    protected override async Task ProcessWithDeviceSessionAsync(ExternalAgentCommandModel command,
         DeviceSession deviceSession, Action<ExternalAgentCommandResponseModel> onResponse)
     {
         var commandId = command.Id.Value;
 
-        deviceSession.WebSocketSession.SendMessageAsync(new StateCaptureCommand(), CancellationToken.None);
+        await deviceSession.WebSocketSession.SendMessageAsync(new StateCaptureCommand(), CancellationToken.None);
         
         onResponse(ExternalAgentCommandResponseModel.GetSuccess(commandId));
-
-        return Task.CompletedTask;
     }
 }
 }

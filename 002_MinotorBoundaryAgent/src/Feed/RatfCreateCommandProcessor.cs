@@ -27,10 +27,6 @@ public class RatfCreateCommandProcessor : ExternalAgentCommandProcessorWithDevic
         DeviceSession deviceSession,
         Action<ExternalAgentCommandResponseModel> onResponse)
     {
-        // The callback is cached before sending, so even the failure path below leaves an entry in
-        // the controller that the device reply can complete.
-        deviceSession.RatfCreateCommandController.Cache(command, onResponse);
-
         try
         {
             _logger.LogInformation($"Sending command of type '{command.Type}' to device");
@@ -39,6 +35,9 @@ public class RatfCreateCommandProcessor : ExternalAgentCommandProcessorWithDevic
             // so its message names the time range in either case.
             if (command.RatfCreate != null && deviceSession.WebSocketSession != null)
             {
+                // Cached just before the send, so a command without a time range leaves no entry
+                // in the controller; the device reply completes it.
+                deviceSession.RatfCreateCommandController.Cache(command, onResponse);
                 await deviceSession.WebSocketSession.SendMessageAsync(new RatfCreateCommand(command.RatfCreate.Start, command.RatfCreate.End));
                 _logger.LogInformation("Sent Ratf Create message to device " + command.Did);
             }

@@ -7,8 +7,8 @@ using System;
 namespace Minotor.Boundary.Agent.Feed;
 
 /// <summary>
-/// Sends a start or stop recording action to the device and reports success at once, without
-/// waiting for the device to reply.
+/// Sends a start or stop recording action to the device and reports success once it is sent,
+/// without waiting for the device to reply.
 /// </summary>
 public abstract class RemoteRecordingCommandProcessorBase : ExternalAgentCommandProcessorWithDeviceSessionBase
 {
@@ -19,18 +19,15 @@ public abstract class RemoteRecordingCommandProcessorBase : ExternalAgentCommand
     {
     }
 
-    protected override Task ProcessWithDeviceSessionAsync(ExternalAgentCommandModel command, DeviceSession deviceSession, Action<ExternalAgentCommandResponseModel> onResponse)
+    protected override async Task ProcessWithDeviceSessionAsync(ExternalAgentCommandModel command, DeviceSession deviceSession, Action<ExternalAgentCommandResponseModel> onResponse)
     {
         var commandId = command.Id.Value;
 
-        // The send is discarded rather than awaited, so a failed send is never reported back and
-        // the success below is sent regardless.
-        _ = deviceSession.WebSocketSession.SendMessageAsync(new RemoteRecordingCommand(Action));
+        // A failed send throws and is answered as a failure by the feed processor.
+        await deviceSession.WebSocketSession.SendMessageAsync(new RemoteRecordingCommand(Action));
 
-        // Success here means only that the message was handed off for sending.
+        // Success here means only that the message was sent.
         onResponse(ExternalAgentCommandResponseModel.GetSuccess(commandId));
-
-        return Task.CompletedTask;
     }
 }
 

@@ -30,10 +30,6 @@ public class WsStreamCommandProcessor : ExternalAgentCommandProcessorWithDeviceS
         DeviceSession deviceSession, 
         Action<ExternalAgentCommandResponseModel> onResponse)
     {
-        // The callback is cached before validation, so a command that fails validation still
-        // leaves an entry in the controller.
-        deviceSession.LiveStreamingCommandController.Cache(command, onResponse);
-
         try
         {
             // Uri, Camera and Mic are each required. The first one missing aborts the send, and
@@ -49,6 +45,10 @@ public class WsStreamCommandProcessor : ExternalAgentCommandProcessorWithDeviceS
 
             // URI building happens inside the try, so its failures are reported as send failures.
             var publicServerUri = await _publicUriBuilder.BuildStreamingUriAsync(command.Uri);
+
+            // The callback is cached only once the command is valid, just before the send, so a
+            // rejected command leaves no entry in the controller.
+            deviceSession.LiveStreamingCommandController.Cache(command, onResponse);
 
             _logger.LogInformation($"Sending WS command of type '{command.Type}' to device");
             var liveStreamingInitiateCommand = LiveStreamingInitiateCommand.CreateForVMEX(publicServerUri.ToString(), command.Camera, command.Mic);

@@ -1,3 +1,5 @@
+using Minotor.Boundary.Data.Models;
+
 namespace Minotor.Boundary.Agent.Models {
     public record WifiBSS {
         public string InterfaceMac;

@@ -9,7 +9,6 @@ using Minotor.Boundary.Services;
 using Minotor.Boundary.Services.WG;
 using Microsoft.Extensions.Logging;
 using Minotor.Boundary.WebAPI.Mutators;
-using Minotor.Boundary.WebAPI.Responses;
 using System.Collections.Generic;
 
 namespace Minotor.Boundary.WebAPI.Controllers

@@ -1,4 +1,4 @@
-using Minotor.Boundary.Clients.Messages.AcceptMessage;
+using static Minotor.Boundary.Clients.Messages.AcceptMessage;
 using Minotor.Boundary.Data.Repositories;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
@@ -43,11 +43,14 @@ namespace Minotor.Boundary.WebAPI.Database
 
             var dbPassword = config.DbPassword ?? string.Empty;
 
-            // A null DbPort becomes "", so a missing or non-numeric port throws FormatException.
-            // Example: "5432" gives 5432.
+            // The port is applied only when DbPort parses (e.g. "5432"); otherwise the builder's
+            // default stays, and an ADO or JDBC string brings its own.
+            if (int.TryParse(config.DbPort, out var dbPort)) {
+                connectionStringBuilder.UsePort(dbPort);
+            }
+
             var connectionStringSanitised = connectionStringBuilder
                 .UseHost(config.DbHost ?? string.Empty)
-                .UsePort(int.Parse(config.DbPort ?? string.Empty))
                 .UsePassword(dbPassword)
                 .UseJdbcConnectionString(config.JdbcConnectionString ?? string.Empty)
                 .UseAdoConnectionString(config.AdoConnectionString ?? string.Empty)

@@ -1,6 +1,6 @@
 using Minotor.Boundary.Domain;
 
-namespace Minotor.Boundary.WebAPI.Device
+namespace Minotor.Boundary.WebAPI.DeviceOperations
 {
     public class EnabledDeviceOperationsBuilder {
         private Clients.Messages.AcceptMessage.EnabledDeviceOperationsConfig _source;

@@ -10,7 +10,7 @@ namespace Minotor.Boundary.WebAPI.Logging
     /// Wraps ILogger&lt;T&gt; and prefixes messages with the serial number from the client
     /// certificate. Without a certificate, messages pass through unchanged.
     /// </summary>
-    public class DeviceLogger<T> : IDeviceLogger<T>
+    public class DeviceLogger<T> : IDeviceLogger<T>, IExceptionLogger<T>
     {
         private readonly string _serialNumber;
         private readonly ILogger _logger;

@@ -126,8 +126,8 @@ namespace Minotor.Boundary.WebAPI.Mutators
 
         /// <summary>
         /// Reads the packed layout: byte 0 is a marker, bytes 1–2 the state, bytes 3–4 the entity
-        /// flags, then one 16-byte GUID per set flag in a fixed order (basestation, vehicle, user,
-        /// device profile, team, position), then 8 bytes of DateTime ticks. With only the
+        /// flags, then one 16-byte GUID per set flag in a fixed order (basestation, default owner, assigned operator,
+        /// device profile, vehicle network profile, Wi-Fi profile), then 8 bytes of DateTime ticks. With only the
         /// basestation and profile flags set, GUIDs fill offsets 5–20 and 21–36 and the ticks start
         /// at 37, so 45 bytes in total.
         /// </summary>
@@ -145,7 +145,7 @@ namespace Minotor.Boundary.WebAPI.Mutators
             var state = (DeviceAssignmentState)Enum.ToObject(typeof(DeviceAssignmentState), BitConverter.ToInt16(savedAssignmentInfo.Slice(1, 2)));
             var entityFlags = (AssignmentEntityFlags)Enum.ToObject(typeof(AssignmentEntityFlags), BitConverter.ToInt16(savedAssignmentInfo.Slice(3, 2)));
             var convertedBytes = 5;
-            var (basestationUuid, bytesRead) = ParseUuid(entityFlags, AssignmentEntityFlags.BasestationId, savedAssignmentInfo, convertedBytes);
+            var (basestationUuid, bytesRead) = ParseUuid(entityFlags, AssignmentEntityFlags.Basestation, savedAssignmentInfo, convertedBytes);
             convertedBytes = bytesRead;
 
             // A basestation identifier is required; without it the whole assignment is treated as
@@ -155,20 +155,20 @@ namespace Minotor.Boundary.WebAPI.Mutators
 
             // The read order must match the write order of the flags; reordering these calls
             // shifts every later offset.
-            var (vehicleUuid, vehicleBytesRead) = ParseUuid(entityFlags, AssignmentEntityFlags.VehicleId, savedAssignmentInfo, convertedBytes);
+            var (vehicleUuid, vehicleBytesRead) = ParseUuid(entityFlags, AssignmentEntityFlags.DefaultOwner, savedAssignmentInfo, convertedBytes);
             convertedBytes = vehicleBytesRead;
-            var (userUuid, userBytesRead) = ParseUuid(entityFlags, AssignmentEntityFlags.UserId, savedAssignmentInfo, convertedBytes);
+            var (userUuid, userBytesRead) = ParseUuid(entityFlags, AssignmentEntityFlags.AssignedOperator, savedAssignmentInfo, convertedBytes);
             convertedBytes = userBytesRead;
-            var (deviceProfileUuid, devProfileBytesRead) = ParseUuid(entityFlags, AssignmentEntityFlags.DeviceProfileId, savedAssignmentInfo, convertedBytes);
+            var (deviceProfileUuid, devProfileBytesRead) = ParseUuid(entityFlags, AssignmentEntityFlags.DeviceProfile, savedAssignmentInfo, convertedBytes);
             convertedBytes = devProfileBytesRead;
 
             // An all-zero profile id counts as missing, just like an absent one.
             if (!deviceProfileUuid.HasValue || deviceProfileUuid.Equals(Guid.Empty))
                 throw new DataIntegrityException("Device Profile UUID is missing from AssignmentInfo.");
 
-            var (teamUuid, teamBytesRead) = ParseUuid(entityFlags, AssignmentEntityFlags.TeamId, savedAssignmentInfo, convertedBytes);
+            var (teamUuid, teamBytesRead) = ParseUuid(entityFlags, AssignmentEntityFlags.VehicleNetworkProfile, savedAssignmentInfo, convertedBytes);
             convertedBytes = teamBytesRead;
-            var (positionUuid, positionBytesRead) = ParseUuid(entityFlags, AssignmentEntityFlags.PositionId, savedAssignmentInfo, convertedBytes);
+            var (positionUuid, positionBytesRead) = ParseUuid(entityFlags, AssignmentEntityFlags.WifiProfile, savedAssignmentInfo, convertedBytes);
             convertedBytes = positionBytesRead;
             var vehicleAssociationChangedTime = new DateTime(0);
 

@@ -1,7 +1,6 @@
 using AutoMapper;
 using Minotor.Boundary.Domain.WG;
 using Minotor.Boundary.WebAPI.Models.EMAPI.RecordingEvent;
-using Minotor.Boundary.WebAPI.Models.Mutators;
 
 namespace Minotor.Boundary.WebAPI.Mutators
 {
@@ -141,6 +140,13 @@ namespace Minotor.Boundary.WebAPI.Mutators
                         Streams = src.Streams?.Select(x => ctx.Mapper.Map<CreateRecordingEventResponseModel.StreamModel>(x)).ToArray(),
                         Reid = src.Reid,
                     };
+
+                    // The domain streams do not carry their event's id, so each reply stream gets
+                    // it from the event.
+                    foreach (var stream in model.Streams ?? Array.Empty<CreateRecordingEventResponseModel.StreamModel>())
+                    {
+                        stream.RecordingEventId = model.RecordingEventId;
+                    }
 
                     return model;
                 });

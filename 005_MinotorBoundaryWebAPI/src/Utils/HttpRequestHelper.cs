@@ -56,12 +56,6 @@ namespace Minotor.Boundary.WebAPI.Utils
             Stream stream = null;
             while (section != null)
             {
-                // This API is for receiving a single file only - prevent arbitrary length
-                if (fileName != null)
-                {
-                    throw new BadHttpRequestException("Request contains multiple sections");
-                }
-
                 // A section whose disposition cannot be parsed is skipped without setting a file
                 // name.
                 if (ContentDispositionHeaderValue.TryParse(section.ContentDisposition, out var contentDisposition))
@@ -77,6 +71,10 @@ namespace Minotor.Boundary.WebAPI.Utils
                     // The stream belongs to the section and is read from the request body, so
                     // callers must consume it before the body is read again.
                     stream = section.Body;
+
+                    // Reading the next section would drain this one, so the first file is
+                    // returned as soon as it is found.
+                    break;
                 }
 
                 section = await reader.ReadNextSectionAsync();

@@ -4,6 +4,10 @@ namespace Minotor.Boundary.Serialization
 {
     public class SerializationException : ApplicationException
     {
+        public SerializationException(string message) : base(message)
+        {
+        }
+
         public SerializationException(string message, Exception innerException) : base(message, innerException)
         {
         }

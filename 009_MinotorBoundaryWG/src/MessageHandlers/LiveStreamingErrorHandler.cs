@@ -22,5 +22,8 @@ namespace Minotor.Boundary.WG.MessageHandlers
 
         protected override void Process(ILiveStreamingCommandController commandController, LiveStreamingErrorData data) 
             => commandController.Process(data);
+
+        protected override void Process(ILiveStreamingCommandController commandController)
+            => commandController.Process(new LiveStreamingErrorData());
     }
 }

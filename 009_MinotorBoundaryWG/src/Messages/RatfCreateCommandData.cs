@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Minotor.Boundary.WG.Messages
 {
@@ -7,8 +8,8 @@ namespace Minotor.Boundary.WG.Messages
         public const string DefaultDateTimeFormat = "yyyy-MM-ddTHH:mm:ssZ";
         public RatfCreateCommandData(DateTime startTime, DateTime endTime) : base(DeviceCommandType.RatfCreate)
         {
-            StartTime = startTime.ToString(DefaultDateTimeFormat);
-            EndTime = endTime.ToString(DefaultDateTimeFormat);
+            StartTime = startTime.ToString(DefaultDateTimeFormat, CultureInfo.InvariantCulture);
+            EndTime = endTime.ToString(DefaultDateTimeFormat, CultureInfo.InvariantCulture);
         }
         
         public string StartTime { get; }

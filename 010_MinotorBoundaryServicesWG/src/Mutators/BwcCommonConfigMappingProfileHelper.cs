@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using AutoMapper;
 using DeviceConfigMappingProfile = Minotor.Boundary.DeviceConfig;
 using DomainInternalConfig = Minotor.Boundary.Domain.WG.Configuration;
@@ -14,6 +16,31 @@ namespace Minotor.Boundary.Services.WG.Mutators
 		internal const string None = "None";
 		internal const string DefaultApnType = "Internet";
 		private const int DefaultMaxEventTime = 0;
+
+		/// <summary>
+		/// Backend server and DNS come from the network settings, the Wi-Fi options from the
+		/// profile. The caller sets BackendServerAuthentication again afterwards.
+		/// </summary>
+		internal static void UpdateCommonNetworkProperties(DomainInternalConfig.Bodyworn.BwcCommonNetworkConfiguration network, DeviceConfigMappingProfile.Bodyworn.BwcCommonProfileConfig profile, IRuntimeMapper mapper, DeviceConfigMappingProfile.Bodyworn.BwcCommonNetworkSettings settings, DeviceConfigMappingProfile.CertificateSecurityConfig certificateSecurityConfig)
+		{
+			DeviceConfigMappingProfileHelper.Update(network, settings);
+
+			network.EnableWiFiDownload = settings.EnableWiFiDownload;
+			network.WiFi = new DomainInternalConfig.Bodyworn.BwcCommonWiFiConfiguration
+			{
+				ConnectForLocation = profile.WifiEnableLocationReporting ? Auto : None,
+				ConnectForStreaming = profile.WifiEnableStreaming ? Auto : None,
+				ConnectForUpload = profile.WifiEnableUploadMode.ToString(),
+				EventTypesToUpload = profile.WifiUploadEventType.ToString(),
+			};
+			network.WiFiHotspots = new DomainInternalConfig.WiFiHotspotsConfiguration
+			{
+				Hotspots = (settings.WiFiHotspots ?? new List<DeviceConfigMappingProfile.WifiHotspot>())
+					.Select(x => mapper.Map<DomainInternalConfig.WiFiHotspot>(x))
+					.ToArray()
+			};
+			network.BackendServerAuthentication = mapper.Map<DomainInternalConfig.BackendServerAuthentication>(certificateSecurityConfig);
+		}
 
 		internal static void UpdateCommonOfficerNetworkProperties(DomainInternalConfig.OfficerNetwork officerNetwork, DeviceConfigMappingProfile.Bodyworn.BwcCommonProfileConfig deviceConfig)
 		{

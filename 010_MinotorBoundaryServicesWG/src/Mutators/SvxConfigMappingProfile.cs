@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using AutoMapper;
 using Minotor.Boundary.DeviceConfig;
+using Minotor.Boundary.DeviceConfig.Bodyworn;
 using Minotor.Boundary.DeviceConfig.Bodyworn.SVX;
 using Minotor.Boundary.Domain;
 using Minotor.Boundary.Domain.WG;
@@ -95,9 +96,9 @@ namespace Minotor.Boundary.Services.WG.Mutators
                 // configuration mapping.
                 result.SystemInfo.WorkingMode = svxConfig.WorkingMode switch
                 {
-                    DeviceProfileSvxConfig.DeviceProfileSvxWorkingMode.Connected => "Connected",
-                    DeviceProfileSvxConfig.DeviceProfileSvxWorkingMode.CameraOnly => "CameraOnly",
-                    DeviceProfileSvxConfig.DeviceProfileSvxWorkingMode.RsmOnly => "RsmOnly",
+                    DeviceProfileSvxConfig.DeviceProfileSvxWorkingMode.APX_VIDEO_RSP => "Connected",
+                    DeviceProfileSvxConfig.DeviceProfileSvxWorkingMode.BODY_CAMERA_ONLY => "CameraOnly",
+                    DeviceProfileSvxConfig.DeviceProfileSvxWorkingMode.APX_RSP_ONLY => "RsmOnly",
                     _ => throw new ArgumentOutOfRangeException()
                 };
 
@@ -183,9 +184,9 @@ namespace Minotor.Boundary.Services.WG.Mutators
             {
                 Sound = svxConfig.SoundForAlertNotifications switch
                 {
-                    DeviceProfileSvxConfig.DeviceProfileSvxSoundAlertNotification.Off => BwcPrefsSoundAlertType.Off,
-                    DeviceProfileSvxConfig.DeviceProfileSvxSoundAlertNotification.SingleChime => BwcPrefsSoundAlertType.SingleChime,
-                    DeviceProfileSvxConfig.DeviceProfileSvxSoundAlertNotification.DoubleChime => BwcPrefsSoundAlertType.DoubleChime,
+                    DeviceProfileSvxConfig.DeviceProfileSvxSoundAlertNotification.NONE => BwcPrefsSoundAlertType.Off,
+                    DeviceProfileSvxConfig.DeviceProfileSvxSoundAlertNotification.TONES => BwcPrefsSoundAlertType.SingleChime,
+                    DeviceProfileSvxConfig.DeviceProfileSvxSoundAlertNotification.VOICE => BwcPrefsSoundAlertType.DoubleChime,
                     _ => BwcPrefsSoundAlertType.Off
                 },
                 LEDs = svxConfig.EnableLedForAlert,
@@ -196,9 +197,9 @@ namespace Minotor.Boundary.Services.WG.Mutators
             // Medium maps to Standard, and unknown brightness values fall back to Low.
             result.Preferences.LedSettings.LedBrightness = svxConfig.LedBrightness switch
             {
-                DeviceProfileSvxConfig.DeviceProfileSvxLedBrightness.High => BwcPrefsLevel.High,
-                DeviceProfileSvxConfig.DeviceProfileSvxLedBrightness.Medium => BwcPrefsLevel.Standard,
-                DeviceProfileSvxConfig.DeviceProfileSvxLedBrightness.Low => BwcPrefsLevel.Low,
+                DeviceProfileSvxConfig.DeviceProfileSvxLedBrightness.HIGH => BwcPrefsLevel.High,
+                DeviceProfileSvxConfig.DeviceProfileSvxLedBrightness.MEDIUM => BwcPrefsLevel.Standard,
+                DeviceProfileSvxConfig.DeviceProfileSvxLedBrightness.LOW => BwcPrefsLevel.Low,
                 _ => BwcPrefsLevel.Low
             };
 
@@ -261,20 +262,20 @@ namespace Minotor.Boundary.Services.WG.Mutators
                 return Array.Empty<SvxProgrammableButton>();
             }
 
-            // Buttons with Unknown operation mode are dropped; any name outside the four listed
+            // Buttons without an operation mode are dropped; any name outside the four listed
             // throws.
             var buttons = buttonsConfig.ProgrammableButtonsList
-                .Where(button => button.OperationMode != DeviceProfileSvxConfig.ProgrammableButtonOperationMode.Unknown)
+                .Where(button => button.OperationMode != null)
                 .Select(button =>
                 {
                     var programmableButton = new SvxProgrammableButton
                     {
                         Name = button.Name switch
                         {
-                            DeviceProfileSvxConfig.ProgrammableButtonName.EButton => "EButton",
-                            DeviceProfileSvxConfig.ProgrammableButtonName.OneDot => "OneDot",
-                            DeviceProfileSvxConfig.ProgrammableButtonName.TwoDots => "TwoDots",
-                            DeviceProfileSvxConfig.ProgrammableButtonName.ThreeDots => "ThreeDots",
+                            DeviceProfileSvxConfig.ProgrammableButtonName.E_BUTTON => "EButton",
+                            DeviceProfileSvxConfig.ProgrammableButtonName.ONE_DOT_BUTTON => "OneDot",
+                            DeviceProfileSvxConfig.ProgrammableButtonName.TWO_DOTS_BUTTON => "TwoDots",
+                            DeviceProfileSvxConfig.ProgrammableButtonName.THREE_DOTS_BUTTON => "ThreeDots",
                             _ => throw new ArgumentOutOfRangeException()
                         },
                         ShortPressFunction = MapProgrammableButtonFunction(button.ShortPressFunction),
@@ -288,15 +289,15 @@ namespace Minotor.Boundary.Services.WG.Mutators
 
         private static string MapProgrammableButtonFunction(DeviceProfileSvxConfig.ProgrammableButtonFunction function)
         {
-            // Several names differ from the enum: Nothing becomes "None", Record becomes
-            // "Recording", and Privacy becomes "PrivacyMode". Unknown functions throw.
+            // Several names differ from the enum: NONE becomes "None", RECORDING becomes
+            // "Recording", and PRIVACY becomes "PrivacyMode". Unknown functions throw.
             var mappedFunction = function switch
             {
-                DeviceProfileSvxConfig.ProgrammableButtonFunction.Nothing => "None",
-                DeviceProfileSvxConfig.ProgrammableButtonFunction.Mute => "Mute",
-                DeviceProfileSvxConfig.ProgrammableButtonFunction.Covert => "Covert",
-                DeviceProfileSvxConfig.ProgrammableButtonFunction.Record => "Recording",
-                DeviceProfileSvxConfig.ProgrammableButtonFunction.Privacy => "PrivacyMode",
+                DeviceProfileSvxConfig.ProgrammableButtonFunction.NONE => "None",
+                DeviceProfileSvxConfig.ProgrammableButtonFunction.MUTE => "Mute",
+                DeviceProfileSvxConfig.ProgrammableButtonFunction.COVERT => "Covert",
+                DeviceProfileSvxConfig.ProgrammableButtonFunction.RECORDING => "Recording",
+                DeviceProfileSvxConfig.ProgrammableButtonFunction.PRIVACY => "PrivacyMode",
                 _ => throw new ArgumentOutOfRangeException()
             };
 

@@ -156,8 +156,8 @@ public class V700ConfigMappingProfile : Profile
                                              AuthenticationType = sourceProfile.CustomLteAuthType switch
                                                                   {
                                                                       DeviceProfileV700Config.DeviceProfileLteAuthType.None => "NONE",
-                                                                      DeviceProfileV700Config.DeviceProfileLteAuthType.Chap => "CHAP",
-                                                                      DeviceProfileV700Config.DeviceProfileLteAuthType.Pap  => "PAP",
+                                                                      DeviceProfileV700Config.DeviceProfileLteAuthType.CHAP => "CHAP",
+                                                                      DeviceProfileV700Config.DeviceProfileLteAuthType.PAP  => "PAP",
                                                                       _                                                     => throw new ArgumentOutOfRangeException (),
                                                                   },
                                              Username = sourceProfile.CustomLteUsername,

@@ -62,7 +62,7 @@ public class VehicleConfigMappingProfile : Profile {
 		// the recorder expects, including their spelling and casing.
 		CreateMap<DeviceConfig.VehicleNetworkProfile, EthernetConfiguration>().ConstructUsing((DeviceConfig.VehicleNetworkProfile src, ResolutionContext _) => new EthernetConfiguration {
 			WirelessType = src.WirelessRadioType switch {
-				DeviceConfig.VehicleNetworkProfile.WirelessRadioTypeEnum.None => "Wired",
+				DeviceConfig.VehicleNetworkProfile.WirelessRadioTypeEnum.Wired => "Wired",
 				DeviceConfig.VehicleNetworkProfile.WirelessRadioTypeEnum.Ubiquiti => "Ubiqiti",
 				DeviceConfig.VehicleNetworkProfile.WirelessRadioTypeEnum.Generic => "Generic",
 				DeviceConfig.VehicleNetworkProfile.WirelessRadioTypeEnum.Mikrotik => "MikroTik",
@@ -187,10 +187,10 @@ internal static class VehicleConfigMappingProfileHelper {
 		return new Domain.WG.Configuration.Recording.RecordingProperties.Camera {
 			Name = entry.Key,
 			SelectPermissions = cs.UserPermissions switch {
-				DeviceConfig.DeviceProfileWGConfig.CameraUserPermissions.ForceOn => "ForceOn",
-				DeviceConfig.DeviceProfileWGConfig.CameraUserPermissions.AllowOnAndOff => "AllowOnOrOff",
-				DeviceConfig.DeviceProfileWGConfig.CameraUserPermissions.AllowOnAndBackground => "AllowOnOrBackground",
-				DeviceConfig.DeviceProfileWGConfig.CameraUserPermissions.AllowOnAndBackgroundAndOff => "AllowOnOrBackgroundOrOff",
+				DeviceConfig.DeviceProfileWGConfig.CameraUserPermissions.On => "ForceOn",
+				DeviceConfig.DeviceProfileWGConfig.CameraUserPermissions.OnOff => "AllowOnOrOff",
+				DeviceConfig.DeviceProfileWGConfig.CameraUserPermissions.OnBackground => "AllowOnOrBackground",
+				DeviceConfig.DeviceProfileWGConfig.CameraUserPermissions.OnOffBackground => "AllowOnOrBackgroundOrOff",
 				DeviceConfig.DeviceProfileWGConfig.CameraUserPermissions.ForceBackground => "ForceBackground",
 				null => null,
 				_ => throw new ArgumentOutOfRangeException()
@@ -241,10 +241,10 @@ internal static class VehicleConfigMappingProfileHelper {
 			Name = $"ip{networkProfileIpCamera.OrdinalNumber}",
 			Type = "pelco",
 			SelectPermissions = deviceProfileIpCamera.UserPermissions switch {
-				DeviceConfig.DeviceProfileWGConfig.CameraUserPermissions.ForceOn => "ForceOn",
-				DeviceConfig.DeviceProfileWGConfig.CameraUserPermissions.AllowOnAndOff => "AllowOnOrOff",
-				DeviceConfig.DeviceProfileWGConfig.CameraUserPermissions.AllowOnAndBackground => "AllowOnOrBackground",
-				DeviceConfig.DeviceProfileWGConfig.CameraUserPermissions.AllowOnAndBackgroundAndOff => "AllowOnOrBackgroundOrOff",
+				DeviceConfig.DeviceProfileWGConfig.CameraUserPermissions.On => "ForceOn",
+				DeviceConfig.DeviceProfileWGConfig.CameraUserPermissions.OnOff => "AllowOnOrOff",
+				DeviceConfig.DeviceProfileWGConfig.CameraUserPermissions.OnBackground => "AllowOnOrBackground",
+				DeviceConfig.DeviceProfileWGConfig.CameraUserPermissions.OnOffBackground => "AllowOnOrBackgroundOrOff",
 				DeviceConfig.DeviceProfileWGConfig.CameraUserPermissions.ForceBackground => "ForceBackground",
 				null => null,
 				_ => throw new ArgumentOutOfRangeException()

@@ -93,22 +93,22 @@ public class DeviceCommandService : IDeviceCommandService
     private static CommandType ToCommandType(DeviceCommandType source) =>
             source switch
             {
-                    DeviceCommandType.Action => CommandType.ActionLiveStreamingCommand,
-                    DeviceCommandType.Configuration => CommandType.ConfigurationLiveStreamingCommand,
-                    DeviceCommandType.README => CommandType.README_LiveStreamingCommand,
+                    DeviceCommandType.LiveStreamingInitiate => CommandType.WEB_RTC_INITIATE,
+                    DeviceCommandType.LiveStreamingSdpAnswer => CommandType.WEB_RTC_SDP_ANSWER,
+                    DeviceCommandType.LiveStreamingStop => CommandType.WEB_RTC_STOP,
                     _ => throw new ArgumentOutOfRangeException($"Invalid {nameof(DeviceCommandType)}: {source}")
             };
 
     /// <summary>
-    /// A null Protocol maps to the same command type as Tcp, so a message without a protocol is
-    /// tracked as an action live-streaming command; an undefined protocol value throws before
+    /// A null Protocol maps to the same command type as Tcp and VMEX, so a message without a protocol is
+    /// tracked as a WebSocket stream command; an undefined protocol value throws before
     /// anything is cached or sent.
     /// </summary>
     private static CommandType ToCommandType(LiveStreamingInitiateData data) =>
             data.Protocol switch
             {
-                    LiveStreamingProtocol.Tcp or null => CommandType.ActionLiveStreamingCommand,
-                    LiveStreamingProtocol.Webrtc => CommandType.WebrtcLiveStreamingCommand,
+                    LiveStreamingProtocol.Tcp or LiveStreamingProtocol.VMEX or null => CommandType.WS_STREAM_CONNECT,
+                    LiveStreamingProtocol.Webrtc => CommandType.WEB_RTC_INITIATE,
                     _ => throw new ArgumentOutOfRangeException(
                             $"Invalid live streaming protocol: {data.Protocol}")
             };

@@ -8,6 +8,10 @@ public class GpsSettings
     [XmlElement] 
     public OutputFormat? OutputFormat { get; set; }
 
+    [SuppressMessage("Style", "IDE0060", Justification = "Needed by xml serializer")]
+    [SuppressMessage("Usage", "CA1822:Mark members as static", Justification = "Needed by xml serializer")]
+    public bool ShouldSerializeOutputFormat() => OutputFormat.HasValue;
+
     [XmlElement] 
     public bool? IncludeSpeedInMetadata { get; set; }
 

@@ -65,7 +65,7 @@ namespace Minotor.Boundary.DeviceConfig.Bodyworn
         protected virtual bool FilterWifiNetwork(
             WifiNetwork network)
         {
-            if (network.Security.Equals(WifiSecurity.WPA2) || network.Security.Equals(WifiSecurity.WPA))
+            if (network.Security.Equals(WifiSecurity.wpa2_psk) || network.Security.Equals(WifiSecurity.wpa_psk))
             {
                 return !network.Ignore24xxMhz;
             }

@@ -28,8 +28,8 @@ namespace Minotor.Boundary.DeviceConfig.Mutators
         {
             return dbValue switch
             {
-                0 => CustomFieldValueType.String,
-                4 => CustomFieldValueType.Enum,
+                0 => CustomFieldValueType.Text,
+                4 => CustomFieldValueType.Enumeration,
                 _ => throw new ArgumentOutOfRangeException(nameof(dbValue), dbValue, $"Unsupported custom field type for ordinal {dbValue}"),
             };
         }

@@ -1,7 +1,5 @@
 using AutoMapper;
 using Minotor.Boundary.Data.Models;
-using Minotor.Boundary.Domain.LPR;
-using Minotor.Boundary.Domain.Radar2;
 using Minotor.Boundary.Domain.WG;
 using Minotor.Boundary.Serialization;
 
@@ -28,10 +26,10 @@ namespace Minotor.Boundary.DeviceConfig.Mutators
         {
             return source switch
             {
-                DeviceType.DevSyririo => AuditDeviceType.SyririoDevice,
-                DeviceType.DevSyririoReceiver => AuditDeviceType.SyririoReceiver,
-                DeviceType.EveVuDevice => AuditDeviceType.EveVuDevice,
-                DeviceType.EveVuReceiver => AuditDeviceType.EveVuReceiver,
+                DeviceType.m500 => AuditDeviceType.M500,
+                DeviceType.m500e => AuditDeviceType.M500E,
+                DeviceType.v700 => AuditDeviceType.V700,
+                DeviceType.svx => AuditDeviceType.SVX,
                 _ => AuditDeviceType.Unknown,
             };
         }
@@ -43,10 +41,10 @@ namespace Minotor.Boundary.DeviceConfig.Mutators
         {
             return source switch
             {
-                AuditDeviceType.SyririoDevice => DeviceType.DevSyririo,
-                AuditDeviceType.SyririoReceiver => DeviceType.DevSyririoReceiver,
-                AuditDeviceType.EveVuDevice => DeviceType.EveVuDevice,
-                AuditDeviceType.EveVuReceiver => DeviceType.EveVuReceiver,
+                AuditDeviceType.M500 => DeviceType.m500,
+                AuditDeviceType.M500E => DeviceType.m500e,
+                AuditDeviceType.V700 => DeviceType.v700,
+                AuditDeviceType.SVX => DeviceType.svx,
                 _ => DeviceType.Unknown,
             };
         }

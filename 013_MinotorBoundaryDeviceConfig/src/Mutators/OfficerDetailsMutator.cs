@@ -55,7 +55,7 @@ namespace Minotor.Boundary.DeviceConfig.Mutators
                         {
                             // Only body-worn camera device and receiver preferences have a typed
                             // form.
-                            if (deviceType == DeviceType.EveVuDevice || deviceType == DeviceType.EveVuReceiver)
+                            if (deviceType == DeviceType.v300 || deviceType == DeviceType.v700 || deviceType == DeviceType.svx)
                             {
                                 rv.BwcPreferences = _jsonSerializer.Deserialize<OfficerPrefsBwc>(preferencesStr);
                             }

@@ -1,7 +1,8 @@
 using System.Threading.Tasks;
-using Minotor.Boundary.M500.Messages;
-using Minotor.Boundary.Services.M500;
-using Minotor.Boundary.Services.M500.Mutators;
+using Minotor.Boundary.WG;
+using Minotor.Boundary.WG.Messages;
+using Minotor.Boundary.Services.WG.Test;
+using Minotor.Boundary.Services.WG.Mutators;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
 

@@ -40,8 +40,8 @@ public static class SystemInfoExtensions
     {
         systemInfo.SpeedUnit = vehicle.DistanceUnit.GetValueOrDefault() switch
         {
-            DeviceConfig.DeviceProfileWGConfig.DistanceUnitTypes.Kilometres => "Kph",
-            DeviceConfig.DeviceProfileWGConfig.DistanceUnitTypes.Miles => "Mph",
+            DeviceConfig.DeviceProfileWGConfig.DistanceUnitTypes.Metric => "Kph",
+            DeviceConfig.DeviceProfileWGConfig.DistanceUnitTypes.Imperial => "Mph",
             _ => throw new ArgumentOutOfRangeException($"Invalid distance unit: {vehicle.DistanceUnit}")
         };
     }

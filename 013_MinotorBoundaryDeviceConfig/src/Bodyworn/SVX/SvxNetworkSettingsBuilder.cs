@@ -15,7 +15,7 @@ namespace Minotor.Boundary.DeviceConfig.Bodyworn.SVX
 
         protected override bool FilterWifiNetwork(WifiNetwork network)
         {
-            return network.Security.Equals(WifiSecurity.WPA2) || network.Security.Equals(WifiSecurity.WPA);
+            return network.Security.Equals(WifiSecurity.wpa2_psk) || network.Security.Equals(WifiSecurity.wpa_psk);
         }
     }
 }

@@ -60,11 +60,17 @@ public abstract class RecordingEventsControllerBase : ControllerBase
         // returning a misleading status.
         var statusCode = createRecordingEvent.Result switch
         {
-            CreatePushResult.Created => System.Net.HttpStatusCode.Created,
-            CreatePushResult.AlreadyExists => System.Net.HttpStatusCode.OK,
-            CreatePushResult.NoPushRequired => System.Net.HttpStatusCode.NoContent,
+            CreatePushResult.New => System.Net.HttpStatusCode.Created,
+            CreatePushResult.Existing => System.Net.HttpStatusCode.OK,
+            CreatePushResult.Done => System.Net.HttpStatusCode.NoContent,
             _ => throw new ArgumentOutOfRangeException($"Unknown create event result {createRecordingEvent.Result}")
         };
+
+        // A 204 response cannot carry a body, so it is sent without the envelope.
+        if (statusCode == System.Net.HttpStatusCode.NoContent)
+        {
+            return new ObjectResult(null) { StatusCode = (int)statusCode };
+        }
 
         return BuildObjectResult(responseModel, statusCode);
     }

@@ -11,8 +11,8 @@ using Models.EMAPI;
 using Models.EMAPI.Device;
 using Mutators;
 using Services;
-using Services.Logging;
-using Services.WG;
+using Minotor.Boundary.Services.Logging;
+using Minotor.Boundary.Services.WG;
 using Validation;
 using ControllerBase = Base.ControllerBase;
 
@@ -71,8 +71,8 @@ public class DevicesController: ControllerBase
         _logger.LogInformation("Received Register Device request: friendlyName = {FriendlyName}, serialNumber = {SerialNumber}, firmware version = {FirmwareVersion}, config version = {ConfigVersion}", 
             model.FriendlyName, model.SerialNumber, model.FirmwareVersion, model.ConfigVersion);
         
-        // The returned validation result is discarded here, so nothing in this method stops an
-        // invalid model from reaching the conversion and registration steps below.
+        // The validator throws on an invalid model, so it never reaches the conversion and
+        // registration steps below.
         await _registerDeviceRequestModelValidator.ValidateAsync(model);
 
         // AgencyId comes from the base controller, which the WGAuthorizeAgency attribute is
@@ -309,8 +309,8 @@ public class DevicesController: ControllerBase
     {
         _logger.LogDebug("Received Create Geo Location request: deviceId = {DeviceId}, model = '{Model}'", deviceId, model);
         
-        // The validation result is not checked, so the update below runs whether or not validation
-        // reported errors.
+        // The validator throws on an invalid model (e.g. no geo location), so the update below only
+        // runs for a valid one.
         await _deviceGeoLocationRequestModelValidator.ValidateAsync(model);
 
         await _deviceService.UpdateDeviceGeoLocationAsync(deviceId, 

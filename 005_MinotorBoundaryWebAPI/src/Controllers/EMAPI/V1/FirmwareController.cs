@@ -2,14 +2,15 @@ namespace Minotor.Boundary.WebAPI.Controllers.EMAPI.V1;
 
 using Asp.Versioning;
 using Base;
+using Minotor.Boundary.Domain;
 using Minotor.Boundary.Serialization;
 using Exceptions;
 using Microsoft.AspNetCore.Mvc;
 using Models.EMAPI;
 using Models.EMAPI.Firmware;
 using Mutators;
-using Services.Logging;
-using Services.WG;
+using Minotor.Boundary.Services.Logging;
+using Minotor.Boundary.Services.WG;
 using ControllerBase = Base.ControllerBase;
 
 /// <summary>

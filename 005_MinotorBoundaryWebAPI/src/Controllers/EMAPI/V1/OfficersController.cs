@@ -7,8 +7,8 @@ using Domain.WG;
 using Minotor.Boundary.Serialization;
 using Microsoft.AspNetCore.Mvc;
 using Models.EMAPI;
-using Services.Logging;
-using Services.WG;
+using Minotor.Boundary.Services.Logging;
+using Minotor.Boundary.Services.WG;
 using Utils;
 using ControllerBase = Base.ControllerBase;
 

@@ -5,8 +5,8 @@ using Base;
 using Minotor.Boundary.Serialization;
 using Mutators;
 using Services;
-using Services.Logging;
-using Services.WG;
+using Minotor.Boundary.Services.Logging;
+using Minotor.Boundary.Services.WG;
 
 /// <summary>
 /// Represents an API controller to manage recording events.

@@ -1,0 +1,11 @@
+namespace Minotor.Boundary.Agent.Models
+{
+    public enum AgentDeviceType
+    {
+        unknown,
+        m500,
+        m500e,
+        v700,
+        svx
+    }
+}

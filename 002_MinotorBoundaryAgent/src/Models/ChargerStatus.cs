@@ -1,0 +1,9 @@
+namespace Minotor.Boundary.Agent.Models
+{
+    public enum ChargerStatus
+    {
+        full,
+        charging,
+        unknown
+    }
+}

@@ -1,0 +1,8 @@
+namespace Minotor.Boundary.Agent.Models
+{
+    public enum DeviceRecordingState
+    {
+        recording,
+        stopped
+    }
+}

@@ -1,0 +1,7 @@
+namespace Minotor.Boundary.Agent.Models
+{
+    public enum DigestedRegion
+    {
+        FILE
+    }
+}

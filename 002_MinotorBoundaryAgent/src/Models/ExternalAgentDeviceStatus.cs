@@ -1,0 +1,8 @@
+namespace Minotor.Boundary.Agent.Models
+{
+    public enum ExternalAgentDeviceStatus
+    {
+        CONNECTED,
+        DISCONNECTED
+    }
+}

@@ -1,0 +1,6 @@
+namespace Minotor.Boundary.Agent.Models
+{
+    public enum WifiMode
+    {
+    }
+}

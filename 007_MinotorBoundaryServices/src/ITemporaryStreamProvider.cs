@@ -1,0 +1,8 @@
+using System.IO;
+
+namespace Minotor.Boundary.Services;
+
+public interface ITemporaryStreamProvider
+{
+    Stream GetStream();
+}

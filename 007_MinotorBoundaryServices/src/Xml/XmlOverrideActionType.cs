@@ -1,0 +1,10 @@
+namespace Minotor.Boundary.Services.Xml;
+
+/// <summary>
+/// One value per override processor.
+/// </summary>
+public enum XmlOverrideActionType
+{
+    AddAttributes,
+    AppendNode
+}

@@ -1,0 +1,69 @@
+using Microsoft.Extensions.Logging;
+using System;
+using System.Net.WebSockets;
+using System.Threading.Tasks;
+
+namespace Minotor.Boundary.WG
+{
+    public class DeviceSessionFailureHandler : IDeviceSessionFailureHandler
+    {
+        private readonly IDeviceSessionRegistry _deviceSessionRegistry;
+        private readonly ILogger<DeviceSessionFailureHandler> _logger;
+
+        public DeviceSessionFailureHandler(
+            IDeviceSessionRegistry deviceSessionRegistry,
+            ILogger<DeviceSessionFailureHandler> logger)
+        {
+            _deviceSessionRegistry = deviceSessionRegistry;
+            _logger = logger;
+        }
+
+        public async Task HandleAsync(DeviceSession deviceSession)
+        {
+            IWebSocketSession? webSocketSession;
+            // Taking and clearing the socket under the session lock lets only one caller run the
+            // cleanup; later callers see null and return.
+            lock (deviceSession)
+            {
+                if (deviceSession.WebSocketSession == null)
+                    return;
+                webSocketSession = deviceSession.WebSocketSession;
+                deviceSession.WebSocketSession = null;
+            }
+            _logger.LogDebug("Handling failure in Device Session...");
+            // Close is tried only on an open socket; failures are logged and cleanup continues.
+            if (webSocketSession.State == WebSocketState.Open)
+            {
+                _logger.LogDebug("Attempting to close WebSocket connection...");
+                try
+                {
+                    await webSocketSession.CloseAsync(WebSocketCloseStatus.NormalClosure);
+                }
+                catch (Exception ex)
+                {
+                    _logger.LogDebug(ex, "Unable to close WebSocket connection - possibly it has been already closed");
+                }
+            }
+            _logger.LogDebug("Attempting to dispose WebSocket connection...");
+            try
+            {
+                webSocketSession.Dispose();
+            }
+            catch (Exception ex)
+            {
+                _logger.LogDebug(ex, "Unable to dispose WebSocket connection - possibly it has been already disposed");
+            }
+            // Unregister only removes the entry if this exact session is still the registered one
+            // for the serial number.
+            _logger.LogInformation($"Unregistering session of device s/n '{deviceSession.Device.SerialNumber}'...");
+            try
+            {
+                await _deviceSessionRegistry.UnregisterAsync(deviceSession);
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError(ex, $"Unable to unregister device session: {ex.Message}");
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+using Minotor.Boundary.Agent.Contracts;
+
+namespace Minotor.Boundary.WG
+{
+    public interface IRatfCreateCommandController
+    {
+        void Cache(ExternalAgentCommandModel command, Action<ExternalAgentCommandResponseModel> onResponse);
+
+        void Process(ExternalAgentRatfCommandResponseModel? ratf = null);
+    }
+}

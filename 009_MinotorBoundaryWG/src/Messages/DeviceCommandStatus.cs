@@ -1,0 +1,7 @@
+namespace Minotor.Boundary.WG.Messages
+{
+    public enum DeviceCommandStatus
+    {
+        None
+    }
+}

@@ -1,0 +1,8 @@
+namespace Minotor.Boundary.WG.Messages
+{
+    public enum DeviceResponseStatus
+    {
+        Success,
+        Failure
+    }
+}

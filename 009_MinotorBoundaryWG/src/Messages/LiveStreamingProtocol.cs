@@ -1,0 +1,9 @@
+namespace Minotor.Boundary.WG.Messages
+{
+    public enum LiveStreamingProtocol
+    {
+        Tcp,
+        Webrtc,
+        VMEX
+    }
+}

@@ -1,0 +1,13 @@
+namespace Minotor.Boundary.WG.Messages
+{
+    public enum MessageType
+    {
+        CheckIn,
+        LiveStreamingInitiated,
+        LiveStreamingSdpOffer,
+        LiveStreamingError,
+        LiveStreamingStopped,
+        RatfCreate,
+        RatfIntervals
+    }
+}

@@ -1,0 +1,9 @@
+using Minotor.Boundary.Domain.WG;
+
+namespace Minotor.Boundary.WG.Mutators
+{
+    public interface IDeviceMessageMutator
+    {
+        SessionCapability ParseSessionCapability(string value);
+    }
+}

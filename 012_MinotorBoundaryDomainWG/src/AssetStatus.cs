@@ -1,0 +1,10 @@
+namespace Minotor.Boundary.Domain.WG
+{
+    public enum AssetStatus
+    {
+        Pending,
+        Started,
+        Completed,
+        Failed
+    }
+}

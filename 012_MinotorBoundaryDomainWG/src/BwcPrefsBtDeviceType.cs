@@ -1,0 +1,10 @@
+namespace Minotor.Boundary.Domain.WG
+{
+    public enum BwcPrefsBtDeviceType
+    {
+        Unknown,
+        Headset,
+        Phone,
+        Sensor
+    }
+}

@@ -1,0 +1,11 @@
+namespace Minotor.Boundary.Domain.WG.Configuration.Bodyworn;
+
+/// <summary>
+/// Written by member name.
+/// </summary>
+public enum PrimaryMicMode
+{
+    Both,
+    Activist,
+    Officer
+}

@@ -1,0 +1,9 @@
+namespace Minotor.Boundary.Domain.WG
+{
+    public enum DeviceLocationType
+    {
+        Unknown,
+        TransferStation,
+        UsbBase
+    }
+}

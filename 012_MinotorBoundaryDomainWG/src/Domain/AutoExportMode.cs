@@ -1,0 +1,8 @@
+namespace Minotor.Boundary.Domain
+{
+    public enum AutoExportMode : short
+    {
+        Disabled = 0,
+        Enabled = 1
+    }
+}

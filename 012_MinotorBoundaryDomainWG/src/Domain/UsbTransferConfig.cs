@@ -1,0 +1,7 @@
+namespace Minotor.Boundary.Domain
+{
+    public class UsbTransferConfig
+    {
+        public bool Enabled { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Minotor.Boundary.Domain
+{
+    public enum XmlOverrideAction
+    {
+        AddAttributes,
+        AppendNode
+    }
+}

@@ -1,0 +1,10 @@
+namespace Minotor.Boundary.Domain.WG
+{
+    public enum GeoLocationSource
+    {
+        Unknown,
+        Gps,
+        Network,
+        Manual
+    }
+}

@@ -1,0 +1,10 @@
+namespace Minotor.Boundary.Domain.WG
+{
+    public enum RecordingEventAssetStatus
+    {
+        Pending,
+        Started,
+        Completed,
+        Failed
+    }
+}

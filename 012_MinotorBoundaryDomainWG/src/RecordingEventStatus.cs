@@ -1,0 +1,8 @@
+namespace Minotor.Boundary.Domain.WG
+{
+    public enum RecordingEventStatus
+    {
+        Ok,
+        Failed
+    }
+}

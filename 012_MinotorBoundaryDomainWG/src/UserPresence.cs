@@ -1,0 +1,9 @@
+namespace Minotor.Boundary.Domain.WG
+{
+    public enum UserPresence
+    {
+        Unknown,
+        Present,
+        Absent
+    }
+}

@@ -1,0 +1,39 @@
+using Microsoft.EntityFrameworkCore;
+using Npgsql;
+
+namespace Minotor.Boundary.Data.Repositories;
+
+/// <summary>
+/// Options on Npgsql. The password is written into the connection string (raw SQL opens its own
+/// connections from it), unless the string already carries one.
+/// </summary>
+public class PssPostgreSQLContextOptionsBuilder : IPssDbContextOptionsBuilder
+{
+    private string _connectionString;
+    private string _password;
+
+    public IPssDbContextOptionsBuilder UseConnectionString(string value)
+    {
+        _connectionString = value;
+        return this;
+    }
+
+    public IPssDbContextOptionsBuilder UsePassword(string value)
+    {
+        _password = value;
+        return this;
+    }
+
+    public DbContextOptions<PssDbContext> Build()
+    {
+        var connectionStringBuilder = new NpgsqlConnectionStringBuilder(_connectionString);
+        if (string.IsNullOrEmpty(connectionStringBuilder.Password) && !string.IsNullOrEmpty(_password))
+        {
+            connectionStringBuilder.Password = _password;
+        }
+
+        return new DbContextOptionsBuilder<PssDbContext>()
+            .UseNpgsql(connectionStringBuilder.ConnectionString)
+            .Options;
+    }
+}

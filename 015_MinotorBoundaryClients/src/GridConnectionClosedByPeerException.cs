@@ -1,0 +1,11 @@
+using System;
+
+namespace Minotor.Boundary.Clients
+{
+    public class GridConnectionClosedByPeerException : Exception
+    {
+        public GridConnectionClosedByPeerException(string message) : base(message)
+        {
+        }
+    }
+}

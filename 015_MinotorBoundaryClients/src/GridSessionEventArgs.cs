@@ -1,0 +1,8 @@
+using System;
+
+namespace Minotor.Boundary.Clients
+{
+    public class GridSessionEventArgs : EventArgs
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace Minotor.Boundary.Clients.Messages
+{
+    public enum DatabaseType
+    {
+        PostgreSql,
+        SqlServer
+    }
+}

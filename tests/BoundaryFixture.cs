@@ -1,0 +1,45 @@
+using CoreServer;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Xunit;
+
+namespace Minotor.Boundary.Tests;
+
+/// <summary>
+/// The Core server's stand-in on a loopback port, and Boundary started against it as Program.cs joins it.
+/// </summary>
+public class BoundaryFixture : IAsyncLifetime
+{
+    public WebApplication CoreServerApp { get; private set; }
+
+    public CoreServerState Core { get; private set; }
+
+    public WebApplicationFactory<Program> Factory { get; private set; }
+
+    public IServiceProvider Services => Factory.Services;
+
+    public async Task InitializeAsync()
+    {
+        (CoreServerApp, Core) = await CoreServerHost.StartAsync("--urls", "http://127.0.0.1:0", "--FeedPollSeconds=1");
+        Factory = new WebApplicationFactory<Program>().WithWebHostBuilder(builder =>
+        {
+            builder.UseSetting("Core:Host", "127.0.0.1");
+            builder.UseSetting("Core:Port", Core.Port.ToString());
+            builder.UseSetting("Core:Password", "grid");
+        });
+        _ = Factory.Server;
+        await Core.WaitForAsync(s => s.ReadySeen ? "ready" : null, TimeSpan.FromSeconds(30));
+    }
+
+    public async Task DisposeAsync()
+    {
+        await Factory.DisposeAsync();
+        await CoreServerApp.DisposeAsync();
+    }
+}
+
+[CollectionDefinition(Name)]
+public class BoundaryCollection : ICollectionFixture<BoundaryFixture>
+{
+    public const string Name = "Boundary";
+}
