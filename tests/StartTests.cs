@@ -54,6 +54,6 @@ public class StartTests
         var response = await _fixture.Factory.CreateClient().GetAsync("/swagger/v1/swagger.json");
 
         Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-        Assert.Contains("/api/v1/", await response.Content.ReadAsStringAsync() is var body && body.Contains("\"paths\"") ? "/api/v1/" : body);
+        Assert.Contains("\"paths\"", await response.Content.ReadAsStringAsync());
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace Minotor.Boundary
 {
@@ -18,6 +19,12 @@ namespace Minotor.Boundary
         public ApplicationException(string message, Exception innerException) : base(message, innerException)
         {
         }
+
+#pragma warning disable SYSLIB0051
+        protected ApplicationException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+#pragma warning restore SYSLIB0051
 
         public string ErrorKey { get; set; }
 

@@ -31,8 +31,9 @@ namespace Minotor.Boundary.WG
                 deviceSession.WebSocketSession = null;
             }
             _logger.LogDebug("Handling failure in Device Session...");
-            // Close is tried only on an open socket; failures are logged and cleanup continues.
-            if (webSocketSession.State == WebSocketState.Open)
+            // Close is tried only on an open socket, or one whose device started the close (the
+            // close handshake is completed); failures are logged and cleanup continues.
+            if (webSocketSession.State == WebSocketState.Open || webSocketSession.State == WebSocketState.CloseReceived)
             {
                 _logger.LogDebug("Attempting to close WebSocket connection...");
                 try

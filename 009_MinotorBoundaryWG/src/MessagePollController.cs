@@ -101,6 +101,14 @@ namespace Minotor.Boundary.WG
                     catch (Exception ex)
                     {
                         _logger.LogError(ex, "Error occurred: " + ex.Message);
+
+                        // A socket that is no longer open (e.g. disposed when the device registered
+                        // again) cannot be read any more, so the session ends.
+                        if (session.State != System.Net.WebSockets.WebSocketState.Open)
+                        {
+                            await CancelDeviceSessionAsync(deviceSession);
+                            break;
+                        }
                     }
                 }
             }, cancellationToken);

@@ -72,7 +72,7 @@ namespace Minotor.Boundary.DeviceConfig
 
 			var deviceConfig = await LoadDeviceConfigAsync(did, passwordVersion);
 
-			CacheDeviceConfig(did, deviceConfig);
+			CacheDeviceConfig(did, passwordVersion, deviceConfig);
 
 			return deviceConfig.ContentsRevision;
 		}
@@ -142,6 +142,7 @@ namespace Minotor.Boundary.DeviceConfig
 			try
 			{
 				config.AssignmentInfo = GetAssignmentInfo(deviceRecord);
+				config.AssignmentInfo.BasestationUuid = basestationGuid;
 			}
 			catch (Exception ex)
 			{
@@ -327,20 +328,19 @@ namespace Minotor.Boundary.DeviceConfig
 		}
 
 		/// <summary>
-		/// Entries expire three seconds after being set, keyed by the device's did.
+		/// Entries expire three seconds after being set, keyed by the device's did and the password
+		/// version, since the admin password hash differs by version.
 		/// </summary>
-		private void CacheDeviceConfig(string did, DeviceConfig deviceConfig)
+		private void CacheDeviceConfig(string did, PasswordVersion passwordVersion, DeviceConfig deviceConfig)
 		{
-			_deviceConfigCache.Set(did, deviceConfig, TimeSpan.FromSeconds(DefaultCacheValidityDurationSec));
+			_deviceConfigCache.Set(GetCacheKey(did, passwordVersion), deviceConfig, TimeSpan.FromSeconds(DefaultCacheValidityDurationSec));
 		}
 
-		/// <summary>
-		/// A cache hit ignores passwordVersion, so it returns whatever password hash the cached
-		/// build used.
-		/// </summary>
+		private static string GetCacheKey(string did, PasswordVersion passwordVersion) => $"{did}:{passwordVersion}";
+
 		private async Task<DeviceConfig> ReadDeviceConfigAsync(string did, PasswordVersion passwordVersion)
 		{
-			var deviceConfig = _deviceConfigCache.Get<DeviceConfig>(did);
+			var deviceConfig = _deviceConfigCache.Get<DeviceConfig>(GetCacheKey(did, passwordVersion));
 			if (deviceConfig == null)
 			{
 				deviceConfig = await LoadDeviceConfigAsync(did, passwordVersion);

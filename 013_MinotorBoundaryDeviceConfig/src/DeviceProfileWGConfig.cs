@@ -32,8 +32,8 @@ public class DeviceProfileWGConfig
     public bool UserLoginRequired { get; set; }
 
     /// <summary>
-    /// UploadServer and UploadServerPort go to BuildEmapiUriAsync. The port is a plain int and is
-    /// never null there, so only a blank host falls back to the stored public address.
+    /// UploadServer and UploadServerPort go to BuildEmapiUriAsync. A blank host or an unset (0)
+    /// port falls back to the stored public address.
     /// </summary>
     public string UploadServer { get; set; }
     public int UploadServerPort { get; set; }

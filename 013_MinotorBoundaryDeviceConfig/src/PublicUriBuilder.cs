@@ -15,7 +15,7 @@ public class PublicUriBuilder(
     {
         Settings settings = await settingsProvider.GetSettingsAsync();
 
-        if (string.IsNullOrWhiteSpace(host) || port == null)
+        if (string.IsNullOrWhiteSpace(host) || port == null || port == 0)
         {
             var emapiUri = settings.EmapiServerPublicUri;
             if (emapiUri != null)
@@ -30,7 +30,7 @@ public class PublicUriBuilder(
             };
         }
 
-        // Port is known to be non-null here, so the cast only unwraps it.
+        // Port is known to be set here, so the cast only unwraps it.
         return new Uri($"https://{host}:{(int)port}");
     }
 

@@ -38,7 +38,7 @@ namespace Minotor.Boundary.WebAPI.Binders
             services.AddSingleton<IOfficerMutator, OfficerMutator>();
             services.AddSingleton<IEventMutator, EventMutator>();
             services.AddAutoMapper((sp, cfg) =>
-                cfg.AddProfile(new AgentMappingProfile(sp.GetRequiredService<Configuration.Configuration>())));
+                cfg.AddProfile(new AgentMappingProfile(sp.GetRequiredService<Configuration.Configuration>())), Array.Empty<System.Reflection.Assembly>());
 
             services.AddSingleton<AgentFeedProcessorFactory>();
             services.AddTransient<AgentEventCommandsProcessor>();

@@ -1,5 +1,3 @@
-using System.Reflection;
-using Minotor.Boundary.Serialization;
 using Minotor.Boundary.Services;
 using Minotor.Boundary.WebAPI.Models.EMAPI.Device;
 using Minotor.Boundary.WebAPI.Mutators;
@@ -58,14 +56,8 @@ namespace Minotor.Boundary.WebAPI.Binders
             services.AddSingleton<IConfigurationMessageMutator, ConfigurationMessageMutator>();
             services.AddSingleton<IFirmwareMessageMutator, FirmwareMessageMutator>();
             services.AddSingleton<IRecordingEventMessageMutator, RecordingEventMessageMutator>();
-            services.AddAutoMapper((sp, cfg) =>
-            {
-                cfg.AddProfile(new ConfigurationMessageMappingProfile(
-                    sp.GetRequiredService<IJsonSerializer>(),
-                    sp.GetRequiredService<ILogger<ConfigurationMessageMappingProfile>>()));
-                cfg.AddProfile<FirmwareMessageMappingProfile>();
-                cfg.AddProfile<RecordingEventMessageMappingProfile>();
-            }, Array.Empty<Assembly>());
+            // Their profiles (Configuration-, Firmware-, RecordingEventMessageMappingProfile) join the
+            // one AutoMapper configuration with every other profile (AddConfigServices).
 
             return services;
         }

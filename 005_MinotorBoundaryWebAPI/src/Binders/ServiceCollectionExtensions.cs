@@ -31,6 +31,14 @@ namespace Minotor.Boundary.WebAPI.Binders
             services.AddSingleton<ICertificateValidator, DeviceCertificateValidator>();
             services.AddSingleton<IList<ITrustedCertificatesProvider>>(sp => sp.GetServices<ITrustedCertificatesProvider>().ToList());
 
+            services.AddDataServices(configuration);
+            services.AddGridServices(configuration);
+            services.AddConfigServices(configuration);
+            services.AddSessionServices(configuration);
+            services.AddAgentServices(configuration);
+            services.AddDeviceServices(configuration);
+            services.AddApiServices(configuration);
+
             return services;
         }
     }

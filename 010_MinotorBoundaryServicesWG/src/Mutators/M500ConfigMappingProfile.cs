@@ -28,6 +28,12 @@ namespace Minotor.Boundary.Services.WG.Mutators
     /// </summary>
     public class M500ConfigMappingProfile : Profile
     {
+        /// <summary>
+        /// The DeviceConfig map puts the vehicle network profile into ResolutionContext.Items under
+        /// this key, and the VideoSettings map reads it back, so concurrent maps never share it.
+        /// </summary>
+        private const string VehicleNetworkProfileContextKey = "M500VehicleNetworkProfile";
+
         private readonly IJsonSerializer _jsonSerializer;
         private readonly bool _isM500PeerAssistedRecordingV1Selected;
         private readonly GeneralSettings _generalSettings;
@@ -47,17 +53,13 @@ namespace Minotor.Boundary.Services.WG.Mutators
 
         private void Init()
         {
-            var vehicleNetworkProfile = new VehicleNetworkProfile();
-
             CreateMap<DeviceConfig.DeviceConfig, M500Configuration>()
                 .ConstructUsing((src, ctx) =>
                 {
                     var deviceProfile = src.DeviceProfile.Configuration.M500;
-                    // This also reassigns the closure variable declared above, which the
-                    // VideoSettings map reads for its IP cameras. Any VideoSettings mapping sees
-                    // the profile from the most recent DeviceConfig mapping. If the network
+                    // The VideoSettings map reads this for its IP cameras. If the network
                     // settings are not VehicleNetworkSettings, that profile is null.
-                    vehicleNetworkProfile = (src.NetworkSettings as VehicleNetworkSettings)?.VehicleNetworkProfile;
+                    ctx.Items[VehicleNetworkProfileContextKey] = (src.NetworkSettings as VehicleNetworkSettings)?.VehicleNetworkProfile;
 
                     var mappedConfigModel = new M500Configuration
                     {
@@ -241,10 +243,12 @@ namespace Minotor.Boundary.Services.WG.Mutators
                     // without HDR.
                     videoSettings.StreamUpload = src.CameraUseCriticalRulesForQuality ? "tagged" : "primary";
                     videoSettings.EnableStream = src.CameraUseCriticalRulesForQuality ? "all" : "primary";
-                    videoSettings.IpCameras = vehicleNetworkProfile.IpCameras
+                    ctx.Items.TryGetValue(VehicleNetworkProfileContextKey, out var vehicleNetworkProfileContextValue);
+                    var vehicleNetworkProfile = vehicleNetworkProfileContextValue as VehicleNetworkProfile;
+                    videoSettings.IpCameras = vehicleNetworkProfile?.IpCameras?
                         .Where(vehicleNetworkProfileIpCamera => vehicleNetworkProfileIpCamera.DeviceType == Domain.WG.DeviceType.IpCamera)
                         .Select(vehicleNetworkProfileIpCamera => CreateIpCamera(vehicleNetworkProfileIpCamera, src, ctx))
-                        .ToArray();
+                        .ToArray() ?? Array.Empty<IpCameraDomain>();
                     // This is set after construction because CameraSettings only exists once the
                     // helper has returned it.
                     videoSettings.CameraSettings.EnableHdr = src.CameraUseCriticalRulesForQuality;

@@ -286,8 +286,11 @@ namespace Minotor.Boundary.Services.WG.Mutators
                 TimeWindow = "240s", // Hardcoded value
             };
 
-            result.NetworkConfiguration.BackendServerAuthentication =
-                ctx.Mapper.Map<BackendServerAuthentication>(src.CertificateSecurityConfig);
+            if (result.NetworkConfiguration != null)
+            {
+                result.NetworkConfiguration.BackendServerAuthentication =
+                    ctx.Mapper.Map<BackendServerAuthentication>(src.CertificateSecurityConfig);
+            }
 
             return result;
         }

@@ -4,13 +4,13 @@ namespace Minotor.Boundary.Domain
 {
     public struct DeviceGeoLocation
     {
-        public DeviceGeoLocation(double latitude, double longitude, DateTime sourceTime)
+        public DeviceGeoLocation(double latitude, double longitude, DateTime sourceTime, double? speed = null, double? bearing = null)
         {
             Latitude = latitude;
             Longitude = longitude;
             SourceTime = sourceTime;
-            Speed = null;
-            Bearing = null;
+            Speed = speed;
+            Bearing = bearing;
         }
 
         public double Latitude { get; }
@@ -19,8 +19,8 @@ namespace Minotor.Boundary.Domain
 
         public DateTime SourceTime { get; }
 
-        public double? Speed { get; set; }
+        public double? Speed { get; }
 
-        public double? Bearing { get; set; }
+        public double? Bearing { get; }
     }
 }

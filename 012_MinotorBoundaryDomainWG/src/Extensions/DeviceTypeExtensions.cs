@@ -9,11 +9,11 @@ public static class DeviceTypeExtensions
     /// Checks if the device is the vehicle type
     /// </summary>
     /// <param name="type">The device type being inspected</param>
-    /// <returns>true if device type is FourK360, M200 or M500; otherwise false</returns>
+    /// <returns>true if device type is m500, m500WP or m500e; otherwise false</returns>
     public static bool IsVehicle(this DeviceType type)
     {
-        // VG700 and MJAY are supported but are not vehicle types.
-        return type is DeviceType.FourK360 or DeviceType.M200 or DeviceType.M500;
+        // v700 and svx are supported but are not vehicle types.
+        return type is DeviceType.m500 or DeviceType.m500WP or DeviceType.m500e;
     }
 
     /// <summary>
@@ -26,12 +26,12 @@ public static class DeviceTypeExtensions
     {
         var isSupported = type switch
         {
-            DeviceType.FourK360 or DeviceType.VG700 or DeviceType.M200 or DeviceType.MJAY or DeviceType.M500 => true,
+            DeviceType.m500 or DeviceType.m500WP or DeviceType.m500e or DeviceType.v700 or DeviceType.svx => true,
             _ => false
         };
 
-        // G2Wear counts only with the mapping flag: IsSupported(G2Wear, false) is false, and
-        // IsSupported(G2Wear, true) is true.
-        return isSupported || (mapV300ToV700 && type == DeviceType.G2Wear);
+        // v300 counts only with the mapping flag: IsSupported(v300, false) is false, and
+        // IsSupported(v300, true) is true.
+        return isSupported || (mapV300ToV700 && type == DeviceType.v300);
     }
 }

@@ -51,7 +51,7 @@ namespace Minotor.Boundary.DeviceConfig.Bodyworn
                 WiFiHotspots = wifiNetworks
                     .Where(FilterWifiNetwork)
                     .Select(x => _wifiProfileNetworkRecordMutator.Convert(x))
-                    .Distinct()
+                    .DistinctBy(x => x.SSID)
                     .ToArray()
             };
 

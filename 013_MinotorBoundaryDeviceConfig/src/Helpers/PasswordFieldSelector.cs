@@ -38,7 +38,7 @@ namespace Minotor.Boundary.DeviceConfig.Helpers
         /// </summary>
         private static PasswordVersion GetHashingAlgorithm(ResolutionContext context)
         {
-            return context.Items.TryGetValue("PasswordVersion", out var version) && version is PasswordVersion passwordVersion
+            return context.TryGetItems(out var items) && items.TryGetValue("PasswordVersion", out var version) && version is PasswordVersion passwordVersion
                 ? passwordVersion
                 : PasswordVersion.MD5;
         }

@@ -1,6 +1,7 @@
 using Minotor.Boundary.Data.Models;
 using Minotor.Boundary.DeviceConfig.Mutators;
 using Microsoft.Extensions.Logging;
+using System.Collections.Generic;
 using System.Linq;
 using System;
 using System.Text;
@@ -35,7 +36,7 @@ namespace Minotor.Boundary.DeviceConfig.Vehicles.M500E
                     SSID = Encoding.UTF8.GetString(x.Ssid),
                     Password = x.KeyText,
                     Hidden = x.Hidden,
-                }).Distinct().ToList()
+                }).DistinctBy(x => x.SSID).ToList() ?? new List<VehicleWifiHotspot>()
             };
         }
     }

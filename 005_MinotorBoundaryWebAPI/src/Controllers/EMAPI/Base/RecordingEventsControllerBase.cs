@@ -153,10 +153,12 @@ public abstract class RecordingEventsControllerBase : ControllerBase
 
     /// <summary>
     /// Form value binding is disabled so the multipart body stays unread and can be streamed by the
-    /// request parser instead of being buffered.
+    /// request parser instead of being buffered. Recordings may exceed the server's default body
+    /// size limit, so none applies here.
     /// </summary>
     [HttpPost("{recordingEventId}/assets/{assetId}")]
     [DisableFormValueModelBinding]
+    [DisableRequestSizeLimit]
     public async Task<ObjectResult> UploadAssetAsync([FromRoute] string recordingEventId, [FromRoute] string assetId)
     {
         _logger.LogDebug("Received Upload Recording Event Asset request: recordingEventId = {RecordingEventId}, assetId = {AssetId}",
@@ -179,6 +181,7 @@ public abstract class RecordingEventsControllerBase : ControllerBase
     
     [HttpPost("{recordingEventId}/streams/{streamNumber}/assets/{assetId}")]
     [DisableFormValueModelBinding]
+    [DisableRequestSizeLimit]
     public async Task<ObjectResult> UploadAssetAsync([FromRoute] string recordingEventId, [FromRoute] int streamNumber, [FromRoute] string assetId)
     {
         _logger.LogDebug("Received Upload Recording Event Asset request: recordingEventId = {RecordingEventId}, streamNumber = {StreamNumber}, assetId = {AssetId}",
