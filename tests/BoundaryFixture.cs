@@ -1,4 +1,7 @@
+using System.Collections.Concurrent;
 using CoreServer;
+using Microsoft.Extensions.DependencyInjection;
+using Minotor.Boundary.Services;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Xunit;
@@ -18,6 +21,11 @@ public class BoundaryFixture : IAsyncLifetime
 
     public IServiceProvider Services => Factory.Services;
 
+    /// <summary>
+    /// Exit codes the error handler asked for; the test host must not exit.
+    /// </summary>
+    public ConcurrentQueue<int> ExitCodes { get; } = new();
+
     public async Task InitializeAsync()
     {
         (CoreServerApp, Core) = await CoreServerHost.StartAsync("--urls", "http://127.0.0.1:0", "--FeedPollSeconds=1");
@@ -28,6 +36,7 @@ public class BoundaryFixture : IAsyncLifetime
             builder.UseSetting("Core:Password", "grid");
         });
         _ = Factory.Server;
+        Services.GetRequiredService<IApplicationErrorHandler>().HandleError = ExitCodes.Enqueue;
         await Core.WaitForAsync(s => s.ReadySeen ? "ready" : null, TimeSpan.FromSeconds(30));
     }
 

@@ -67,10 +67,10 @@ namespace Minotor.Boundary.Services.WG.Mutators
                 LvsDisplay = false,
                 LvsSound = false
             };
-            dest.LiveStreamConfiguration = new LiveStreamConfiguration
-            {
-                StreamOutOfRecording = wgConfig.StreamOutsideRecording
-            };
+            // Left out when the profile does not set it, so older firmware never sees the element.
+            dest.LiveStreamConfiguration = wgConfig.StreamOutsideRecording.HasValue
+                ? new LiveStreamConfiguration { StreamOutOfRecording = wgConfig.StreamOutsideRecording }
+                : null;
 
             SystemInfo systemInfo = dest switch
             {
