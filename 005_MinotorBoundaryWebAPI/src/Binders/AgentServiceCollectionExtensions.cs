@@ -37,8 +37,6 @@ namespace Minotor.Boundary.WebAPI.Binders
             services.AddSingleton<IDeviceStatusMutator, DeviceStatusMutator>();
             services.AddSingleton<IOfficerMutator, OfficerMutator>();
             services.AddSingleton<IEventMutator, EventMutator>();
-            services.AddAutoMapper((sp, cfg) =>
-                cfg.AddProfile(new AgentMappingProfile(sp.GetRequiredService<Configuration.Configuration>())), Array.Empty<System.Reflection.Assembly>());
 
             services.AddSingleton<AgentFeedProcessorFactory>();
             services.AddTransient<AgentEventCommandsProcessor>();
