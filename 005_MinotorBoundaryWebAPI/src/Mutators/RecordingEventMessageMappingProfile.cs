@@ -132,6 +132,7 @@ namespace Minotor.Boundary.WebAPI.Mutators
             // Only the identifier, Reid and streams are returned. The identifier is written as
             // text through Guid.ToString, in the default hyphenated form.
             CreateMap<RecordingEvent, CreateRecordingEventResponseModel>()
+                .ForMember(opt => opt.Streams, opt => opt.Ignore())
                 .ConstructUsing((src, ctx) =>
                 {
                     var model = new CreateRecordingEventResponseModel()
