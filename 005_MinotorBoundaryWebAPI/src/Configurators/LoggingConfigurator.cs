@@ -23,6 +23,8 @@ namespace Minotor.Boundary.WebAPI.Configurators
                 // AddJsonFile is called without optional: true, so a missing settings file throws
                 // at startup.
                 builder.Configuration.AddJsonFile(settingsFile);
+                // The command line is added again so that it still wins over the settings file.
+                builder.Configuration.AddCommandLine(args);
             }
             
             var testMode = builder.Configuration.GetValue<bool>("test-mode", false);
@@ -40,6 +42,7 @@ namespace Minotor.Boundary.WebAPI.Configurators
                     // failing.
                     LogEventLevel minLogEventLevel = Enum.TryParse(builder.Configuration.GetValue<string>("log-level", nameof(LogEventLevel.Information)), out LogEventLevel tmpLevel) ? tmpLevel : LogEventLevel.Information;
 
+                    lc.MinimumLevel.Is(minLogEventLevel);
                     lc.WriteTo.Console(minLogEventLevel, "[{Timestamp:HH:mm:ss} {Level:u3}] {Message:lj}{NewLine}{Exception}");
                 }
                 else
