@@ -1,0 +1,213 @@
+using System.Net;
+using System.Net.Http.Json;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using CoreServer;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.DependencyInjection;
+using Minotor.Boundary.Services;
+using Newtonsoft.Json.Linq;
+using Npgsql;
+using Xunit;
+
+namespace Minotor.Boundary.Tests;
+
+/// <summary>
+/// Boundary on real loopback Kestrel listeners (CoreApi and EMAPI, TLS, device certificates checked
+/// against the database's VmsCerts CA rows), with the agency check enforced, against the stand-in.
+/// </summary>
+public class DeviceApiFixture : IAsyncLifetime
+{
+    public const string ConnectionString = "Host=127.0.0.1;Port=5432;Database=pss;Username=pss;Password=pss";
+
+    public WebApplication CoreServerApp { get; private set; }
+    public CoreServerState Core { get; private set; }
+    public WebApplicationFactory<Program> Factory { get; private set; }
+    public int EmapiPort { get; } = FreePort();
+    public int CoreApiPort { get; } = FreePort();
+    public X509Certificate2 Ca { get; private set; }
+    public Guid AgencyId { get; private set; }
+    public long BasestationId { get; private set; }
+    public List<int> ExitCodes { get; } = new();
+    private long _caRowId;
+
+    private const string WebServerConfig =
+        "{\"publicAddresses\":[{\"url\":\"https://127.0.0.1:8444\",\"functions\":[\"DEVICE\",\"EMAPI\"]}],\"listenAddresses\":[{\"port\":8444,\"functions\":[\"EMAPI\"]}]}";
+
+    public async Task InitializeAsync()
+    {
+        using (var key = RSA.Create(2048))
+        {
+            var request = new CertificateRequest("CN=DeviceApiTests CA " + Guid.NewGuid().ToString("N"), key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            request.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
+            request.CertificateExtensions.Add(new X509KeyUsageExtension(X509KeyUsageFlags.KeyCertSign | X509KeyUsageFlags.CrlSign, true));
+            Ca = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1));
+        }
+
+        // The first settings row is everyone's; made only when there is none. A local basestation
+        // likewise (configuration generation needs one).
+        await Sql(@"INSERT INTO settings (default_anonymous_link_expiry_time, web_server_config, agency_id, enable_mothballed_downloads,
+                      auto_file_export_mode, device_security_admin_password_hashed, firmware_auto_upgrade_enabled,
+                      firmware_vehicle_auto_upgrade_enabled, usb_transfer_config, version)
+                    SELECT 0, @p0, gen_random_uuid(), false, 0, 'pbkdf2:sha256:1000:c2FsdHNhbHQ=:aGFzaGhhc2g=', false, false, '{""enabled"":true}', 0
+                    WHERE NOT EXISTS (SELECT 1 FROM settings)", WebServerConfig);
+        // A row made by another test may lack what configuration generation, firmware and the key
+        // download read: only those empty columns are filled in.
+        await Sql(@"UPDATE settings SET web_server_config = COALESCE(web_server_config, @p0),
+                      device_security_admin_password_hashed = COALESCE(device_security_admin_password_hashed, 'pbkdf2:sha256:1000:c2FsdHNhbHQ=:aGFzaGhhc2g='),
+                      usb_transfer_config = COALESCE(usb_transfer_config, '{""enabled"":true}')
+                    WHERE id = (SELECT min(id) FROM settings)", WebServerConfig);
+        await Sql("INSERT INTO basestation (uuid, is_local, version) SELECT gen_random_uuid()::text, true, 0 WHERE NOT EXISTS (SELECT 1 FROM basestation WHERE is_local)");
+        AgencyId = (Guid)await Sql("SELECT agency_id FROM settings ORDER BY id LIMIT 1");
+        _caRowId = (long)await Sql("INSERT INTO certificate (certificate, created_date, expiry_date, private_key_id, version) VALUES (@p0, now(), now() + interval '1 year', 1, 0) RETURNING id", Ca.RawData);
+        await Sql("INSERT INTO certificate_type_mapping (certificate_id, certificate_type) VALUES (@p0, 0)", _caRowId);
+
+        (CoreServerApp, Core) = await CoreServerHost.StartAsync("--urls", "http://127.0.0.1:0", "--FeedPollSeconds=1");
+        Factory = new WebApplicationFactory<Program>().WithWebHostBuilder(builder =>
+        {
+            builder.UseSetting("Core:Host", "127.0.0.1");
+            builder.UseSetting("Core:Port", Core.Port.ToString());
+            builder.UseSetting("Core:Password", "grid");
+            builder.UseSetting("CoreApi:Port", CoreApiPort.ToString());
+            builder.UseSetting("EMAPI:Port", EmapiPort.ToString());
+            builder.UseSetting("EMAPI:AgencyIdEnforced", "true");
+            builder.UseSetting("ValidateDeviceCertificate", "true");
+        });
+        Factory.UseKestrel();
+        Factory.StartServer();
+        Factory.Services.GetRequiredService<IApplicationErrorHandler>().HandleError = code => { lock (ExitCodes) ExitCodes.Add(code); };
+        await Core.WaitForAsync(s => s.ReadySeen ? "ready" : null, TimeSpan.FromSeconds(30));
+    }
+
+    public async Task DisposeAsync()
+    {
+        await Factory.DisposeAsync();
+        await CoreServerApp.DisposeAsync();
+        await Sql("DELETE FROM certificate WHERE id = @p0", _caRowId);
+    }
+
+    /// <summary>A device certificate issued by the test CA: CN = serial, clientAuth usage.</summary>
+    public X509Certificate2 IssueDeviceCertificate(string serial)
+    {
+        using var key = RSA.Create(2048);
+        var request = new CertificateRequest("CN=" + serial, key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+        request.CertificateExtensions.Add(new X509KeyUsageExtension(X509KeyUsageFlags.DigitalSignature | X509KeyUsageFlags.KeyEncipherment, true));
+        request.CertificateExtensions.Add(new X509EnhancedKeyUsageExtension(new OidCollection { new Oid("1.3.6.1.5.5.7.3.2") }, false));
+        var serialBytes = RandomNumberGenerator.GetBytes(12);
+        serialBytes[0] &= 0x7f;
+        using var issued = request.Create(Ca, DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddMonths(1), serialBytes);
+        // Round trip through PKCS#12 so the TLS stack gets a certificate with a usable private key.
+        return X509CertificateLoader.LoadPkcs12(issued.CopyWithPrivateKey(key).Export(X509ContentType.Pkcs12), null);
+    }
+
+    /// <summary>A client on the EMAPI listener presenting the certificate (none when null).</summary>
+    public HttpClient EmapiClient(X509Certificate2 certificate)
+    {
+        var handler = new HttpClientHandler
+        {
+            ClientCertificateOptions = ClientCertificateOption.Manual,
+            ServerCertificateCustomValidationCallback = HttpClientHandler.DangerousAcceptAnyServerCertificateValidator,
+        };
+        if (certificate != null) handler.ClientCertificates.Add(certificate);
+        var client = new HttpClient(handler) { BaseAddress = new Uri($"https://127.0.0.1:{EmapiPort}/"), Timeout = TimeSpan.FromSeconds(20) };
+        client.DefaultRequestHeaders.Add("X-WG-Tenant-Id", AgencyId.ToString());
+        return client;
+    }
+
+    public HttpClient CoreApiClient() => new(new HttpClientHandler { ServerCertificateCustomValidationCallback = HttpClientHandler.DangerousAcceptAnyServerCertificateValidator })
+    {
+        BaseAddress = new Uri($"https://127.0.0.1:{CoreApiPort}/"), Timeout = TimeSpan.FromSeconds(20),
+    };
+
+    public static async Task<object> Sql(string sql, params object[] parameters)
+    {
+        await using var connection = new NpgsqlConnection(ConnectionString);
+        await connection.OpenAsync();
+        await using var command = new NpgsqlCommand(sql, connection);
+        for (var i = 0; i < parameters.Length; i++) command.Parameters.AddWithValue("p" + i, parameters[i]);
+        return await command.ExecuteScalarAsync();
+    }
+
+    private static int FreePort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+}
+
+[CollectionDefinition(Name)]
+public class DeviceApiCollection : ICollectionFixture<DeviceApiFixture>
+{
+    public const string Name = "DeviceApi";
+}
+
+/// <summary>A device played by the test: its database rows, certificate and EMAPI client.</summary>
+public class TestDevice
+{
+    // DeviceType name → (AuditDeviceType stored in device.device_type, profile JSON member, profile
+    // settings a profile must have: body-worn devices need a primary mic mode).
+    public static readonly Dictionary<string, (short AuditType, string Profile, string Settings)> Kinds = new()
+    {
+        ["m500"] = (16, "m500", ""), ["v700"] = (17, "v700", "\"primaryMicMode\":\"Both\""),
+        ["m500e"] = (20, "m500e", ""), ["svx"] = (21, "svx", "\"primaryMicMode\":\"Both\""),
+    };
+
+    public string Kind, Serial, Did;
+    public long RowId, ProfileId;
+    public HttpClient Client;
+    public Guid DeviceId;
+
+    public static async Task<TestDevice> CreateAsync(DeviceApiFixture fixture, string kind = "v700", long? operatorId = null, long? firmwareTargetId = null)
+    {
+        var device = new TestDevice { Kind = kind, Serial = "API" + Guid.NewGuid().ToString("N")[..20].ToUpperInvariant(), Did = "did-" + Guid.NewGuid() };
+        device.ProfileId = (long)await DeviceApiFixture.Sql(
+            "INSERT INTO device_profile (family, global_version, name, priority, uuid, configuration, version) VALUES (0, 1, @p0, 0, gen_random_uuid(), @p1, 0) RETURNING id",
+            "profile " + device.Serial, "{\"" + Kinds[kind].Profile + "\":{" + Kinds[kind].Settings + "}}");
+        object networkProfile = DBNull.Value;
+        if (kind is "m500" or "m500e")
+            networkProfile = (long)await DeviceApiFixture.Sql(
+                "INSERT INTO vehicle_network_profile (wireless_radio_type, lan_dhcp_enabled, uuid, version) VALUES (0, true, gen_random_uuid(), 0) RETURNING id");
+        device.RowId = (long)await DeviceApiFixture.Sql(
+            @"INSERT INTO device (long_id, short_id, deleted, device_type, firmware_auto_upgrade_enabled, assignment_state, device_profile_id, assigned_operator_id, serial_number, firmware_auto_upgrade_target_id, vehicle_network_profile_id, version)
+              VALUES (@p0, @p1, 0, @p2, false, 0, @p3, @p4, @p1, @p5, @p6, 0) RETURNING id",
+            device.Did, device.Serial, Kinds[kind].AuditType, device.ProfileId, (object)operatorId ?? DBNull.Value, (object)firmwareTargetId ?? DBNull.Value, networkProfile);
+        device.Client = fixture.EmapiClient(fixture.IssueDeviceCertificate(device.Serial));
+        return device;
+    }
+
+    public Task<HttpResponseMessage> RegisterAsync() => Client.PostAsJsonAsync("api/Devices", new
+    {
+        serialNumber = Serial, deviceType = Kind, friendlyName = "test " + Serial, firmwareVersion = "1.0.0", configVersion = "0",
+        deviceConfigurationId = Utils.StringUtils.ToGuid(Serial).ToString(),
+    });
+
+    /// <summary>Registers and keeps the deviceId; fails the test when registration fails.</summary>
+    public async Task<TestDevice> RegisteredAsync()
+    {
+        var response = await RegisterAsync();
+        var body = await response.Content.ReadAsStringAsync();
+        Assert.True(response.IsSuccessStatusCode, $"register: {(int)response.StatusCode} {body}");
+        DeviceId = Guid.Parse(ParseJson(body)["data"]["deviceId"].Value<string>());
+        return this;
+    }
+
+    /// <summary>Parses without turning date strings into DateTime values.</summary>
+    public static JObject ParseJson(string json) =>
+        JObject.Load(new Newtonsoft.Json.JsonTextReader(new StringReader(json)) { DateParseHandling = Newtonsoft.Json.DateParseHandling.None });
+
+    public Task<HttpResponseMessage> PostAsync(string path, object body) => Client.PostAsJsonAsync($"api/Devices/{DeviceId}/{path}", body);
+
+    public async Task<JObject> StatusAtCoreAsync(DeviceApiFixture fixture, Func<JObject, bool> until) =>
+        await fixture.Core.WaitForAsync(s =>
+        {
+            if (!s.DeviceStatuses.TryGetValue(Did, out var merged)) return null;
+            JObject status;
+            lock (merged) status = JObject.Parse(merged.ToJsonString());
+            return until(status) ? status : null;
+        }, TimeSpan.FromSeconds(10));
+}
