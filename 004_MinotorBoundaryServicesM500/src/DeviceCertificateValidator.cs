@@ -1,3 +1,4 @@
+using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
@@ -77,7 +78,7 @@ public class DeviceCertificateValidator : ICertificateValidator
         };
         
         // Add all certs we want to trust here before building the chain
-        chainPolicy.CustomTrustStore.AddRange(_trustedCertificatesProvider.GetCertificates());
+        chainPolicy.CustomTrustStore.AddRange(_trustedCertificatesProvider.GetCertificates().ToArray());
 
         return chainPolicy;
     }

@@ -1,4 +1,5 @@
-using Minotor.Boundary.Domain.M500;
+using Minotor.Boundary.Clients;
+using Minotor.Boundary.Domain.WG;
 
 namespace Minotor.Boundary.Services.M500;
 

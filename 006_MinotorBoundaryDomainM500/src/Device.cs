@@ -1,3 +1,5 @@
+using Minotor.Boundary.Domain.WG;
+
 namespace Minotor.Boundary.Domain.M500;
 
 public class Device

@@ -4,7 +4,7 @@ using Minotor.Boundary.Services;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Filters;
 using Microsoft.Extensions.Logging;
-using Minotor.Boundary.M500;
+using Minotor.Boundary.WG;
 
 namespace Minotor.Boundary.WebAPI.Filters
 {

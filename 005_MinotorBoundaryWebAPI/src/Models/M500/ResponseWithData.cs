@@ -1,3 +1,5 @@
+using Status = Minotor.Boundary.WebAPI.Models.EMAPI.Status;
+
 namespace Minotor.Boundary.WebAPI.Models.M500
 {
     /// <summary>

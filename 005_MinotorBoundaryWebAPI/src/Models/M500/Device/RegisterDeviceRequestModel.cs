@@ -1,4 +1,4 @@
-using Minotor.Boundary.Domain.M500;
+using Minotor.Boundary.Domain.WG;
 
 namespace Minotor.Boundary.WebAPI.Models.M500.Device
 {

@@ -1,5 +1,5 @@
 using System;
-using Minotor.Boundary.Domain.M500;
+using Minotor.Boundary.Domain.WG;
 
 namespace Minotor.Boundary.WebAPI.Models.M500.Firmware
 {

@@ -1,4 +1,4 @@
-using Minotor.Boundary.WebAPI.Models.RecordingEvent;
+using Minotor.Boundary.Domain.WG;
 
 namespace Minotor.Boundary.WebAPI.Models.M500.RecordingEvent
 {

@@ -1,4 +1,3 @@
-using Minotor.Boundary.WebAPI.Models.RecordingEvent;
 
 namespace Minotor.Boundary.WebAPI.Models.M500.RecordingEvent
 {
