@@ -218,7 +218,7 @@ public class KeepAliveSessionTests
         await Task.Delay(TimeSpan.FromSeconds(3.5));
 
         var registry = _fixture.Services.GetRequiredService<IDeviceSessionRegistry>();
-        Assert.Equal(ends, !registry.HasDeviceSession(serial));
+        Assert.Equal(ends, await PlayedDevice.WaitUntilAsync(() => !registry.HasDeviceSession(serial)));
         Assert.Equal(ends, session.WebSocketSession == null);
         if (ends)
             Assert.True(await PlayedDevice.WaitUntilAsync(() => !_fixture.Core.RegisteredDevices.ContainsKey(serial)));
