@@ -103,7 +103,7 @@ public class SessionTests
         Assert.Equal("pingu", await device.ReceiveAsync());
 
         using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(5));
-        await device.Socket.CloseAsync(WebSocketCloseStatus.NormalClosure, "bye", timeout.Token);
+        await device.Socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "bye", timeout.Token);
 
         Assert.True(await PlayedDevice.WaitUntilAsync(() => !Registry.HasDeviceSession(serial)));
         Assert.Null(session.WebSocketSession);

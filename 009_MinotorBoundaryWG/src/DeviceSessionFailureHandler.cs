@@ -7,6 +7,8 @@ namespace Minotor.Boundary.WG
 {
     public class DeviceSessionFailureHandler : IDeviceSessionFailureHandler
     {
+        private static readonly TimeSpan CloseTimeout = TimeSpan.FromSeconds(5);
+
         private readonly IDeviceSessionRegistry _deviceSessionRegistry;
         private readonly ILogger<DeviceSessionFailureHandler> _logger;
 
@@ -32,13 +34,14 @@ namespace Minotor.Boundary.WG
             }
             _logger.LogDebug("Handling failure in Device Session...");
             // Close is tried only on an open socket, or one whose device started the close (the
-            // close handshake is completed); failures are logged and cleanup continues.
+            // close handshake is completed); failures are logged and cleanup continues. A device
+            // that stopped answering never completes the handshake, so the wait is bounded.
             if (webSocketSession.State == WebSocketState.Open || webSocketSession.State == WebSocketState.CloseReceived)
             {
                 _logger.LogDebug("Attempting to close WebSocket connection...");
                 try
                 {
-                    await webSocketSession.CloseAsync(WebSocketCloseStatus.NormalClosure);
+                    await webSocketSession.CloseAsync(WebSocketCloseStatus.NormalClosure).WaitAsync(CloseTimeout);
                 }
                 catch (Exception ex)
                 {

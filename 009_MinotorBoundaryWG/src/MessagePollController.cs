@@ -31,7 +31,7 @@ namespace Minotor.Boundary.WG
         /// </summary>
         private readonly CancellationTokenSource _cancellationTokenSource;
         private readonly ConcurrentQueue<string> _messageQueue;
-        private readonly AutoResetEvent _messageQueueEvent;
+        private readonly SemaphoreSlim _messageQueueEvent;
 
         public MessagePollController(
             Configuration.Configuration configuration,
@@ -49,7 +49,7 @@ namespace Minotor.Boundary.WG
 
             _cancellationTokenSource = new CancellationTokenSource();
             _messageQueue = new ConcurrentQueue<string>();
-            _messageQueueEvent = new AutoResetEvent(false);
+            _messageQueueEvent = new SemaphoreSlim(0);
         }
 
         public Task PollAsync(DeviceSession deviceSession, CancellationToken cancellationToken)
@@ -82,9 +82,9 @@ namespace Minotor.Boundary.WG
                         // session below; any other error is logged and reading goes on.
                         var content = await session.ReceiveTextAsync(cancellationToken);
                         _messageQueue.Enqueue(content);
-                        // AutoResetEvent can merge several Set calls into one wake-up; the handler
-                        // loop therefore drains the whole queue on each wake.
-                        _messageQueueEvent.Set();
+                        // The handler loop drains the whole queue on each wake, so a wake may find
+                        // it empty.
+                        _messageQueueEvent.Release();
                     }
                     catch (System.Net.WebSockets.WebSocketException ex)
                     {
@@ -129,8 +129,8 @@ namespace Minotor.Boundary.WG
             {
                 while (!cancellationToken.IsCancellationRequested && !_cancellationTokenSource.IsCancellationRequested)
                 {
-                    // Wakes on a queued message or on cancellation, then handles every queued message.
-                    WaitHandle.WaitAny(new[] { _messageQueueEvent, cancellationToken.WaitHandle });
+                    // Waits without holding a thread; ends on cancellation, else handles every queued message.
+                    await _messageQueueEvent.WaitAsync(cancellationToken);
                     while (!cancellationToken.IsCancellationRequested && _messageQueue.TryDequeue(out string content))
                     {
                         try
