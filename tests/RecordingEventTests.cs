@@ -170,6 +170,11 @@ public class RecordingEventTests
         var completed = await PostAsync(client, root + "/complete?api-version=2.0", null);
         Assert.Equal("Ok", completed.Body["data"]["status"].Value<string>());
         Assert.True(Push(did, reid).Completed);
+
+        // Once the push is processed, creating the event again needs no push: 204 without a body.
+        var again = await PostAsync(client, "api/RecordingEvents?api-version=2.0", CreateBody(serial, reid, ("c.mp4", bytes, null)));
+        Assert.Equal(HttpStatusCode.NoContent, again.Status);
+        Assert.Null(again.Body);
     }
 
     [Fact]

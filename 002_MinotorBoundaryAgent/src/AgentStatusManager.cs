@@ -120,7 +120,7 @@ namespace Minotor.Boundary.Agent
                     await RegisterAsync();
                     _logger.LogInformation("AgentStatusManager agent registered");
 
-                    await CreateAndPollFeedAsync();
+                    await CreateAndPollFeedAsync(cancellationToken);
                     _logger.LogInformation("AgentStatusManager stopped polling -> restarting...");
                 }
             }
@@ -152,7 +152,7 @@ namespace Minotor.Boundary.Agent
             }
         }
 
-        private async Task CreateAndPollFeedAsync()
+        private async Task CreateAndPollFeedAsync(CancellationToken cancellationToken)
         {
             await _agentClient.CreateFeedAsync();
             _logger.LogDebug("AgentStatusManager agent feed created");
@@ -160,7 +160,8 @@ namespace Minotor.Boundary.Agent
             await _agentClient.SubscribeAsync();
             _logger.LogDebug("AgentStatusManager agent subscribed");
 
-            var feedPollingCancel = _feedPollingCancel = new CancellationTokenSource();
+            // Linked to the caller's token, so stopping the program ends the poll too.
+            var feedPollingCancel = _feedPollingCancel = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
             // A processing failure is logged and returns null for that feed, so one bad feed does
             // not stop polling.
             try
@@ -183,7 +184,8 @@ namespace Minotor.Boundary.Agent
             }
             catch (OperationCanceledException) when (feedPollingCancel.IsCancellationRequested)
             {
-                // The feed was torn down (ResetAgent), so polling stops and the caller registers again.
+                // The feed was torn down (ResetAgent), so polling stops and the caller registers again;
+                // when the program is stopping, the caller ends instead.
                 _logger.LogInformation("Polling feed cancelled");
             }
         }

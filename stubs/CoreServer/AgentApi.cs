@@ -91,8 +91,9 @@ public static class AgentApi
                 var declared = elements is { Count: > 0 }
                     ? elements.Select(e => Declare(state, push, e, metadata?["digests"]?[Str(e, "deviceFile")])).ToList()
                     : new List<PushAsset> { Declare(state, push, file, metadata?["digests"]?[fileId]) };
+                // A processed push has nothing left to upload, so only a pending one lists its assets.
                 var assets = new JsonObject();
-                foreach (var a in push.Assets.Values) assets[a.DeviceFile] = new JsonObject { ["done"] = a.Uploaded };
+                foreach (var a in push.Completed ? Enumerable.Empty<PushAsset>() : push.Assets.Values) assets[a.DeviceFile] = new JsonObject { ["done"] = a.Uploaded };
                 return Results.Json(new JsonObject
                 {
                     ["state"] = push.Completed ? "PROCESSED" : "UPLOAD_PENDING",
