@@ -220,6 +220,24 @@ public class RecordingEventTests
     }
 
     [Fact]
+    public async Task CompleteEvent_WhenTheCoreServerNeverCompletesThePush_AnswersFailedAfterItsWait()
+    {
+        var (serial, did, client) = await _fixture.RegisterDeviceAsync();
+        var (reid, bytes) = (NewReid(), Bytes(700));
+        var created = await PostAsync(client, "api/RecordingEvents", CreateBody(serial, reid, ("h.mp4", bytes, null)));
+        var root = $"api/RecordingEvents/{created.Body["data"]["recordingEventId"]}";
+        var asset = await DeclareAsync(client, root + "/assets", "h.mp4", bytes);
+        // Short of its declared size, so the stand-in never reports the push complete.
+        await UploadAsync(client, $"{root}/assets/{asset}", "h.mp4", bytes[..100]);
+
+        var completed = await PostAsync(client, root + "/complete", null);
+
+        Assert.Equal("Failed", completed.Body["data"]["status"].Value<string>());
+        Assert.True(Push(did, reid).CompleteCalls > 1);
+        Assert.False(Push(did, reid).Completed);
+    }
+
+    [Fact]
     public async Task UploadAsset_WithoutAFilePart_Answers400()
     {
         var (serial, _, client) = await _fixture.RegisterDeviceAsync();

@@ -70,7 +70,8 @@ public class PushRecord
     public bool Cancelled, Completed;
     public int CompleteCalls;
 
-    public bool AllUploaded { get { lock (this) return Assets.Count > 0 && Assets.Values.All(a => a.Uploaded); } }
+    /// <summary>Every asset uploaded, each with the size it was declared with.</summary>
+    public bool AllUploaded { get { lock (this) return Assets.Count > 0 && Assets.Values.All(a => a.Uploaded && (a.Size == null || a.UploadedBytes == a.Size)); } }
 
     public JsonNode ToJson() { lock (this) return JsonSerializer.SerializeToNode(this, Options); }
 }
