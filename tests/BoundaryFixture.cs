@@ -37,7 +37,7 @@ public class BoundaryFixture : IAsyncLifetime
         });
         _ = Factory.Server;
         Services.GetRequiredService<IApplicationErrorHandler>().HandleError = ExitCodes.Enqueue;
-        await Core.WaitForAsync(s => s.ReadySeen ? "ready" : null, TimeSpan.FromSeconds(30));
+        await Core.WaitForAsync(s => s.ReadySeen && s.LoginCount > 0 ? "ready" : null, TimeSpan.FromSeconds(30));
     }
 
     public async Task DisposeAsync()

@@ -78,7 +78,7 @@ public class DeviceApiFixture : IAsyncLifetime
         Factory.UseKestrel();
         Factory.StartServer();
         Factory.Services.GetRequiredService<IApplicationErrorHandler>().HandleError = code => { lock (ExitCodes) ExitCodes.Add(code); };
-        await Core.WaitForAsync(s => s.ReadySeen ? "ready" : null, TimeSpan.FromSeconds(30));
+        await Core.WaitForAsync(s => s.ReadySeen && s.LoginCount > 0 ? "ready" : null, TimeSpan.FromSeconds(30));
     }
 
     public async Task DisposeAsync()

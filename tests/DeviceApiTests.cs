@@ -7,6 +7,7 @@ using System.Text;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
 using Minotor.Boundary.Services;
+using Minotor.Boundary.WebAPI.Database;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -279,6 +280,8 @@ public class DeviceApiTests
         });
         _ = factory.Server;
         factory.Services.GetRequiredService<IApplicationErrorHandler>().HandleError = _ => { };
+        // The controller's services need the database that this instance's grid ACCEPT configures.
+        Assert.True(await PlayedDevice.WaitUntilAsync(() => factory.Services.GetRequiredService<DatabaseConfigurator>().DbContextOptions != null));
 
         var response = await factory.CreateClient().GetAsync("https://localhost/api/Core/certificate/download");
 

@@ -178,7 +178,7 @@ public class KeepAliveFixture : IAsyncLifetime
         });
         _ = Factory.Server;
         Services.GetRequiredService<IApplicationErrorHandler>().HandleError = _ => { };
-        await Core.WaitForAsync(s => s.ReadySeen ? "ready" : null, TimeSpan.FromSeconds(30));
+        await Core.WaitForAsync(s => s.ReadySeen && s.LoginCount > 0 ? "ready" : null, TimeSpan.FromSeconds(30));
     }
 
     public async Task DisposeAsync()
