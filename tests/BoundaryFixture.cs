@@ -3,6 +3,7 @@ using CoreServer;
 using Microsoft.Extensions.DependencyInjection;
 using Minotor.Boundary.Services;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Xunit;
 
@@ -26,7 +27,7 @@ public class BoundaryFixture : IAsyncLifetime
     /// </summary>
     public ConcurrentQueue<int> ExitCodes { get; } = new();
 
-    public async Task InitializeAsync()
+    public virtual async Task InitializeAsync()
     {
         (CoreServerApp, Core) = await CoreServerHost.StartAsync("--urls", "http://127.0.0.1:0", "--FeedPollSeconds=1");
         Factory = new WebApplicationFactory<Program>().WithWebHostBuilder(builder =>
@@ -34,13 +35,22 @@ public class BoundaryFixture : IAsyncLifetime
             builder.UseSetting("Core:Host", "127.0.0.1");
             builder.UseSetting("Core:Port", Core.Port.ToString());
             builder.UseSetting("Core:Password", "grid");
+            Configure(builder);
         });
-        _ = Factory.Server;
+        Start();
         Services.GetRequiredService<IApplicationErrorHandler>().HandleError = ExitCodes.Enqueue;
         await Core.WaitForAsync(s => s.ReadySeen && s.LoginCount > 0 ? "ready" : null, TimeSpan.FromSeconds(30));
     }
 
-    public async Task DisposeAsync()
+    /// <summary>Settings of this fixture's Boundary beside the stand-in's address.</summary>
+    protected virtual void Configure(IWebHostBuilder builder)
+    {
+    }
+
+    /// <summary>Starts Boundary on the in-memory test server.</summary>
+    protected virtual void Start() => _ = Factory.Server;
+
+    public virtual async Task DisposeAsync()
     {
         await Factory.DisposeAsync();
         await CoreServerApp.DisposeAsync();

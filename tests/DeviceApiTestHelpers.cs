@@ -4,6 +4,7 @@ using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using CoreServer;
+using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
@@ -18,25 +19,21 @@ namespace Minotor.Boundary.Tests;
 /// Boundary on real loopback Kestrel listeners (CoreApi and EMAPI, TLS, device certificates checked
 /// against the database's VmsCerts CA rows), with the agency check enforced, against the stand-in.
 /// </summary>
-public class DeviceApiFixture : IAsyncLifetime
+public class DeviceApiFixture : BoundaryFixture
 {
     public const string ConnectionString = "Host=127.0.0.1;Port=5432;Database=pss;Username=pss;Password=pss";
 
-    public WebApplication CoreServerApp { get; private set; }
-    public CoreServerState Core { get; private set; }
-    public WebApplicationFactory<Program> Factory { get; private set; }
     public int EmapiPort { get; } = FreePort();
     public int CoreApiPort { get; } = FreePort();
     public X509Certificate2 Ca { get; private set; }
     public Guid AgencyId { get; private set; }
     public long BasestationId { get; private set; }
-    public List<int> ExitCodes { get; } = new();
     private long _caRowId;
 
     private const string WebServerConfig =
         "{\"publicAddresses\":[{\"url\":\"https://127.0.0.1:8444\",\"functions\":[\"DEVICE\",\"EMAPI\"]}],\"listenAddresses\":[{\"port\":8444,\"functions\":[\"EMAPI\"]}]}";
 
-    public async Task InitializeAsync()
+    public override async Task InitializeAsync()
     {
         using (var key = RSA.Create(2048))
         {
@@ -64,27 +61,27 @@ public class DeviceApiFixture : IAsyncLifetime
         _caRowId = (long)await Sql("INSERT INTO certificate (certificate, created_date, expiry_date, private_key_id, version) VALUES (@p0, now(), now() + interval '1 year', 1, 0) RETURNING id", Ca.RawData);
         await Sql("INSERT INTO certificate_type_mapping (certificate_id, certificate_type) VALUES (@p0, 0)", _caRowId);
 
-        (CoreServerApp, Core) = await CoreServerHost.StartAsync("--urls", "http://127.0.0.1:0", "--FeedPollSeconds=1");
-        Factory = new WebApplicationFactory<Program>().WithWebHostBuilder(builder =>
-        {
-            builder.UseSetting("Core:Host", "127.0.0.1");
-            builder.UseSetting("Core:Port", Core.Port.ToString());
-            builder.UseSetting("Core:Password", "grid");
-            builder.UseSetting("CoreApi:Port", CoreApiPort.ToString());
-            builder.UseSetting("EMAPI:Port", EmapiPort.ToString());
-            builder.UseSetting("EMAPI:AgencyIdEnforced", "true");
-            builder.UseSetting("ValidateDeviceCertificate", "true");
-        });
-        Factory.UseKestrel();
-        Factory.StartServer();
-        Factory.Services.GetRequiredService<IApplicationErrorHandler>().HandleError = code => { lock (ExitCodes) ExitCodes.Add(code); };
-        await Core.WaitForAsync(s => s.ReadySeen && s.LoginCount > 0 ? "ready" : null, TimeSpan.FromSeconds(30));
+        await base.InitializeAsync();
     }
 
-    public async Task DisposeAsync()
+    protected override void Configure(IWebHostBuilder builder)
     {
-        await Factory.DisposeAsync();
-        await CoreServerApp.DisposeAsync();
+        builder.UseSetting("CoreApi:Port", CoreApiPort.ToString());
+        builder.UseSetting("EMAPI:Port", EmapiPort.ToString());
+        builder.UseSetting("EMAPI:AgencyIdEnforced", "true");
+        builder.UseSetting("ValidateDeviceCertificate", "true");
+    }
+
+    /// <summary>On real Kestrel listeners, so TLS and client certificates are in play.</summary>
+    protected override void Start()
+    {
+        Factory.UseKestrel();
+        Factory.StartServer();
+    }
+
+    public override async Task DisposeAsync()
+    {
+        await base.DisposeAsync();
         await Sql("DELETE FROM certificate WHERE id = @p0", _caRowId);
     }
 

@@ -5,6 +5,7 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using CoreServer;
+using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
@@ -21,27 +22,12 @@ namespace Minotor.Boundary.Tests;
 /// Boundary with the client certificate taken from the forwarding header (validation off), against
 /// the stand-in; devices get their sessions through the program's registry.
 /// </summary>
-public class RecordingEventFixture : IAsyncLifetime
+public class RecordingEventFixture : BoundaryFixture
 {
-    public WebApplication CoreServerApp { get; private set; }
-    public CoreServerState Core { get; private set; }
-    public WebApplicationFactory<Program> Factory { get; private set; }
-    public ConcurrentQueue<int> ExitCodes { get; } = new();
-
-    public async Task InitializeAsync()
+    protected override void Configure(IWebHostBuilder builder)
     {
-        (CoreServerApp, Core) = await CoreServerHost.StartAsync("--urls", "http://127.0.0.1:0", "--FeedPollSeconds=1");
-        Factory = new WebApplicationFactory<Program>().WithWebHostBuilder(builder =>
-        {
-            builder.UseSetting("Core:Host", "127.0.0.1");
-            builder.UseSetting("Core:Port", Core.Port.ToString());
-            builder.UseSetting("Core:Password", "grid");
-            builder.UseSetting("CertificateForwarding:CertificateForwardingEnabled", "true");
-            builder.UseSetting("ValidateDeviceCertificate", "false");
-        });
-        _ = Factory.Server;
-        Factory.Services.GetRequiredService<IApplicationErrorHandler>().HandleError = ExitCodes.Enqueue;
-        await Core.WaitForAsync(s => s.ReadySeen && s.LoginCount > 0 ? "ready" : null, TimeSpan.FromSeconds(30));
+        builder.UseSetting("CertificateForwarding:CertificateForwardingEnabled", "true");
+        builder.UseSetting("ValidateDeviceCertificate", "false");
     }
 
     /// <summary>A device row with a unique serial and Did, a session for it, and a client carrying its certificate.</summary>
@@ -70,12 +56,6 @@ public class RecordingEventFixture : IAsyncLifetime
         client.DefaultRequestHeaders.Add("X-ARR-ClientCert", Convert.ToBase64String(certificate.Export(X509ContentType.Cert)));
         client.DefaultRequestHeaders.Add("X-WG-Tenant-Id", Guid.NewGuid().ToString());
         return (serial, did, client);
-    }
-
-    public async Task DisposeAsync()
-    {
-        await Factory.DisposeAsync();
-        await CoreServerApp.DisposeAsync();
     }
 }
 

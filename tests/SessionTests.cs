@@ -2,6 +2,7 @@ using System.Net;
 using System.Net.WebSockets;
 using System.Text;
 using CoreServer;
+using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
@@ -157,34 +158,13 @@ public class SessionTests
 /// <summary>
 /// Boundary with short keep-alive timeouts for vehicles and devices available for checkout.
 /// </summary>
-public class KeepAliveFixture : IAsyncLifetime
+public class KeepAliveFixture : BoundaryFixture
 {
-    public WebApplication CoreServerApp { get; private set; }
-    public CoreServerState Core { get; private set; }
-    public WebApplicationFactory<Program> Factory { get; private set; }
-    public IServiceProvider Services => Factory.Services;
-
-    public async Task InitializeAsync()
+    protected override void Configure(IWebHostBuilder builder)
     {
-        (CoreServerApp, Core) = await CoreServerHost.StartAsync("--urls", "http://127.0.0.1:0", "--FeedPollSeconds=1");
-        Factory = new WebApplicationFactory<Program>().WithWebHostBuilder(builder =>
-        {
-            builder.UseSetting("Core:Host", "127.0.0.1");
-            builder.UseSetting("Core:Port", Core.Port.ToString());
-            builder.UseSetting("Core:Password", "grid");
-            builder.UseSetting("EMAPI:KeepAliveTimeoutVehicle", "2");
-            builder.UseSetting("EMAPI:KeepAliveTimeoutCheckout", "2");
-            builder.UseSetting("EMAPI:KeepAliveTimeoutDefault", "60");
-        });
-        _ = Factory.Server;
-        Services.GetRequiredService<IApplicationErrorHandler>().HandleError = _ => { };
-        await Core.WaitForAsync(s => s.ReadySeen && s.LoginCount > 0 ? "ready" : null, TimeSpan.FromSeconds(30));
-    }
-
-    public async Task DisposeAsync()
-    {
-        await Factory.DisposeAsync();
-        await CoreServerApp.DisposeAsync();
+        builder.UseSetting("EMAPI:KeepAliveTimeoutVehicle", "2");
+        builder.UseSetting("EMAPI:KeepAliveTimeoutCheckout", "2");
+        builder.UseSetting("EMAPI:KeepAliveTimeoutDefault", "60");
     }
 }
 

@@ -1,39 +1,15 @@
+using System.Data.Common;
 using Microsoft.EntityFrameworkCore;
 using Npgsql;
 
 namespace Minotor.Boundary.Data.Repositories;
 
 /// <summary>
-/// Options on Npgsql. The password is written into the connection string (raw SQL opens its own
-/// connections from it), unless the string already carries one.
+/// Options on Npgsql.
 /// </summary>
-public class PssPostgreSQLContextOptionsBuilder : IPssDbContextOptionsBuilder
+public class PssPostgreSQLContextOptionsBuilder : PssDbContextOptionsBuilderBase
 {
-    private string _connectionString;
-    private string _password;
+    protected override DbConnectionStringBuilder CreateConnectionStringBuilder(string connectionString) => new NpgsqlConnectionStringBuilder(connectionString);
 
-    public IPssDbContextOptionsBuilder UseConnectionString(string value)
-    {
-        _connectionString = value;
-        return this;
-    }
-
-    public IPssDbContextOptionsBuilder UsePassword(string value)
-    {
-        _password = value;
-        return this;
-    }
-
-    public DbContextOptions<PssDbContext> Build()
-    {
-        var connectionStringBuilder = new NpgsqlConnectionStringBuilder(_connectionString);
-        if (string.IsNullOrEmpty(connectionStringBuilder.Password) && !string.IsNullOrEmpty(_password))
-        {
-            connectionStringBuilder.Password = _password;
-        }
-
-        return new DbContextOptionsBuilder<PssDbContext>()
-            .UseNpgsql(connectionStringBuilder.ConnectionString)
-            .Options;
-    }
+    protected override DbContextOptionsBuilder<PssDbContext> UseProvider(DbContextOptionsBuilder<PssDbContext> options, string connectionString) => options.UseNpgsql(connectionString);
 }

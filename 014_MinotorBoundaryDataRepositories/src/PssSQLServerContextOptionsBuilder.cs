@@ -1,39 +1,15 @@
+using System.Data.Common;
 using Microsoft.Data.SqlClient;
 using Microsoft.EntityFrameworkCore;
 
 namespace Minotor.Boundary.Data.Repositories;
 
 /// <summary>
-/// Options on SQL Server. The password is written into the connection string (raw SQL opens its
-/// own connections from it), unless the string already carries one.
+/// Options on SQL Server.
 /// </summary>
-public class PssSQLServerContextOptionsBuilder : IPssDbContextOptionsBuilder
+public class PssSQLServerContextOptionsBuilder : PssDbContextOptionsBuilderBase
 {
-    private string _connectionString;
-    private string _password;
+    protected override DbConnectionStringBuilder CreateConnectionStringBuilder(string connectionString) => new SqlConnectionStringBuilder(connectionString);
 
-    public IPssDbContextOptionsBuilder UseConnectionString(string value)
-    {
-        _connectionString = value;
-        return this;
-    }
-
-    public IPssDbContextOptionsBuilder UsePassword(string value)
-    {
-        _password = value;
-        return this;
-    }
-
-    public DbContextOptions<PssDbContext> Build()
-    {
-        var connectionStringBuilder = new SqlConnectionStringBuilder(_connectionString);
-        if (string.IsNullOrEmpty(connectionStringBuilder.Password) && !string.IsNullOrEmpty(_password))
-        {
-            connectionStringBuilder.Password = _password;
-        }
-
-        return new DbContextOptionsBuilder<PssDbContext>()
-            .UseSqlServer(connectionStringBuilder.ConnectionString)
-            .Options;
-    }
+    protected override DbContextOptionsBuilder<PssDbContext> UseProvider(DbContextOptionsBuilder<PssDbContext> options, string connectionString) => options.UseSqlServer(connectionString);
 }
