@@ -23,8 +23,25 @@ public class DeviceConfigTests(BoundaryFixture fixture)
     [InlineData("svx", "<SSID>ssid-{0}</SSID><Password>secret-key</Password>")]
     public async Task Configuration_of_each_kind_carries_its_rows(string kind, string network)
     {
-        var (did, tag) = await CreateDeviceAsync(kind, Profile(kind, "\"preEventRecording\":30,\"recReminderAlerts\":-1"));
-        var xml = await GetXmlAsync(did, PasswordVersion.V1);
+        // An event tag the profile selects (an option list) and a retention certificate the profile's devices must trust.
+        var field = "field-" + Guid.NewGuid().ToString("N")[..12];
+        await ScalarAsync("INSERT INTO custom_field (type, field_type, name, list_position, display_name, mandatory, timeout, is_event_tag, is_event_category, config, deleted, version) "
+            + "VALUES (4, 0, @n, 7, @l, true, 15, true, false, @c, false, 0)",
+            ("n", field), ("l", "label-" + field), ("c", "{\"values\":[{\"id\":\"o1\",\"labels\":{\"en\":\"option-" + field + "\"},\"critical\":true}]}"));
+        using var key = System.Security.Cryptography.RSA.Create(2048);
+        var der = new System.Security.Cryptography.X509Certificates.CertificateRequest("CN=" + field, key, System.Security.Cryptography.HashAlgorithmName.SHA256, System.Security.Cryptography.RSASignaturePadding.Pkcs1)
+            .CreateSelfSigned(DateTimeOffset.UtcNow, DateTimeOffset.UtcNow.AddDays(1)).RawData;
+        var certificateId = await ScalarAsync("INSERT INTO certificate (certificate, created_date, expiry_date, version) VALUES (@c, now(), now() + interval '1 day', 0) RETURNING id", ("c", der));
+        await ScalarAsync("INSERT INTO certificate_type_mapping (certificate_id, certificate_type) VALUES (@i, 1)", ("i", certificateId));
+        string xml, tag, retained;
+        try
+        {
+            (var did, tag) = await CreateDeviceAsync(kind, Profile(kind, "\"preEventRecording\":30,\"recReminderAlerts\":-1,\"selectedEventTags\":[\"" + field + "\"]"));
+            xml = await GetXmlAsync(did, PasswordVersion.V1);
+            // The provider takes the first retention certificate; another test's may be first.
+            retained = (string)await ScalarAsync("SELECT string_agg(encode(c.certificate, 'base64'), '|') FROM certificate c JOIN certificate_type_mapping m ON m.certificate_id = c.id WHERE m.certificate_type = 1 AND c.withdrawn_date IS NULL");
+        }
+        finally { await ScalarAsync("DELETE FROM certificate WHERE id = @i", ("i", certificateId)); }
         var agency = (Guid)await ScalarAsync("SELECT agency_id FROM settings ORDER BY id LIMIT 1");
 
         Assert.Contains("<SystemConfig", xml);
@@ -35,6 +52,11 @@ public class DeviceConfigTests(BoundaryFixture fixture)
         Assert.Contains("<PreEvent>30s</PreEvent>", xml);
         Assert.Contains("<PeriodicAlert></PeriodicAlert>", xml.Replace("<PeriodicAlert />", "<PeriodicAlert></PeriodicAlert>"));
         Assert.Contains($"officer-{tag}", xml);
+        Assert.Contains($"<eti ord=\"0\" req=\"true\" visible=\"true\" fld=\"{field}\"><prompt timeout=\"15\">label-{field}</prompt>", xml);
+        Assert.Contains($"<ai ord=\"0\" critical=\"true\" def=\"false\"><cap>option-{field}</cap></ai>", xml);
+        var flat = xml.Replace("\n", "").Replace("\r", "");
+        Assert.Contains("<TrustAnchorCertificate>-----BEGIN CERTIFICATE-----", flat);
+        Assert.Contains(retained.Replace("\n", "").Split('|'), body => flat.Contains(body));
     }
 
     [Fact]
