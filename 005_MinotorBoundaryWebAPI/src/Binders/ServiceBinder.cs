@@ -24,7 +24,6 @@ namespace Minotor.Boundary.WebAPI.Binders
         private readonly IGridClient _gridClient;
         private readonly IHostApplicationLifetime _lifetime;
         private readonly ILogger<ServiceBinder> _logger;
-        private int _agentInitialised;
 
         public ServiceBinder(IServiceScopeFactory serviceScopeFactory, IApplicationErrorHandler applicationErrorHandler,
             DatabaseConfigurator databaseConfigurator, EnabledDeviceOperationsBuilder enabledDeviceOperationsBuilder,
@@ -54,9 +53,10 @@ namespace Minotor.Boundary.WebAPI.Binders
         {
             try
             {
-                if (acceptMessage.Success != true || acceptMessage.Config == null)
+                // GridConnectionWorker hands on only a successful ACCEPT, once per start.
+                if (acceptMessage.Config == null)
                 {
-                    await _applicationErrorHandler.HandleAsync(ErrorType.StartupError, "The Core server did not accept this service");
+                    await _applicationErrorHandler.HandleAsync(ErrorType.StartupError, "The Core server's ACCEPT carries no configuration");
                     return;
                 }
 
@@ -85,10 +85,7 @@ namespace Minotor.Boundary.WebAPI.Binders
                 _generalSettings.ParGroupKey = config.ParGroupKey;
                 _generalSettings.RfidConfig = config.RfidConfig;
 
-                if (Interlocked.Exchange(ref _agentInitialised, 1) == 0)
-                {
-                    _agentStatusManager.Initialise(config, _lifetime.ApplicationStopping);
-                }
+                _agentStatusManager.Initialise(config, _lifetime.ApplicationStopping);
             }
             catch (Exception e)
             {

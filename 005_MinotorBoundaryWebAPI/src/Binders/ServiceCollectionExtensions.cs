@@ -20,8 +20,6 @@ namespace Minotor.Boundary.WebAPI.Binders
             services.AddProblemDetails();
             services.AddHttpContextAccessor();
             services.AddMemoryCache();
-            services.AddAuthentication();
-            services.AddAuthorization();
 
             services.AddSingleton<IJsonSerializer, NewtonsoftJsonSerializer>();
 
