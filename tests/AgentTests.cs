@@ -51,7 +51,6 @@ public class AgentTests
     public async Task Assign_SendsCheckOutWithTheDevicesOperatorFromTheDatabase()
     {
         var officerUuid = Guid.NewGuid();
-        await EnsureSettingsRowAsync();
         var operatorId = (long)await ScalarAsync(
             "INSERT INTO pss_user (username, type, display_name, state, uuid, version) VALUES (@u, 0, 'Jane Doe', 0, @uuid, 0) RETURNING id",
             ("u", "agent-" + officerUuid.ToString("N")), ("uuid", officerUuid));
@@ -191,11 +190,6 @@ public class AgentTests
         Assert.True(response != null, $"no response to command {id}");
         return response;
     }
-
-    private async Task EnsureSettingsRowAsync() =>
-        await ScalarAsync("INSERT INTO settings (default_anonymous_link_expiry_time, agency_id, enable_mothballed_downloads, "
-            + "auto_file_export_mode, firmware_auto_upgrade_enabled, firmware_vehicle_auto_upgrade_enabled, version) "
-            + "SELECT 0, @agency, false, 0, false, false, 0 WHERE NOT EXISTS (SELECT 1 FROM settings)", ("agency", Guid.NewGuid()));
 
     private Task<object> ScalarAsync(string sql, params (string Name, object Value)[] parameters) =>
         AgentDevice.ScalarAsync(_fixture, sql, parameters);

@@ -27,11 +27,6 @@ public class DataTests
     public async Task AcceptConfiguredDatabase_ProbeIsReachable_AndRepositoriesReturnInsertedRows()
     {
         var rows = await InsertRowsAsync();
-        var agencyId = Guid.NewGuid();
-        await ExecuteAsync(
-            "INSERT INTO settings (default_anonymous_link_expiry_time, agency_id, enable_mothballed_downloads, auto_file_export_mode, " +
-            "firmware_auto_upgrade_enabled, firmware_vehicle_auto_upgrade_enabled, version) " +
-            "SELECT 0, @a, false, 0, false, false, 0 WHERE NOT EXISTS (SELECT 1 FROM settings)", ("a", agencyId));
         var firstSettingsAgency = (Guid)await ScalarAsync("SELECT agency_id FROM settings ORDER BY id LIMIT 1");
 
         using var scope = _fixture.Services.CreateScope();

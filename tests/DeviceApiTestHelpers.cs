@@ -21,17 +21,12 @@ namespace Minotor.Boundary.Tests;
 /// </summary>
 public class DeviceApiFixture : BoundaryFixture
 {
-    public const string ConnectionString = "Host=127.0.0.1;Port=5432;Database=pss;Username=pss;Password=pss";
-
     public int EmapiPort { get; } = FreePort();
     public int CoreApiPort { get; } = FreePort();
     public X509Certificate2 Ca { get; private set; }
     public Guid AgencyId { get; private set; }
     public long BasestationId { get; private set; }
     private long _caRowId;
-
-    private const string WebServerConfig =
-        "{\"publicAddresses\":[{\"url\":\"https://127.0.0.1:8444\",\"functions\":[\"DEVICE\",\"EMAPI\"]}],\"listenAddresses\":[{\"port\":8444,\"functions\":[\"EMAPI\"]}]}";
 
     public override async Task InitializeAsync()
     {
@@ -43,20 +38,6 @@ public class DeviceApiFixture : BoundaryFixture
             Ca = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1));
         }
 
-        // The first settings row is everyone's; made only when there is none. A local basestation
-        // likewise (configuration generation needs one).
-        await Sql(@"INSERT INTO settings (default_anonymous_link_expiry_time, web_server_config, agency_id, enable_mothballed_downloads,
-                      auto_file_export_mode, device_security_admin_password_hashed, firmware_auto_upgrade_enabled,
-                      firmware_vehicle_auto_upgrade_enabled, usb_transfer_config, version)
-                    SELECT 0, @p0, gen_random_uuid(), false, 0, 'pbkdf2:sha256:1000:c2FsdHNhbHQ=:aGFzaGhhc2g=', false, false, '{""enabled"":true}', 0
-                    WHERE NOT EXISTS (SELECT 1 FROM settings)", WebServerConfig);
-        // A row made by another test may lack what configuration generation, firmware and the key
-        // download read: only those empty columns are filled in.
-        await Sql(@"UPDATE settings SET web_server_config = COALESCE(web_server_config, @p0),
-                      device_security_admin_password_hashed = COALESCE(device_security_admin_password_hashed, 'pbkdf2:sha256:1000:c2FsdHNhbHQ=:aGFzaGhhc2g='),
-                      usb_transfer_config = COALESCE(usb_transfer_config, '{""enabled"":true}')
-                    WHERE id = (SELECT min(id) FROM settings)", WebServerConfig);
-        await Sql("INSERT INTO basestation (uuid, is_local, version) SELECT gen_random_uuid()::text, true, 0 WHERE NOT EXISTS (SELECT 1 FROM basestation WHERE is_local)");
         AgencyId = (Guid)await Sql("SELECT agency_id FROM settings ORDER BY id LIMIT 1");
         _caRowId = (long)await Sql("INSERT INTO certificate (certificate, created_date, expiry_date, private_key_id, version) VALUES (@p0, now(), now() + interval '1 year', 1, 0) RETURNING id", Ca.RawData);
         await Sql("INSERT INTO certificate_type_mapping (certificate_id, certificate_type) VALUES (@p0, 0)", _caRowId);
@@ -117,15 +98,6 @@ public class DeviceApiFixture : BoundaryFixture
     {
         BaseAddress = new Uri($"https://127.0.0.1:{CoreApiPort}/"), Timeout = TimeSpan.FromSeconds(20),
     };
-
-    public static async Task<object> Sql(string sql, params object[] parameters)
-    {
-        await using var connection = new NpgsqlConnection(ConnectionString);
-        await connection.OpenAsync();
-        await using var command = new NpgsqlCommand(sql, connection);
-        for (var i = 0; i < parameters.Length; i++) command.Parameters.AddWithValue("p" + i, parameters[i]);
-        return await command.ExecuteScalarAsync();
-    }
 
     private static int FreePort()
     {

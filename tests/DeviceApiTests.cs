@@ -233,18 +233,11 @@ public class DeviceApiTests
     public async Task AgencyPublicKeyZip_AndConnectionInfo_ComeFromTheStandIn()
     {
         var device = await (await TestDevice.CreateAsync(_fixture)).RegisteredAsync();
-        var usbConfig = (string)await DeviceApiFixture.Sql("SELECT usb_transfer_config FROM settings ORDER BY id LIMIT 1");
 
         var pubkey = await device.Client.GetAsync("api/AgencyCertificates/pubkey");
         var info = await Json(await device.Client.GetAsync("api/connection-info"));
 
         Assert.Equal(_fixture.Core.GridUri, info["gridUri"].Value<string>());
-        if (usbConfig == null || !usbConfig.Contains("true"))
-        {
-            // The shared settings row (not this test's) has USB transfer off: no key.
-            Assert.Equal(HttpStatusCode.NotFound, pubkey.StatusCode);
-            return;
-        }
         Assert.Equal("application/zip", pubkey.Content.Headers.ContentType?.MediaType);
         using var zip = new ZipArchive(await pubkey.Content.ReadAsStreamAsync());
         using var pem = new StreamReader(zip.GetEntry("elPublicKey.pem")!.Open());
@@ -269,27 +262,16 @@ public class DeviceApiTests
     }
 
     [Fact]
-    public async Task CoreApi_CertificateDownload_GivesTheTestModeCaChain()
+    public async Task CoreApi_CertificateDownload_HoldsTheDatabaseCa()
     {
-        await using var factory = new WebApplicationFactory<Program>().WithWebHostBuilder(builder =>
-        {
-            builder.UseSetting("Core:Host", "127.0.0.1");
-            builder.UseSetting("Core:Port", _fixture.Core.Port.ToString());
-            builder.UseSetting("Core:Password", "grid");
-            builder.UseSetting("test-mode", "true");
-        });
-        _ = factory.Server;
-        factory.Services.GetRequiredService<IApplicationErrorHandler>().HandleError = _ => { };
-        // The controller's services need the database that this instance's grid ACCEPT configures.
-        Assert.True(await PlayedDevice.WaitUntilAsync(() => factory.Services.GetRequiredService<DatabaseConfigurator>().DbContextOptions != null));
-
-        var response = await factory.CreateClient().GetAsync("https://localhost/api/Core/certificate/download");
+        using var client = _fixture.CoreApiClient();
+        var response = await client.GetAsync("api/Core/certificate/download");
 
         Assert.Equal(HttpStatusCode.OK, response.StatusCode);
         Assert.Equal("WGDeviceCA-chain.crt", response.Content.Headers.ContentDisposition?.FileName?.Trim('"'));
-        var chain = await response.Content.ReadAsStringAsync();
-        Assert.StartsWith("-----BEGIN CERTIFICATE-----", chain);
-        Assert.Contains("EMAPI-Test-CA", X509Certificate2.CreateFromPem(chain.Trim()).Subject);
+        var chain = new X509Certificate2Collection();
+        chain.ImportFromPem(await response.Content.ReadAsStringAsync());
+        Assert.Contains(chain, x => x.Thumbprint == _fixture.Ca.Thumbprint);
     }
 
     private static MultipartFormDataContent Form(byte[] bytes, string fileName) => new() { { new ByteArrayContent(bytes), "data", fileName } };

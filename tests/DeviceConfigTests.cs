@@ -93,9 +93,7 @@ public class DeviceConfigTests(BoundaryFixture fixture)
         var md5 = fixture.Services.GetRequiredService<GeneralSettings>().VehicleAdminPasswordMD5Hash;
         Assert.Contains($"<AdminPassword>{md5}</AdminPassword>", await GetXmlAsync(did, PasswordVersion.V1));
 
-        var hashed = (await ScalarAsync("SELECT device_security_admin_password_hashed FROM settings ORDER BY id LIMIT 1")) as string;
-        var parts = hashed?.Split(':');
-        if (parts?.Length != 5) return; // the shared settings row gives no V2 hash to compare with
+        var parts = ((string)await ScalarAsync("SELECT device_security_admin_password_hashed FROM settings ORDER BY id LIMIT 1")).Split(':');
         static string Hex(string b64) => Convert.ToHexString(Convert.FromBase64String(b64)).ToLowerInvariant();
         var v2 = await GetXmlAsync(did, PasswordVersion.V2);
         Assert.Contains($"<AdminPassword>{Hex(parts[3])}:{Hex(parts[4])}</AdminPassword>", v2);

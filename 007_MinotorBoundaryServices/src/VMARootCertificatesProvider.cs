@@ -38,8 +38,7 @@ public class VMARootCertificatesProvider : ITrustedCertificatesProvider
 
     public IList<string> GetEncodedCertificates()
     {
-        // Always empty; this provider exposes certificates only through GetCertificates.
-        return new List<string>();
+        return GetCertificates().Select(x => x.ExportCertificatePem()).ToList();
     }
 
     private static async Task<IList<X509Certificate2>> LoadCertificates(IServiceScopeFactory serviceScopeFactory)
