@@ -8,7 +8,6 @@ using Minotor.Boundary.Domain;
 using Minotor.Boundary.Domain.WG;
 using Minotor.Boundary.WG;
 using Newtonsoft.Json.Linq;
-using Npgsql;
 using Xunit;
 
 namespace Minotor.Boundary.Tests;
@@ -192,7 +191,7 @@ public class AgentTests
     }
 
     private Task<object> ScalarAsync(string sql, params (string Name, object Value)[] parameters) =>
-        AgentDevice.ScalarAsync(_fixture, sql, parameters);
+        BoundaryFixture.ScalarAsync(sql, parameters);
 }
 
 /// <summary>A WG device played by the test: its database row, its registration and its /checkin socket.</summary>
@@ -212,7 +211,7 @@ internal sealed class AgentDevice : IAsyncDisposable
     public static async Task<AgentDevice> ConnectAsync(BoundaryFixture fixture, long? operatorId = null, bool availableForCheckout = false)
     {
         var device = new AgentDevice();
-        await ScalarAsync(fixture, "INSERT INTO device (long_id, serial_number, deleted, device_type, firmware_auto_upgrade_enabled, "
+        await BoundaryFixture.ScalarAsync("INSERT INTO device (long_id, serial_number, deleted, device_type, firmware_auto_upgrade_enabled, "
             + "assignment_state, assigned_operator_id, version) VALUES (@did, @sn, 0, 17, false, 0, @op, 0)",
             ("did", device.Did), ("sn", device.Serial), ("op", (object)operatorId ?? DBNull.Value));
         var session = await fixture.Services.GetRequiredService<IDeviceSessionRegistry>()
@@ -259,15 +258,6 @@ internal sealed class AgentDevice : IAsyncDisposable
         await CloseAsync();
         _socket.Abort();
         _socket.Dispose();
-    }
-
-    public static async Task<object> ScalarAsync(BoundaryFixture fixture, string sql, params (string Name, object Value)[] parameters)
-    {
-        await using var connection = new NpgsqlConnection(fixture.Core.DatabaseConnectionString);
-        await connection.OpenAsync();
-        await using var command = new NpgsqlCommand(sql, connection);
-        foreach (var (name, value) in parameters) command.Parameters.AddWithValue(name, value);
-        return await command.ExecuteScalarAsync();
     }
 
     private async Task SendTextAsync(string text)

@@ -70,12 +70,17 @@ public class BoundaryFixture : IAsyncLifetime
     /// <summary>Starts Boundary on the in-memory test server.</summary>
     protected virtual void Start() => _ = Factory.Server;
 
-    public static async Task<object> Sql(string sql, params object[] parameters)
+    /// <summary>One scalar query on the database; the parameters are @p0, @p1, ….</summary>
+    public static Task<object> Sql(string sql, params object[] parameters) =>
+        ScalarAsync(sql, parameters.Select((value, i) => ("p" + i, value)).ToArray());
+
+    /// <summary>One scalar query on the database with named parameters.</summary>
+    public static async Task<object> ScalarAsync(string sql, params (string Name, object Value)[] parameters)
     {
         await using var connection = new NpgsqlConnection(ConnectionString);
         await connection.OpenAsync();
         await using var command = new NpgsqlCommand(sql, connection);
-        for (var i = 0; i < parameters.Length; i++) command.Parameters.AddWithValue("p" + i, parameters[i]);
+        foreach (var (name, value) in parameters) command.Parameters.AddWithValue(name, value);
         return await command.ExecuteScalarAsync();
     }
 

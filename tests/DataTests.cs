@@ -231,17 +231,8 @@ public class DataTests
         return roleId;
     }
 
-    private async Task<object> ScalarAsync(string sql, params (string Name, object Value)[] parameters)
-    {
-        await using var connection = new NpgsqlConnection(_fixture.Core.DatabaseConnectionString);
-        await connection.OpenAsync();
-        await using var command = new NpgsqlCommand(sql, connection);
-        foreach (var (name, value) in parameters)
-        {
-            command.Parameters.AddWithValue(name, value);
-        }
-        return await command.ExecuteScalarAsync();
-    }
+    private static Task<object> ScalarAsync(string sql, params (string Name, object Value)[] parameters) =>
+        BoundaryFixture.ScalarAsync(sql, parameters);
 
     private Task ExecuteAsync(string sql, params (string Name, object Value)[] parameters) => ScalarAsync(sql, parameters);
 }

@@ -4,7 +4,6 @@ using Minotor.Boundary.Domain;
 using Minotor.Boundary.Domain.WG;
 using Minotor.Boundary.Services.WG.Mutators;
 using Minotor.Boundary.WebAPI.Mutators;
-using Npgsql;
 using Xunit;
 
 namespace Minotor.Boundary.Tests;
@@ -142,12 +141,6 @@ public class DeviceConfigTests(BoundaryFixture fixture)
         return (did, tag);
     }
 
-    private async Task<object> ScalarAsync(string sql, params (string Name, object Value)[] parameters)
-    {
-        await using var connection = new NpgsqlConnection(fixture.Core.DatabaseConnectionString);
-        await connection.OpenAsync();
-        await using var command = new NpgsqlCommand(sql, connection);
-        foreach (var (name, value) in parameters) command.Parameters.AddWithValue(name, value);
-        return await command.ExecuteScalarAsync();
-    }
+    private static Task<object> ScalarAsync(string sql, params (string Name, object Value)[] parameters) =>
+        BoundaryFixture.ScalarAsync(sql, parameters);
 }
