@@ -33,7 +33,12 @@ public class BoundaryFixture : IAsyncLifetime
     /// </summary>
     public ConcurrentQueue<int> ExitCodes { get; } = new();
 
-    public virtual async Task InitializeAsync()
+    private static readonly Lazy<Task> Seeding = new(SeedOnceAsync);
+
+    /// <summary>The shared settings row and local basestation, made once for all fixtures.</summary>
+    public static Task SeedAsync() => Seeding.Value;
+
+    private static async Task SeedOnceAsync()
     {
         // The first settings row is everyone's; made only when there is none. A local basestation
         // likewise (configuration generation needs one).
@@ -49,6 +54,11 @@ public class BoundaryFixture : IAsyncLifetime
                       usb_transfer_config = COALESCE(usb_transfer_config, '{""enabled"":true}')
                     WHERE id = (SELECT min(id) FROM settings)", WebServerConfig);
         await Sql("INSERT INTO basestation (uuid, is_local, version) SELECT gen_random_uuid()::text, true, 0 WHERE NOT EXISTS (SELECT 1 FROM basestation WHERE is_local)");
+    }
+
+    public virtual async Task InitializeAsync()
+    {
+        await SeedAsync();
         (CoreServerApp, Core) = await CoreServerHost.StartAsync("--urls", "http://127.0.0.1:0", "--FeedPollSeconds=1");
         Factory = new WebApplicationFactory<Program>().WithWebHostBuilder(builder =>
         {

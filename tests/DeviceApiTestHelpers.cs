@@ -38,6 +38,7 @@ public class DeviceApiFixture : BoundaryFixture
             Ca = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1));
         }
 
+        await SeedAsync();
         AgencyId = (Guid)await Sql("SELECT agency_id FROM settings ORDER BY id LIMIT 1");
         _caRowId = (long)await Sql("INSERT INTO certificate (certificate, created_date, expiry_date, private_key_id, version) VALUES (@p0, now(), now() + interval '1 year', 1, 0) RETURNING id", Ca.RawData);
         await Sql("INSERT INTO certificate_type_mapping (certificate_id, certificate_type) VALUES (@p0, 0)", _caRowId);
