@@ -10,7 +10,6 @@ using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
 using Minotor.Boundary.Services;
 using Newtonsoft.Json.Linq;
-using Npgsql;
 using Xunit;
 
 namespace Minotor.Boundary.Tests;
