@@ -150,7 +150,7 @@ namespace Minotor.Boundary.Agent
 		{
 			// The path is built from the stored feed id. If CreateFeedAsync has not run, the id
 			// segment is empty.
-			return $"/api-feeds/{_feedId}/events/{eventId}";
+			return $"{FeedPath}/{_feedId}/events/{eventId}";
 		}
 
 		public async Task SubscribeAsync()

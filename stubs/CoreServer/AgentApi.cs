@@ -12,7 +12,7 @@ public static class AgentApi
         app.Use(async (context, next) =>
         {
             var state = context.RequestServices.GetRequiredService<CoreServerState>();
-            if (context.Request.Path.StartsWithSegments("/api") || context.Request.Path.Value!.StartsWith("/api-feeds/"))
+            if (context.Request.Path.StartsWithSegments("/api"))
             {
                 if (context.Request.Headers.Authorization.ToString() != state.Settings.AuthHeader)
                 {
@@ -57,7 +57,6 @@ public static class AgentApi
             return Results.Ok();
         });
 
-        app.MapGet("/api-feeds/{feedId}/events/{eventId:int}", PollFeedAsync);
         app.MapGet("/api/feeds/{feedId}/events/{eventId:int}", PollFeedAsync);
 
         app.MapPost("/api/external/status", async (HttpRequest request, CoreServerState state) =>
