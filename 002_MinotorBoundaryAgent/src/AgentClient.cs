@@ -224,9 +224,9 @@ namespace Minotor.Boundary.Agent
 		}
 
 		/// <summary>
-		/// Returns the content stream task together with its length. The response is deliberately
-		/// not disposed, because the stream must stay readable after this method returns, so
-		/// disposing it falls to whoever reads the stream.
+		/// Returns the content stream task together with its length. On success the response is
+		/// deliberately not disposed, because the stream must stay readable after this method
+		/// returns, so disposing it falls to whoever reads the stream.
 		/// </summary>
 		public async Task<(Task<Stream>, long)> GetFirmwareAsync(string imageId, string deviceDid, string subImageId = "file")
 		{
@@ -237,12 +237,14 @@ namespace Minotor.Boundary.Agent
 			var response = await _httpClient.SendAsync(request, HttpCompletionOption.ResponseHeadersRead);
 			if (!response.IsSuccessStatusCode)
 			{
+				response.Dispose();
 				throw new HttpResponseException(response.StatusCode, "Unable to download Firmware via Agent");
 			}
 			// The length is required by callers; a chunked response with no Content-Length is
 			// rejected rather than returned with an unknown size.
 			if (!response.Content.Headers.ContentLength.HasValue)
 			{
+				response.Dispose();
 				throw new HttpResponseException(HttpStatusCode.LengthRequired, "Content-Length header is missing");
 			}
 
