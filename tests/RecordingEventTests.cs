@@ -200,7 +200,7 @@ public class RecordingEventTests
     }
 
     [Fact]
-    public async Task CompleteEvent_WhenTheCoreServerNeverCompletesThePush_AnswersFailedAfterItsWait()
+    public async Task CompleteEvent_WhenTheCoreServerNeverCompletesThePush_AnswersFailedAfterItsWait_AndStopsAsking()
     {
         var (serial, did, client) = await _fixture.RegisterDeviceAsync();
         var (reid, bytes) = (NewReid(), Bytes(700));
@@ -213,8 +213,12 @@ public class RecordingEventTests
         var completed = await PostAsync(client, root + "/complete", null);
 
         Assert.Equal("Failed", completed.Body["data"]["status"].Value<string>());
-        Assert.True(Push(did, reid).CompleteCalls > 1);
+        var calls = Push(did, reid).CompleteCalls;
+        Assert.True(calls > 1);
         Assert.False(Push(did, reid).Completed);
+        // Its retries wait up to 10 s between calls: none comes after the answer.
+        await Task.Delay(TimeSpan.FromSeconds(8));
+        Assert.Equal(calls, Push(did, reid).CompleteCalls);
     }
 
     [Fact]

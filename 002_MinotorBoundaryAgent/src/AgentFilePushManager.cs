@@ -10,6 +10,7 @@ namespace Minotor.Boundary.Agent
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
+    using System.Threading;
     using System.Threading.Tasks;
 
     public class AgentFilePushManager : IAgentFilePushManager
@@ -440,7 +441,7 @@ namespace Minotor.Boundary.Agent
         {
             PushUploadFile eventUpload;
             var deviceLogger = this.GetDeviceLogger();
-            Func<Task> closeCall;
+            Func<CancellationToken, Task> closeCall;
             lock (this._pendingUploadsCache)
             {
                 eventUpload = this.GetEventUpload(recordingEventId);
@@ -488,7 +489,7 @@ namespace Minotor.Boundary.Agent
 
                 // The closure is built under the lock but only runs after the lock is released, so
                 // the network retries never hold the cache lock.
-                closeCall = async () =>
+                closeCall = async cancellationToken =>
                 {
                     // Backoff of 500ms initially, doubling on each failure up to a maximum of 10s
                     int backoff = 500;
@@ -500,7 +501,7 @@ namespace Minotor.Boundary.Agent
                         complete = closeResponse.Completed.GetValueOrDefault();
                         if (!complete)
                         {
-                            await Task.Delay(backoff);
+                            await Task.Delay(backoff, cancellationToken);
                             // The delays run 500, 1000, 2000, 4000, 8000 and then 10000 ms for
                             // every later attempt. Inside the 30 second limit that allows about
                             // seven retries.
@@ -511,12 +512,13 @@ namespace Minotor.Boundary.Agent
             }
 
             var success = false;
+            using var closeCancel = new CancellationTokenSource();
             try
             {
                 // WaitAsync ends the wait with a TimeoutException after PushCompleteTimeout
-                // seconds. The failure counter is cleared only when the completion loop reaches a
-                // completed response.
-                await closeCall().WaitAsync(TimeSpan.FromSeconds(PushCompleteTimeout));
+                // seconds, and the completion loop is then cancelled. The failure counter is
+                // cleared only when the completion loop reaches a completed response.
+                await closeCall(closeCancel.Token).WaitAsync(TimeSpan.FromSeconds(PushCompleteTimeout));
                 success = true;
 
                 // Only reset the failed-events counter if an event completes
@@ -524,6 +526,7 @@ namespace Minotor.Boundary.Agent
             }
             catch (TimeoutException timeout)
             {
+                closeCancel.Cancel();
                 deviceLogger.LogError(timeout, "{0}: failed to complete push within {1} seconds of completing all uploads", recordingEventId, PushCompleteTimeout);
             }
 
