@@ -222,6 +222,22 @@ public class RecordingEventTests
     }
 
     [Fact]
+    public async Task DeclareAsset_AfterTheCoreServerFailedTheFirstDeclaration_IsDeclared()
+    {
+        var (serial, did, client) = await _fixture.RegisterDeviceAsync();
+        var (reid, bytes) = (NewReid(), Bytes(400));
+        var created = await PostAsync(client, "api/RecordingEvents", CreateBody(serial, reid, ("k.mp4", bytes, null)));
+        var root = $"api/RecordingEvents/{created.Body["data"]["recordingEventId"]}";
+        // While the Core server does not know the push, it answers the declaration 404.
+        var key = did + "/" + reid.Replace(":", "-") + ".wge";
+        Assert.True(_fixture.Core.Pushes.TryRemove(key, out var push));
+        Assert.NotEqual(HttpStatusCode.Created, (await client.PostAsync(root + "/assets", Json(Asset("k.mp4", bytes)))).StatusCode);
+        _fixture.Core.Pushes[key] = push;
+
+        await DeclareAsync(client, root + "/assets", "k.mp4", bytes);
+    }
+
+    [Fact]
     public async Task UploadAsset_WithoutAFilePart_Answers400()
     {
         var (serial, _, client) = await _fixture.RegisterDeviceAsync();

@@ -176,10 +176,12 @@ namespace Minotor.Boundary.Agent
             // 🔴Lock all state changes against cache
             PushUploadFile eventUpload;
             PushUploadAsset assetUpload;
+            AssetUploadState previousState;
             lock (this._pendingUploadsCache)
             {
                 eventUpload = this.GetEventUpload(recordingEventId);
                 assetUpload = eventUpload.AddAsset(asset, stream);
+                previousState = assetUpload.UploadState;
 
                 // Creating is not listed, so an asset that is already being declared lands in the
                 // default branch and throws. This keeps two declarations of the same asset from
@@ -208,11 +210,24 @@ namespace Minotor.Boundary.Agent
             }
 
             var sanitisedReid = ConvertReidToVideomanagerFilename(eventUpload.Reid);
-            var response = await this._agentClient.AddAssetAsync(
-                eventUpload.DeviceLongId,
-                sanitisedReid,
-                assetUpload.CreateAgentModel(),
-                assetUpload.Digest);
+            ExternalAgentFilePushAddAssetResponseModel response;
+            try
+            {
+                response = await this._agentClient.AddAssetAsync(
+                    eventUpload.DeviceLongId,
+                    sanitisedReid,
+                    assetUpload.CreateAgentModel(),
+                    assetUpload.Digest);
+            }
+            catch (Exception)
+            {
+                // A failed server call leaves the asset as it was before, so it can be declared again.
+                lock (this._pendingUploadsCache)
+                {
+                    assetUpload.UploadState = previousState;
+                }
+                throw;
+            }
 
             // 🔴Lock our cache interaction again
             lock (this._pendingUploadsCache)
