@@ -180,6 +180,26 @@ public class AgentTests
         Assert.Equal(posts, core.Statuses.Count);
     }
 
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public async Task StatusPost_ThatFails_RegistersAgain_AndLaterStatusesArePosted(bool connectionDropped)
+    {
+        var core = _fixture.Core;
+        var manager = _fixture.Services.GetRequiredService<IAgentStatusManager>();
+        var device = new DeviceRegistration(new Device("AGF-" + Guid.NewGuid().ToString("N")[..12]), "did-" + Guid.NewGuid().ToString("N"));
+        await core.WaitForAsync(s => s.Feeds.Values.Any(polled => polled > 0), Wait);
+        var subscriptions = core.Subscriptions.Count;
+        if (connectionDropped) core.StatusAbortsToInject = 1;
+        else core.StatusFailuresToInject = 1;
+
+        manager.UpdateDeviceStatus(device, new PushUploadStatusModel(1, 100), false, 30);
+        Assert.True(await core.WaitForAsync(s => s.Subscriptions.Count > subscriptions, Wait), "no new registration and feed");
+        manager.UpdateDeviceStatus(device, new PushUploadStatusModel(1, 100), false, 31);
+
+        Assert.Equal(31, (int?)(await BatteryAsync(device.Did))?["percentage"]);
+    }
+
     private Task<JsonNode> BatteryAsync(string did) =>
         _fixture.Core.WaitForAsync(s => s.DeviceStatuses.TryGetValue(did, out var d) ? d["batteryStatus"] : null, Wait);
 

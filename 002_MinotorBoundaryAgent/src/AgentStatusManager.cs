@@ -559,8 +559,9 @@ namespace Minotor.Boundary.Agent
                 }
                 catch (Exception)
                 {
-                    // A network error or timeout must not leave _sending set, or no status is sent
-                    // again.
+                    // A network error or timeout tears down the client the same way, and must not
+                    // leave _sending set, or no status is sent again.
+                    ResetAgent();
                     lock (_sendMutex)
                     {
                         _sending = false;

@@ -65,6 +65,8 @@ public static class AgentApi
             if (body == null) return Results.BadRequest("no status body");
             if (Interlocked.Decrement(ref state.StatusFailuresToInject) >= 0) return Results.StatusCode(500);
             Interlocked.Exchange(ref state.StatusFailuresToInject, 0);
+            if (Interlocked.Decrement(ref state.StatusAbortsToInject) >= 0) { request.HttpContext.Abort(); return Results.Empty; }
+            Interlocked.Exchange(ref state.StatusAbortsToInject, 0);
             state.MergeStatus(body);
             return Results.Ok();
         });

@@ -126,6 +126,8 @@ public class CoreServerState
     public readonly ConcurrentDictionary<int, JsonNode> CommandResponses = new();
     /// <summary>That many next status posts are answered 500.</summary>
     public int StatusFailuresToInject;
+    /// <summary>That many next status posts have their connection dropped without an answer.</summary>
+    public int StatusAbortsToInject;
     /// <summary>"did/fileId" → push.</summary>
     public readonly ConcurrentDictionary<string, PushRecord> Pushes = new();
     internal readonly ConcurrentDictionary<string, (PushRecord Push, PushAsset Asset)> UploadTokens = new();
