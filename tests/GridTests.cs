@@ -78,6 +78,17 @@ public class GridTests : IClassFixture<GridFixture>
     }
 
     [Fact]
+    public async Task RegisterDevice_MessagesOver8KB_AreSentAndReceivedWhole()
+    {
+        var (serial, longId) = await InsertDeviceAsync(new string('S', 9000));
+        var grid = _fixture.Services.GetRequiredService<IGridClient>();
+
+        var registration = await grid.RegisterDeviceAsync(new Device(serial) { DeviceType = DeviceType.v700 });
+
+        Assert.Equal(longId, registration.Did);
+    }
+
+    [Fact]
     public async Task GridClosedThenGone_ReconnectsThenExitsWithTheGridErrorCode()
     {
         // Without an authHeader the agent does not start, so only the grid can end the program here.
@@ -158,10 +169,10 @@ public class GridTests : IClassFixture<GridFixture>
         return new[] { (byte)name.Length }.Concat(name).Concat(Encoding.UTF8.GetBytes(json)).ToArray();
     }
 
-    private async Task<(string Serial, string LongId)> InsertDeviceAsync()
+    private async Task<(string Serial, string LongId)> InsertDeviceAsync(string serialPrefix = "GRID-")
     {
         var suffix = Guid.NewGuid().ToString("N");
-        var (serial, longId) = ("GRID-" + suffix, "grid-did-" + suffix);
+        var (serial, longId) = (serialPrefix + suffix, "grid-did-" + suffix);
         await using var connection = new NpgsqlConnection(_fixture.Core.DatabaseConnectionString);
         await connection.OpenAsync();
         await using var command = new NpgsqlCommand(
