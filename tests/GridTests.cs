@@ -89,6 +89,19 @@ public class GridTests : IClassFixture<GridFixture>
     }
 
     [Fact]
+    public async Task Stop_ClosesTheGridWithoutReconnecting()
+    {
+        await using var f = new GridFixture();
+        await f.InitializeAsync();
+
+        await f.Factory.DisposeAsync();
+        await Task.Delay(1000);
+
+        Assert.Empty(f.ExitCodes);
+        Assert.DoesNotContain(f.Log, l => l.StartsWith(typeof(GridClient).FullName) && l.Contains("reconnect"));
+    }
+
+    [Fact]
     public async Task GridClosedThenGone_ReconnectsThenExitsWithTheGridErrorCode()
     {
         // Without an authHeader the agent does not start, so only the grid can end the program here.

@@ -88,12 +88,12 @@ namespace Minotor.Boundary.Clients
                 return Task.CompletedTask;
             }
 
+            _ready = false;
+            _connected = false;
             return _clientWebSocket.CloseAsync(WebSocketCloseStatus.NormalClosure, string.Empty, CancellationToken.None)
                 .ContinueWith(_ =>
                 {
                     _clientWebSocket.Dispose();
-                    _ready = false;
-                    _connected = false;
                     _clientWebSocket = null;
                 });
         }
@@ -491,7 +491,10 @@ namespace Minotor.Boundary.Clients
                 }
                 catch (Exception ex)
                 {
-                    HandlePollingException(clientWebSocket, ex, lastKeepAliveReceivedOn);
+                    if (_connected)
+                    {
+                        HandlePollingException(clientWebSocket, ex, lastKeepAliveReceivedOn);
+                    }
                 }
             }
         }
