@@ -189,8 +189,9 @@ namespace Minotor.Boundary.Clients
                 if (null != _clientWebSocket && _clientWebSocket.State == WebSocketState.Open)
                 {
                     await _clientWebSocket.CloseAsync(WebSocketCloseStatus.NormalClosure, "Reconnecting", token);
-                    _clientWebSocket.Dispose();
                 }
+
+                _clientWebSocket?.Dispose();
 
                 _connected = false;
                 _ready = false;
@@ -316,9 +317,10 @@ namespace Minotor.Boundary.Clients
             where T : DeviceSpecificMessageBase
         {
             MessageQueueWrapper messageQueue = _messageQueues[messageType];
+            IClientWebSocket clientWebSocket = _clientWebSocket;
             Task.Run(() =>
             {
-                while (_connected && !cancellationToken.IsCancellationRequested)
+                while (_connected && clientWebSocket == _clientWebSocket && !cancellationToken.IsCancellationRequested)
                 {
                     bool hasMessage;
                     lock (messageQueue.Lock)
@@ -396,6 +398,7 @@ namespace Minotor.Boundary.Clients
             {
                 waitHandle.WaitOne(_messageResponseTimeout);
                 handlers.Remove(serialNumber, out var _);
+                waitHandle.Dispose();
                 return message;
             });
         }
