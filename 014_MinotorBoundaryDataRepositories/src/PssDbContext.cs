@@ -90,7 +90,7 @@ namespace Minotor.Boundary.Data.Repositories
             entityTypeBuilder
                 .HasMany(x => x.Roles)
                 .WithOne()
-                .HasForeignKey(x => x.RoleId);
+                .HasForeignKey(x => x.UserId);
 
             // One-to-one with no foreign key named here; ConfigureOfficerPreferencesRecord makes
             // UserId the key of officer_preferences, so each user has at most one preferences row.
