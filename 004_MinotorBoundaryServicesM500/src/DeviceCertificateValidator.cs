@@ -37,7 +37,8 @@ public class DeviceCertificateValidator : ICertificateValidator
     {
         // A caller-supplied chain has its policy overwritten here, so any policy it carried is
         // lost.
-        chain = chain ?? new X509Chain();
+        using var ownChain = chain == null ? new X509Chain() : null;
+        chain = chain ?? ownChain;
         chain.ChainPolicy = BuildChainPolicy();
         
         // Build returns false for any chain status problem, including an untrusted root or a wrong

@@ -37,9 +37,10 @@ public class DeviceCertificateValidator : ICertificateValidator
 
     public bool IsValid(X509Certificate2 certificate, X509Chain chain = null)
     {
+        using var ownChain = chain == null ? new X509Chain() : null;
         if (chain == null)
         {
-            chain = new X509Chain();
+            chain = ownChain;
         }
 
         // Any policy already on a caller's chain is replaced, so every chain is checked the same
