@@ -27,7 +27,7 @@ public class FirmwareDetails
     }
 
     public void UpdateUri(string host, int? port, string firmwareId) =>
-        Uri = $"https://{host}:{port}/api/firmware/{firmwareId}/download";
+        Uri = $"https://{host}{(port is null ? "" : $":{port}")}/api/firmware/{firmwareId}/download";
 
     public Guid Id {get; }
     public DeviceType DeviceType { get; }
