@@ -24,8 +24,8 @@ public class AssignmentInfoResolver : IAssignmentInfoResolver
     public async Task<RoamingProfiles?> FindRoamingProfilesAsync(AssignmentInfoBase assignmentInfo)
     {
         // The scope is created per call so the repository factory and logger are resolved fresh
-        // for each lookup.
-        var serviceScope = _serviceScopeFactory.CreateScope();
+        // for each lookup, and disposed with them when the lookup ends.
+        using var serviceScope = _serviceScopeFactory.CreateScope();
 
         var logger = serviceScope.ServiceProvider.GetService<IDeviceLogger<AssignmentInfoResolver>>();
         var entityRepositoryFactory = serviceScope.ServiceProvider.GetService<EntityRepositoryFactory>();
