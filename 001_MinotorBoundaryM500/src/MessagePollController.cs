@@ -55,15 +55,17 @@ namespace Minotor.Boundary.M500
             // One token per connection; cancelling it stops both the recurrent loop and any
             // pending receive.
             var cancellationTokenSource = new CancellationTokenSource();
+            Task<string> pendingReceive = null;
             return RecurrentTask.RunAsync(async () =>
             {
                 try
                 {
                     // A receive longer than _pongTimeout raises TimeoutException instead of
-                    // blocking the loop.
-                    string content = await AsyncUtils.RunWithTimeout(
-                        webSocketSession.ReceiveTextAsync(cancellationTokenSource.Token),
-                        _pongTimeout);
+                    // blocking the loop; it stays pending and the next iteration awaits it again,
+                    // since a socket takes one receive at a time.
+                    pendingReceive ??= webSocketSession.ReceiveTextAsync(cancellationTokenSource.Token);
+                    string content = await AsyncUtils.RunWithTimeout(pendingReceive, _pongTimeout);
+                    pendingReceive = null;
                     if (pingPongHandler.CanHandle(content))
                     {
                         // A failure inside the ping/pong continuation is logged and rethrown, then
@@ -125,8 +127,9 @@ namespace Minotor.Boundary.M500
                 }
                 catch (Exception ex)
                 {
-                    // Other errors are logged only and the loop keeps polling.
+                    // Other errors are logged only and the loop keeps polling with a new receive.
                     _logger.LogError(ex, $"Error occurred: {ex.Message}");
+                    pendingReceive = null;
                 }
             }, TimeSpan.FromMilliseconds(_pollTimeout), cancellationTokenSource.Token);
         }
