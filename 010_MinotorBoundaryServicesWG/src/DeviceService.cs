@@ -266,6 +266,9 @@ public class DeviceService : IDeviceService
 
         // A null microphone list becomes an empty list, so the status manager never receives null.
         _agentStatusManager.UpdateCameras(registration, cameras, microphones ?? new List<DeviceMicrophone>(), deviceStatistics);
+        // A location sent with the cameras updates the device's location as its own post does.
+        if (deviceGeoLocation != null)
+            _agentStatusManager.UpdateGeoLocation(registration, deviceGeoLocation.Value);
 
         return Task.CompletedTask;
     }
