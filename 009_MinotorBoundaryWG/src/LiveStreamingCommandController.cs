@@ -31,14 +31,15 @@ namespace Minotor.Boundary.WG
             // AutoReset is off so expiry fires once per Start; Process stops it when the device
             // answers first.
             _timer = new Timer(expiryTimeout) { AutoReset = false };
-            // Subscribed once; expiry answers whatever command is pending at the time.
-            _timer.Elapsed += (_, __) =>
+            // Subscribed once; expiry answers the command pending when it fires.
+            _timer.Elapsed += (_, e) =>
             {
                 // The timer fires on a thread-pool thread, so the lock keeps it from racing a
-                // Process call that stops the timer too late.
+                // Process call that stops the timer too late; an expiry signalled before the
+                // pending command was cached belongs to the answered one and is ignored.
                 lock (_rootSync)
                 {
-                    if (_pendingData != null)
+                    if (_pendingData != null && e.SignalTime.ToUniversalTime() >= _pendingData.Value.timestamp)
                     {
                         _logger.LogError($"Live Streaming command '{_pendingData.Value.command.Type}' has expired");
 
