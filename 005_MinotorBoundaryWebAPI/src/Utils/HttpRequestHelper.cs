@@ -56,6 +56,12 @@ namespace Minotor.Boundary.WebAPI.Utils
             Stream stream = null;
             while (section != null)
             {
+                // This API is for receiving a single file only - prevent arbitrary length
+                if (fileName != null)
+                {
+                    throw new BadHttpRequestException("Request contains multiple sections");
+                }
+
                 // A section whose disposition cannot be parsed is skipped without setting a file
                 // name.
                 if (ContentDispositionHeaderValue.TryParse(section.ContentDisposition, out var contentDisposition))
@@ -65,16 +71,12 @@ namespace Minotor.Boundary.WebAPI.Utils
                         throw new BadHttpRequestException("Request does not specify content disposition");
                     }
 
-                    // Only FileName is read here, so a part that names its file through
-                    // FileNameStar alone passes the check above but leaves fileName null.
-                    fileName = contentDisposition.FileName.Value;
-                    // The stream belongs to the section and is read from the request body, so
-                    // callers must consume it before the body is read again.
-                    stream = section.Body;
-
-                    // Reading the next section would drain this one, so the first file is
-                    // returned as soon as it is found.
-                    break;
+                    // FileNameStar names the file when FileName is absent, as the check above allows.
+                    fileName = contentDisposition.FileName.Value ?? contentDisposition.FileNameStar.Value;
+                    // Reading the next section drains this one, so its body is buffered first.
+                    stream = new FileBufferingReadStream(section.Body, DefaultBufferSize);
+                    await stream.DrainAsync(request.HttpContext.RequestAborted);
+                    stream.Position = 0;
                 }
 
                 section = await reader.ReadNextSectionAsync();
@@ -116,7 +118,7 @@ namespace Minotor.Boundary.WebAPI.Utils
                         throw new BadHttpRequestException("Request does not specify content disposition");
                     }
 
-                    yield return (contentDisposition.FileName.Value, section.Body);
+                    yield return (contentDisposition.FileName.Value ?? contentDisposition.FileNameStar.Value, section.Body);
                 }
 
                 section = await reader.ReadNextSectionAsync();
