@@ -24,12 +24,12 @@ namespace Minotor.Boundary.WebAPI.Mutators
         protected virtual void Init()
         {
             CreateMap<DateTime, string>()
-                .ConstructUsing(src => src.ToString(DefaultDateTimeFormat));
+                .ConstructUsing(src => src.ToString(DefaultDateTimeFormat, CultureInfo.InvariantCulture));
 
             // Parsing uses the invariant culture, so it does not vary with the server's regional
-            // settings.
+            // settings, and keeps a time given in UTC (or with an offset) in UTC.
             CreateMap<string, DateTime>()
-                .ConstructUsing(src => DateTime.Parse(src, CultureInfo.InvariantCulture));
+                .ConstructUsing(src => DateTime.Parse(src, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal));
         }
     }
 }
