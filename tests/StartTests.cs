@@ -1,4 +1,8 @@
 using System.Net;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+using Minotor.Boundary.Services;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -22,6 +26,20 @@ public class StartTests
         Assert.Equal(HttpStatusCode.OK, response.StatusCode);
         var time = JObject.Parse(await response.Content.ReadAsStringAsync())["time"].Value<DateTime>();
         Assert.InRange(DateTime.UtcNow - time.ToUniversalTime(), TimeSpan.Zero, TimeSpan.FromMinutes(1));
+    }
+
+    [Fact]
+    public async Task TestModeWithALoggingDirectory_LogsAtTheGivenLevel()
+    {
+        await using var factory = _fixture.Factory.WithWebHostBuilder(builder =>
+        {
+            builder.UseSetting("logging", Path.GetTempPath());
+            builder.UseSetting("test-mode", "true");
+            builder.UseSetting("log-level", "Debug");
+        });
+        factory.Services.GetRequiredService<IApplicationErrorHandler>().HandleError = _ => { };
+
+        Assert.True(factory.Services.GetRequiredService<ILogger<StartTests>>().IsEnabled(LogLevel.Debug));
     }
 
     [Fact]
