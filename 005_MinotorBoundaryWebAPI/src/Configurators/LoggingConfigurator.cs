@@ -29,7 +29,7 @@ namespace Minotor.Boundary.WebAPI.Configurators
             
             var testMode = builder.Configuration.GetValue<bool>("test-mode", false);
 
-            builder.Host.UseSerilog((ctx, lc) =>
+            builder.Host.UseSerilog((ctx, services, lc) =>
             {
                 var logDirectory = builder.Configuration.GetValue<string>("logging");
                 // Without a "logging" directory, Serilog is configured entirely from
@@ -55,9 +55,8 @@ namespace Minotor.Boundary.WebAPI.Configurators
                     // to the rolling file.
                     lc.WriteTo.Console(LogEventLevel.Error, "[{Timestamp:HH:mm:ss} {Level:u3}] {Message:lj}{NewLine}{Exception}");
 
-                    // Building a separate service provider here creates a second container, so
-                    // singletons resolved from it are not the ones the app itself will use.
-                    var configuration = builder.Services.BuildServiceProvider().GetRequiredService<Configuration.Configuration>();
+                    // Taken from the application's own container, so no second one is built.
+                    var configuration = services.GetRequiredService<Configuration.Configuration>();
 
                     if (configuration.JsonLoggingEnabled)
                     {
