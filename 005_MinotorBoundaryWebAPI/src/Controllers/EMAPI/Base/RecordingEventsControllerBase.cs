@@ -209,7 +209,7 @@ public abstract class RecordingEventsControllerBase : ControllerBase
     {
         // The enumerator reads the request body in order, so each part must be consumed before
         // moving to the next.
-        var fileStreamsEnumerator = _httpRequestParser.GetMultipartFileStreams(Request).GetAsyncEnumerator();
+        await using var fileStreamsEnumerator = _httpRequestParser.GetMultipartFileStreams(Request).GetAsyncEnumerator();
         var fileExists = await fileStreamsEnumerator.MoveNextAsync();
         if (!fileExists)
         {
