@@ -30,7 +30,7 @@ namespace Minotor.Boundary.WebAPI.Filters
             return typeof(Controllers.M500.ControllerBase).IsAssignableFrom(controllerType);
         }
 
-        protected override (IActionResult ActionResult, string Message) HandleException(Exception exception, Type controllerType)
+        protected override (IActionResult actionResult, string logMessage) HandleException(Exception exception, Type controllerType)
         {
             ObjectResult actionResult;
             string errorMessage;
