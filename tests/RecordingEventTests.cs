@@ -229,7 +229,7 @@ public class RecordingEventTests
         var created = await PostAsync(client, "api/RecordingEvents", CreateBody(serial, reid, ("k.mp4", bytes, null)));
         var root = $"api/RecordingEvents/{created.Body["data"]["recordingEventId"]}";
         // While the Core server does not know the push, it answers the declaration 404.
-        var key = did + "/" + reid.Replace(":", "-") + ".wge";
+        var key = PushKey(did, reid);
         Assert.True(_fixture.Core.Pushes.TryRemove(key, out var push));
         Assert.NotEqual(HttpStatusCode.Created, (await client.PostAsync(root + "/assets", Json(Asset("k.mp4", bytes)))).StatusCode);
         _fixture.Core.Pushes[key] = push;
@@ -255,7 +255,9 @@ public class RecordingEventTests
         Assert.Equal("Started", (await GetAsync(client, $"{root}/assets/{asset}/status")).Body["data"]["status"].Value<string>());
     }
 
-    private PushRecord Push(string did, string reid) => _fixture.Core.Pushes[did + "/" + reid.Replace(":", "-") + ".wge"];
+    private PushRecord Push(string did, string reid) => _fixture.Core.Pushes[PushKey(did, reid)];
+
+    private static string PushKey(string did, string reid) => did + "/" + reid.Replace(":", "-") + ".wge";
 
     private static string NewReid() => "WG:" + Guid.NewGuid().ToString("N");
 
