@@ -64,7 +64,7 @@ namespace Minotor.Boundary.Agent
             IApplicationErrorHandler errorHandler)
         {
             _logger = logger;
-            _agentId = "boundary-service-core";
+            _agentId = AgentClient.AgentId;
             _agentClient = agentClient;
             _feedProcessorFactory = feedProcessorFactory;
             _deviceSessionRegistry = deviceSessionRegistry;
