@@ -127,7 +127,7 @@ namespace Minotor.Boundary.Agent
         /// </summary>
         public ExternalAgentFileModel BuildCreateFileRequest()
         {
-            var createFileRequest = new ExternalAgentFileModel
+            return new ExternalAgentFileModel
             {
                 DeviceFile = AgentFilePushManager.ConvertReidToVideomanagerFilename(Reid),
                 ImportFile = AgentFilePushManager.ConvertReidToVideomanagerFilename(Reid),
@@ -140,8 +140,6 @@ namespace Minotor.Boundary.Agent
                 RecordingUuid = RecordingEventId.ToString(),
                 ContainsBookmarks = Bookmarks is { Count: > 0 }
             };
-
-            return createFileRequest;
         }
 
         public Dictionary<string, DigestModel> BuildDigestMap()
@@ -193,9 +191,7 @@ namespace Minotor.Boundary.Agent
 
         public ExternalAgentFileElementModel CreateAgentModel()
         {
-            var element = new ExternalAgentFileElementModel(VideomanagerId, VideomanagerId, Size);
-
-            return element;
+            return new ExternalAgentFileElementModel(VideomanagerId, VideomanagerId, Size);
         }
 
         /// <summary>
