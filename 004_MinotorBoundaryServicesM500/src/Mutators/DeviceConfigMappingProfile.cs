@@ -11,7 +11,7 @@ using AudioSettings = Minotor.Boundary.Domain.M500.Configuration.RecordingProper
 using BackseatOccupantDetection = Minotor.Boundary.Domain.M500.Configuration.BackseatOccupantDetection;
 using DistanceUnitTypes = Minotor.Boundary.DeviceConfig.DeviceProfileM500Config.DistanceUnitTypes;
 using EthernetConfiguration = Minotor.Boundary.Domain.M500.Configuration.EthernetConfiguration;
-using FrontCamera = Minotor.Boundary.DeviceConfig.DeviceProfileM500Config.Camera;
+using DeviceProfileCamera = Minotor.Boundary.DeviceConfig.DeviceProfileM500Config.Camera;
 using MicRecording = Minotor.Boundary.DeviceConfig.DeviceProfileM500Config.MicRecording;
 using ShowPlateDetections = Minotor.Boundary.DeviceConfig.DeviceProfileM500Config.ShowPlateDetections;
 using Stream = Minotor.Boundary.Domain.M500.Configuration.RecordingProperties.CameraStream;
@@ -454,7 +454,7 @@ namespace Minotor.Boundary.Services.M500.Mutators
                     // The keys are the camera names the recorder expects. Null cameras are
                     // dropped, so the array holds only the configured cameras, in the order front,
                     // frontWide, cabin, rear.
-                    var cameras = new Dictionary<string, FrontCamera>
+                    var cameras = new Dictionary<string, DeviceProfileCamera>
                         {
                             {
                                 "front",
