@@ -1,7 +1,7 @@
 namespace Minotor.Boundary.Services.M500;
 
 /// <summary>
-/// Status values reported by a device; UpdateDeviceStatusAsync below only logs and does not store
+/// Status values reported by a device; DeviceService.UpdateDeviceStatusAsync only logs and does not store
 /// them.
 /// </summary>
 public class DeviceStatus
