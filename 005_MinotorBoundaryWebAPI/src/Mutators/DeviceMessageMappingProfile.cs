@@ -155,10 +155,10 @@ namespace Minotor.Boundary.WebAPI.Mutators
 
             // The read order must match the write order of the flags; reordering these calls
             // shifts every later offset.
-            var (vehicleUuid, vehicleBytesRead) = ParseUuid(entityFlags, AssignmentEntityFlags.DefaultOwner, savedAssignmentInfo, convertedBytes);
-            convertedBytes = vehicleBytesRead;
-            var (userUuid, userBytesRead) = ParseUuid(entityFlags, AssignmentEntityFlags.AssignedOperator, savedAssignmentInfo, convertedBytes);
-            convertedBytes = userBytesRead;
+            var (defaultOwnerUuid, defaultOwnerBytesRead) = ParseUuid(entityFlags, AssignmentEntityFlags.DefaultOwner, savedAssignmentInfo, convertedBytes);
+            convertedBytes = defaultOwnerBytesRead;
+            var (assignedOperatorUuid, assignedOperatorBytesRead) = ParseUuid(entityFlags, AssignmentEntityFlags.AssignedOperator, savedAssignmentInfo, convertedBytes);
+            convertedBytes = assignedOperatorBytesRead;
             var (deviceProfileUuid, devProfileBytesRead) = ParseUuid(entityFlags, AssignmentEntityFlags.DeviceProfile, savedAssignmentInfo, convertedBytes);
             convertedBytes = devProfileBytesRead;
 
@@ -166,10 +166,10 @@ namespace Minotor.Boundary.WebAPI.Mutators
             if (!deviceProfileUuid.HasValue || deviceProfileUuid.Equals(Guid.Empty))
                 throw new DataIntegrityException("Device Profile UUID is missing from AssignmentInfo.");
 
-            var (teamUuid, teamBytesRead) = ParseUuid(entityFlags, AssignmentEntityFlags.VehicleNetworkProfile, savedAssignmentInfo, convertedBytes);
-            convertedBytes = teamBytesRead;
-            var (positionUuid, positionBytesRead) = ParseUuid(entityFlags, AssignmentEntityFlags.WifiProfile, savedAssignmentInfo, convertedBytes);
-            convertedBytes = positionBytesRead;
+            var (vehicleNetworkProfileUuid, vehicleNetworkProfileBytesRead) = ParseUuid(entityFlags, AssignmentEntityFlags.VehicleNetworkProfile, savedAssignmentInfo, convertedBytes);
+            convertedBytes = vehicleNetworkProfileBytesRead;
+            var (wifiProfileUuid, wifiProfileBytesRead) = ParseUuid(entityFlags, AssignmentEntityFlags.WifiProfile, savedAssignmentInfo, convertedBytes);
+            convertedBytes = wifiProfileBytesRead;
             var vehicleAssociationChangedTime = new DateTime(0);
 
             try
@@ -184,7 +184,7 @@ namespace Minotor.Boundary.WebAPI.Mutators
                 _logger.LogDebug("Using default date for vehicleAssociationChangedTime due to parsing failure: " + ex.Message);
             }
 
-            return _assignmentInfoBuilder.Build(deviceType, state, deviceProfileUuid.Value, vehicleAssociationChangedTime, vehicleUuid, userUuid, teamUuid, positionUuid);
+            return _assignmentInfoBuilder.Build(deviceType, state, deviceProfileUuid.Value, vehicleAssociationChangedTime, defaultOwnerUuid, assignedOperatorUuid, vehicleNetworkProfileUuid, wifiProfileUuid);
         }
 
         /// <summary>
