@@ -57,9 +57,9 @@ namespace Minotor.Boundary.WebAPI.Services
             var entity = await _deviceService.GetDeviceConfiguration(agencyId, deviceId, passwordVersion);
             // The converted stream is handed to FileStreamResult, which disposes it after the
             // response is written.
-            var deviceConfigurationBytes = _messageMutator.ConvertWGDeviceConfigurationToStream(entity);
+            var deviceConfigurationStream = _messageMutator.ConvertWGDeviceConfigurationToStream(entity);
 
-            return new FileStreamResult(deviceConfigurationBytes, "application/octet-stream")
+            return new FileStreamResult(deviceConfigurationStream, "application/octet-stream")
             {
                 FileDownloadName = ConfigurationFilename
             };
