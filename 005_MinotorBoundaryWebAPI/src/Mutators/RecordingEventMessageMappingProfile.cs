@@ -65,8 +65,8 @@ namespace Minotor.Boundary.WebAPI.Mutators
             // Bookmarks and Snapshots are ignored so AutoMapper's member mapping does not
             // overwrite the values assigned inside ConstructUsing.
             CreateMap<CreateRecordingEventRequestModel, RecordingEvent>()
-                .ForMember(opt => opt.Bookmarks, opt => opt.Ignore())
-                .ForMember(opt => opt.Snapshots, opt => opt.Ignore())
+                .ForMember(dest => dest.Bookmarks, opt => opt.Ignore())
+                .ForMember(dest => dest.Snapshots, opt => opt.Ignore())
                 .ConstructUsing((src, ctx) =>
                 {
                     // DeviceGuid is optional and stays null when absent. DeviceId and OfficerId
@@ -132,7 +132,7 @@ namespace Minotor.Boundary.WebAPI.Mutators
             // Only the identifier, Reid and streams are returned. The identifier is written as
             // text through Guid.ToString, in the default hyphenated form.
             CreateMap<RecordingEvent, CreateRecordingEventResponseModel>()
-                .ForMember(opt => opt.Streams, opt => opt.Ignore())
+                .ForMember(dest => dest.Streams, opt => opt.Ignore())
                 .ConstructUsing((src, ctx) =>
                 {
                     var model = new CreateRecordingEventResponseModel()
