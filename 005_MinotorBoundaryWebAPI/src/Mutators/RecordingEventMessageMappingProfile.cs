@@ -31,15 +31,13 @@ namespace Minotor.Boundary.WebAPI.Mutators
                 .ConstructUsing((src, ctx) =>
                 {
                     // Null Assets stays null. Each stream's assets go through the AssetModel map.
-                    var model = new RecordingEventStream(
+                    return new RecordingEventStream(
                             src.Name,
                             src.StreamNumber,
                             src.SizeInBytes)
                     {
                         Assets = src.Assets?.Select(x => ctx.Mapper.Map<RecordingEventAsset>(x)).ToArray()
                     };
-
-                    return model;
                 });
 
             CreateMap<RecordingEventTagModel, RecordingEventTag>()
