@@ -25,7 +25,7 @@ namespace Minotor.Boundary.WebAPI.Controllers.M500
         protected string SerialNumber => User?.Claims.FirstOrDefault(x => x.Type == ClaimTypes.SerialNumber)?.Value;
 
         protected Guid AgencyId => Guid.Parse(Request.Headers["X-WG-Tenant-Id"]);
-        protected string ApiVersion => (string)Request.Query["api-version"];
+        protected string ApiVersion => Request.Query["api-version"];
 
         protected ControllerBase(IJsonSerializer jsonSerializer)
         {

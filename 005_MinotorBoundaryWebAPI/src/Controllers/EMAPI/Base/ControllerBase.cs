@@ -25,9 +25,9 @@ public abstract class ControllerBase : Microsoft.AspNetCore.Mvc.ControllerBase
     /// Throws when the tenant header is absent or not a GUID, so every action that reads it fails
     /// before calling the service.
     /// </summary>
-    protected Guid AgencyId => Guid.Parse((string) Request.Headers["X-WG-Tenant-Id"]);
+    protected Guid AgencyId => Guid.Parse(Request.Headers["X-WG-Tenant-Id"]);
 
-    protected string ApiVersion => (string) Request.Query["api-version"];
+    protected string ApiVersion => Request.Query["api-version"];
 
     protected ControllerBase(IJsonSerializer jsonSerializer)
     {
