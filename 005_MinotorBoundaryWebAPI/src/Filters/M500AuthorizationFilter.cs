@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Security.Claims;
 using Minotor.Boundary.Services;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Filters;
@@ -36,7 +37,7 @@ namespace Minotor.Boundary.WebAPI.Filters
             // Single throws when the serial-number claim is missing or occurs twice, so such a
             // request fails here and is not just forbidden.
             var serial = context.HttpContext.User.Claims
-                .Single(x => x.Type == "http://schemas.microsoft.com/ws/2008/06/identity/claims/serialnumber").Value;
+                .Single(x => x.Type == ClaimTypes.SerialNumber).Value;
 
             // The second argument is null, so only the serial is used for the lookup.
             var authorized = _deviceSessionRegistry.HasDeviceSession(serial, null);

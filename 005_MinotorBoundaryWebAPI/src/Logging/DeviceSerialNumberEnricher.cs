@@ -12,11 +12,6 @@ namespace Minotor.Boundary.WebAPI.Logging
     /// </summary>
     public class DeviceSerialNumberEnricher : ILogEventEnricher
     {
-        /// <summary>
-        /// The same value as ClaimTypes.SerialNumber.
-        /// </summary>
-        private const string SerialNumberClaimType = "http://schemas.microsoft.com/ws/2008/06/identity/claims/serialnumber";
-
         private const string DeviceSerialNumberPropertyName = "DeviceSerialNumber";
 
         private readonly IHttpContextAccessor _contextAccessor;
@@ -56,7 +51,7 @@ namespace Minotor.Boundary.WebAPI.Logging
             if (context == null)
                 return null;
 
-            var serialClaim = context.User.Claims.FirstOrDefault(x => x.Type == SerialNumberClaimType);
+            var serialClaim = context.User.Claims.FirstOrDefault(x => x.Type == ClaimTypes.SerialNumber);
             return serialClaim?.Value;
         }
     }
