@@ -10,6 +10,7 @@ using Minotor.Boundary.Services.WG;
 using Minotor.Boundary.Validation;
 using Minotor.Boundary.WebAPI.Binders;
 using Minotor.Boundary.WebAPI.Filters;
+using Minotor.Boundary.WebAPI.HealthChecks;
 using Minotor.Boundary.WebAPI.Infrastructure;
 using Minotor.Boundary.WebAPI.Models;
 using Minotor.Boundary.WG;
@@ -142,7 +143,7 @@ namespace Minotor.Boundary.WebAPI.Configurators
         public static IApplicationBuilder ConfigureHealthCheck(this WebApplication app)
         {
             // Configure the HTTP request pipeline.
-            app.UseHealthChecks("/health", new HealthCheckOptions()
+            app.UseHealthChecks(BasicHealthCheck.Route, new HealthCheckOptions()
             {
                 ResponseWriter = async (context, _) =>
                 {
