@@ -36,10 +36,10 @@ namespace Minotor.Boundary.WebAPI.Controllers.EMAPI.V1
             [FromQuery] string deviceSubType = "default")
         {
             // Uses PasswordVersion.V1; the V2 controller differs only in this value.
-            var officersDetailsAsync = await _officerConfigurationProvider
+            var officersDetails = await _officerConfigurationProvider
                 .GetOfficersDetailsAsync(AgencyId, deviceConfigurationId, deviceSubType, PasswordVersion.V1);
             
-            return ResponseWithData<OfficerDetailsModel[]>.Success(officersDetailsAsync);
+            return ResponseWithData<OfficerDetailsModel[]>.Success(officersDetails);
         }
     }
 }

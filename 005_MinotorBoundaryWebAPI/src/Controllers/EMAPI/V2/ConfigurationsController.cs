@@ -37,10 +37,10 @@ namespace Minotor.Boundary.WebAPI.Controllers.EMAPI.V2
         {
             // Identical to the V1 controller except for PasswordVersion.V2, which is the only
             // difference callers of the two versions see.
-            var officersDetailsAsync = await _officerConfigurationProvider
+            var officersDetails = await _officerConfigurationProvider
                 .GetOfficersDetailsAsync(AgencyId, deviceConfigurationId, deviceSubType, PasswordVersion.V2);
             
-            return ResponseWithData<OfficerDetailsModel[]>.Success(officersDetailsAsync);
+            return ResponseWithData<OfficerDetailsModel[]>.Success(officersDetails);
         }
     }
 }
