@@ -54,9 +54,9 @@ public class OfficersController : ControllerBase
 
         // The preferences are taken as the raw request body text, with no model binding, and
         // stored as given.
-        var description = await HttpRequestHelper.GetRawBodyStringAsync(Request);
+        var preferences = await HttpRequestHelper.GetRawBodyStringAsync(Request);
         
-        await _officerService.UpdatePreferencesAsync(officerId, deviceType, deviceSubType, description);
+        await _officerService.UpdatePreferencesAsync(officerId, deviceType, deviceSubType, preferences);
 
         return BaseResponse.Success();
     }
