@@ -51,15 +51,13 @@ public static class ApiBehaviorOptionsConfigurator
 
             // A new request id is generated for each response, so it does not match any id the
             // caller sent.
-            var result = new BadRequestObjectResult(new
+            return new BadRequestObjectResult(new
             {
                 RequestId = Guid.NewGuid().ToString("D"),
                 Status = Status.Failure,
                 Code = 400,
                 Errors = errors
             });
-
-            return result;
         };
         
         return options;
