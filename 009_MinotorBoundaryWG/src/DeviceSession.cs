@@ -25,7 +25,7 @@ namespace Minotor.Boundary.WG
             DeviceRegistration = deviceRegistration;
             LiveStreamingCommandController = liveStreamingCommandController;
             RatfCreateCommandController = ratfCreateCommandController;
-            RatfCommandController = ratfIntervalsCommandController;
+            RatfIntervalsCommandController = ratfIntervalsCommandController;
             _logger = logger;
         }
 
@@ -78,7 +78,7 @@ namespace Minotor.Boundary.WG
 
         public IRatfCreateCommandController RatfCreateCommandController { get; }
 
-        public IRatfIntervalsCommandController RatfCommandController { get; }
+        public IRatfIntervalsCommandController RatfIntervalsCommandController { get; }
 
         /// <summary>
         /// Closes current device session gracefully and disposes corresponding WebSocketSession

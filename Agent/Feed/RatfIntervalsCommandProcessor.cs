@@ -25,7 +25,7 @@ public class RatfIntervalsCommandProcessor : ExternalAgentCommandProcessorWithDe
     protected override Task ProcessWithDeviceSessionAsync(ExternalAgentCommandModel command, DeviceSession deviceSession, Action<ExternalAgentCommandResponseModel> onResponse)
     {
         // Cached before the send so the device reply can find this command's callback.
-        deviceSession.RatfCommandController.Cache(command, onResponse);
+        deviceSession.RatfIntervalsCommandController.Cache(command, onResponse);
 
         try
         {

@@ -31,7 +31,7 @@ namespace Minotor.Boundary.WG.MessageHandlers
                     .ToList())
                 .ToList();
 
-            deviceSession.RatfCommandController.Process(new ExternalAgentRatfCommandResponseModel(intervals, null));
+            deviceSession.RatfIntervalsCommandController.Process(new ExternalAgentRatfCommandResponseModel(intervals, null));
 
             return Task.CompletedTask;
         }
