@@ -87,8 +87,7 @@ namespace Minotor.Boundary.WG
         public async Task<string> ReceiveTextAsync(CancellationToken cancellationToken)
         {
             var data = await ReceiveDataAsync(cancellationToken);
-            var result = Encoding.UTF8.GetString(data);
-            return result;
+            return Encoding.UTF8.GetString(data);
         }
 
         public async Task SendTextAsync(string value, CancellationToken cancellationToken)
@@ -97,8 +96,7 @@ namespace Minotor.Boundary.WG
         public async Task<T> ReceiveMessageAsync<T>(CancellationToken cancellationToken) where T : BaseDeviceMessage
         {
             var value = await ReceiveTextAsync(cancellationToken);
-            var result = _jsonSerializer.Deserialize<T>(value);
-            return result;
+            return _jsonSerializer.Deserialize<T>(value);
         }
 
         public async Task SendMessageAsync<TData>(DeviceCommandMessage<TData> message, CancellationToken cancellationToken) where TData : DeviceCommandData
