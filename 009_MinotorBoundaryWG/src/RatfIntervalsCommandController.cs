@@ -9,7 +9,7 @@ namespace Minotor.Boundary.WG
         public const int DefaultExpiryTimeout = 8;
 
         private readonly int _expiryTimeout;
-        private (ExternalAgentCommandModel, Action<ExternalAgentCommandResponseModel>, DateTime)? _pendingData;
+        private (ExternalAgentCommandModel command, Action<ExternalAgentCommandResponseModel> onResponse, DateTime timestamp)? _pendingData;
         private readonly object _rootSync = new object();
 
         public RatfIntervalsCommandController(int expiryTimeout = DefaultExpiryTimeout)
@@ -25,7 +25,7 @@ namespace Minotor.Boundary.WG
                 if (_pendingData.HasValue)
                 {
                     throw new RatfException(
-                        $"Failed to cache command {command.Type}: Unprocessed pending command {_pendingData.Value.Item1.Type}");
+                        $"Failed to cache command {command.Type}: Unprocessed pending command {_pendingData.Value.command.Type}");
                 }
 
                 _pendingData = (command, onResponse, DateTime.UtcNow);
@@ -42,19 +42,19 @@ namespace Minotor.Boundary.WG
                     throw new RatfException("No command pending processing defined");
                 }
 
-                var response = ExternalAgentCommandResponseModel.GetSuccess(_pendingData.Value.Item1.Id!.Value);
+                var response = ExternalAgentCommandResponseModel.GetSuccess(_pendingData.Value.command.Id!.Value);
                 response.Ratf = model;
-                _pendingData.Value.Item2.Invoke(response);
+                _pendingData.Value.onResponse.Invoke(response);
                 _pendingData = null;
             }
         }
 
         private void EvictIfExpired()
         {
-            if (_pendingData.HasValue && DateTime.UtcNow.Subtract(_pendingData.Value.Item3).TotalMilliseconds > (_expiryTimeout * 1000))
+            if (_pendingData.HasValue && DateTime.UtcNow.Subtract(_pendingData.Value.timestamp).TotalMilliseconds > (_expiryTimeout * 1000))
             {
-                var command = _pendingData.Value.Item1;
-                _pendingData.Value.Item2.Invoke(ExternalAgentCommandResponseModel.GetFailure(command.Id!.Value,
+                var command = _pendingData.Value.command;
+                _pendingData.Value.onResponse.Invoke(ExternalAgentCommandResponseModel.GetFailure(command.Id!.Value,
                     new ErrorModel { ErrorKey = "errorRatfTimeout", ErrorArgs = new string[] { command.Type.ToString() } }));
                 _pendingData = null;
             }
