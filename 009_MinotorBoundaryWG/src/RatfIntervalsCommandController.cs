@@ -32,7 +32,7 @@ namespace Minotor.Boundary.WG
             }
         }
 
-        public void Process(ExternalAgentRatfCommandResponseModel? model = null)
+        public void Process(ExternalAgentRatfCommandResponseModel? ratf = null)
         {
             lock (_rootSync)
             {
@@ -43,7 +43,7 @@ namespace Minotor.Boundary.WG
                 }
 
                 var response = ExternalAgentCommandResponseModel.GetSuccess(_pendingData.Value.command.Id!.Value);
-                response.Ratf = model;
+                response.Ratf = ratf;
                 _pendingData.Value.onResponse.Invoke(response);
                 _pendingData = null;
             }
