@@ -7,7 +7,7 @@ namespace Minotor.Boundary.WG
 {
     public class PingPongHandler : IPingPongHandler
     {
-        public const int DefaultPingTimeout = 15*1000; // in milliseconds
+        public const int DefaultPingInterval = 15*1000; // in milliseconds
         public const string PingMessage = "pingu";
         public const string PongMessage = "pongo";
 
@@ -20,15 +20,15 @@ namespace Minotor.Boundary.WG
         private readonly IWebSocketSession _session;
         private readonly ILogger<PingPongHandler> _logger;
         private readonly int _keepAliveTimeout;
-        private readonly int _pingTimeout;
+        private readonly int _pingInterval;
         private TaskCompletionSource? _pong;
 
-        public PingPongHandler(IWebSocketSession session, ILogger<PingPongHandler> logger, int keepAliveTimeout, int pingTimeout = DefaultPingTimeout)
+        public PingPongHandler(IWebSocketSession session, ILogger<PingPongHandler> logger, int keepAliveTimeout, int pingInterval = DefaultPingInterval)
         {
             _session = session;
             _logger = logger;
             _keepAliveTimeout = keepAliveTimeout;
-            _pingTimeout = pingTimeout;
+            _pingInterval = pingInterval;
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace Minotor.Boundary.WG
                 if (completed != pong.Task)
                     throw new TimeoutException($"Device ping/pong timed out. Last ping time: {LastPingTime}");
                 // wait here so pingu won't overload
-                await Task.Delay(_pingTimeout, cancellationToken);
+                await Task.Delay(_pingInterval, cancellationToken);
             }
         }
 
