@@ -138,8 +138,8 @@ public class V700ConfigMappingProfile : Profile
         network.Lte = new LteConfiguration
                       {
                           RoamingEnable = sourceProfile.LteEnableRoaming,
-                          ConnectForLocation = sourceProfile.LteEnableLocationReporting ? "Auto" : "None",
-                          ConnectForStreaming = sourceProfile.LteEnableStreaming ? "Auto" : "None",
+                          ConnectForLocation = sourceProfile.LteEnableLocationReporting ? BwcCommonConfigMappingProfileHelper.Auto : BwcCommonConfigMappingProfileHelper.None,
+                          ConnectForStreaming = sourceProfile.LteEnableStreaming ? BwcCommonConfigMappingProfileHelper.Auto : BwcCommonConfigMappingProfileHelper.None,
                           ConnectForUpload = sourceProfile.LteEnableUploadMode.ToString (),
                           EventTypesToUpload = sourceProfile.LteUploadEventType.ToString (),
                       };
@@ -151,7 +151,7 @@ public class V700ConfigMappingProfile : Profile
                                {
                                    APN = new ApnsConfiguration.ApnConfiguration
                                          {
-                                             Type = "Internet",
+                                             Type = BwcCommonConfigMappingProfileHelper.DefaultApnType,
                                              AccessPointName = sourceProfile.CustomLteApn,
                                              AuthenticationType = sourceProfile.CustomLteAuthType switch
                                                                   {
