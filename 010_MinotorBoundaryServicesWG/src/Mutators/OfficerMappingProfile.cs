@@ -46,20 +46,20 @@ namespace Minotor.Boundary.Services.WG.Mutators
                 });
         }
 
-        private static OfficerDetails CreateOfficerDetails(Guid id, string name, (string, string) username) =>
-            new(id, name, username.Item1, username.Item2);
+        private static OfficerDetails CreateOfficerDetails(Guid id, string name, (string, string) names) =>
+            new(id, name, names.Item1, names.Item2);
 
-        private static Officer CreateOfficer(Guid id, string name, (string, string) username) =>
-            new(id, username.Item1, username.Item2, name, null);
+        private static Officer CreateOfficer(Guid id, string name, (string, string) names) =>
+            new(id, names.Item1, names.Item2, name, null);
 
         /// <summary>
         /// Uses the first and last space-separated words, so "Ann Marie Smith" gives ("Ann",
         /// "Smith") and "Cher" gives ("Cher", "Cher"). An empty name or a trailing space yields
         /// empty parts.
         /// </summary>
-        private static (string FirstName, string LastName) Split(string username)
+        private static (string FirstName, string LastName) Split(string displayName)
         {
-            var names = username.Split(" ", StringSplitOptions.None);
+            var names = displayName.Split(" ", StringSplitOptions.None);
             return new(names[0], names[names.Length - 1]);
         }
     }
