@@ -150,9 +150,9 @@ namespace Minotor.Boundary.Services.WG.Mutators
                         Cameras = cameras
                             .Select(entry =>
                             {
-                                var deviceProfileIpCamera = entry.Value;
+                                var deviceCamera = entry.Value;
 
-                                return VehicleConfigMappingProfileHelper.CreateCamera(entry, deviceProfileIpCamera, ctx.Mapper);
+                                return VehicleConfigMappingProfileHelper.CreateCamera(entry, deviceCamera, ctx.Mapper);
                             })
                             .ToArray(),
                         IpCameras = vehicleNetworkProfile?.IpCameras?
