@@ -114,14 +114,14 @@ public class V700ConfigMappingProfile : Profile
             .ForMember (dest => dest.Preferences, opt => opt.Ignore ())
             .ConstructUsing ((src, ctx) =>
             {
-                var config = new V700Officer
-                             {
-                                 Guid = src.Id,
-                                 CurrentOfficer = true,
-                                 Preferences = ctx.Mapper.Map<OfficerPrefsBwcConfig> (src.BwcPreferences),
-                             };
+                var officer = new V700Officer
+                              {
+                                  Guid = src.Id,
+                                  CurrentOfficer = true,
+                                  Preferences = ctx.Mapper.Map<OfficerPrefsBwcConfig> (src.BwcPreferences),
+                              };
 
-                return config;
+                return officer;
             });
     }
 
