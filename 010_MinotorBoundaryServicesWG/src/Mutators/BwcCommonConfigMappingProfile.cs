@@ -4,7 +4,6 @@ using Minotor.Boundary.Domain.WG.Configuration;
 using Minotor.Boundary.Domain.WG.Configuration.Bodyworn;
 using Minotor.Boundary.Domain.WG.Configuration.Recording;
 using static Minotor.Boundary.Domain.WG.Configuration.Recording.RecordingProperties;
-using DeviceConfigMappingProfiles = Minotor.Boundary.DeviceConfig;
 using DomainInternalConfig = Minotor.Boundary.Domain.WG.Configuration;
 using DeviceConfigEnums = Minotor.Boundary.DeviceConfig.Enums;
 using DeviceConfigHelpers = Minotor.Boundary.DeviceConfig.Helpers;
@@ -29,7 +28,7 @@ namespace Minotor.Boundary.Services.WG.Mutators
         private void Init()
         {
 			//MAPPING FOR OTHER PROPERTIES--------------------
-			CreateMap<DeviceConfigMappingProfiles.WifiHotspot, WiFiHotspot>()
+			CreateMap<DeviceConfig.WifiHotspot, WiFiHotspot>()
                 .ForMember(dest => dest.FriendlyName, opt => opt.MapFrom(src => src.SSID));
 
 			// Client maps to Activist; any other value, including an undefined cast, throws rather
@@ -44,7 +43,7 @@ namespace Minotor.Boundary.Services.WG.Mutators
 
 			// Built by hand because the camera settings come from flat watermark and lens fields
 			// on the source, not from a nested object.
-			CreateMap<DeviceConfigMappingProfiles.Bodyworn.BwcCommonProfileConfig, VideoSettings>()
+			CreateMap<DeviceConfig.Bodyworn.BwcCommonProfileConfig, VideoSettings>()
 				.ConstructUsing((src, ctx) =>
 				{
 					var videoSettings = new VideoSettings()
@@ -79,7 +78,7 @@ namespace Minotor.Boundary.Services.WG.Mutators
 					return videoSettings;
 				});
 
-			CreateMap<DeviceConfigMappingProfiles.Bodyworn.BwcCommonProfileConfig, SmartPhoneSettings>()
+			CreateMap<DeviceConfig.Bodyworn.BwcCommonProfileConfig, SmartPhoneSettings>()
 				.ForMember(dest => dest.SecurityEnabled, opt => opt.MapFrom(src => src.SCSecurityEnabled))
 				.ForMember(dest => dest.MobileSecurityEnabled, opt => opt.MapFrom(src => src.SCMobileSecurityEnabled))
 				.ForMember(dest => dest.SCAdminPassword, opt => opt.MapFrom((src, dest, _, ctx) => DeviceConfigHelpers.PasswordFieldSelector.SelectPasswordField(ctx, src.SCAdminPassword, src.SCAdminPasswordV2)))

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using AutoMapper;
-using DeviceConfigMappingProfile = Minotor.Boundary.DeviceConfig;
 using DomainInternalConfig = Minotor.Boundary.Domain.WG.Configuration;
 
 namespace Minotor.Boundary.Services.WG.Mutators
@@ -21,7 +20,7 @@ namespace Minotor.Boundary.Services.WG.Mutators
 		/// Backend server and DNS come from the network settings, the Wi-Fi options from the
 		/// profile. The caller sets BackendServerAuthentication again afterwards.
 		/// </summary>
-		internal static void UpdateCommonNetworkProperties(DomainInternalConfig.Bodyworn.BwcCommonNetworkConfiguration network, DeviceConfigMappingProfile.Bodyworn.BwcCommonProfileConfig profile, IRuntimeMapper mapper, DeviceConfigMappingProfile.Bodyworn.BwcCommonNetworkSettings settings, DeviceConfigMappingProfile.CertificateSecurityConfig certificateSecurityConfig)
+		internal static void UpdateCommonNetworkProperties(DomainInternalConfig.Bodyworn.BwcCommonNetworkConfiguration network, DeviceConfig.Bodyworn.BwcCommonProfileConfig profile, IRuntimeMapper mapper, DeviceConfig.Bodyworn.BwcCommonNetworkSettings settings, DeviceConfig.CertificateSecurityConfig certificateSecurityConfig)
 		{
 			DeviceConfigMappingProfileHelper.Update(network, settings);
 
@@ -35,20 +34,20 @@ namespace Minotor.Boundary.Services.WG.Mutators
 			};
 			network.WiFiHotspots = new DomainInternalConfig.WiFiHotspotsConfiguration
 			{
-				Hotspots = (settings.WiFiHotspots ?? new List<DeviceConfigMappingProfile.WifiHotspot>())
+				Hotspots = (settings.WiFiHotspots ?? new List<DeviceConfig.WifiHotspot>())
 					.Select(x => mapper.Map<DomainInternalConfig.WiFiHotspot>(x))
 					.ToArray()
 			};
 			network.BackendServerAuthentication = mapper.Map<DomainInternalConfig.BackendServerAuthentication>(certificateSecurityConfig);
 		}
 
-		internal static void UpdateCommonOfficerNetworkProperties(DomainInternalConfig.OfficerNetwork officerNetwork, DeviceConfigMappingProfile.Bodyworn.BwcCommonProfileConfig deviceConfig)
+		internal static void UpdateCommonOfficerNetworkProperties(DomainInternalConfig.OfficerNetwork officerNetwork, DeviceConfig.Bodyworn.BwcCommonProfileConfig deviceConfig)
 		{
 			officerNetwork.SmartControlEnabled = deviceConfig.SmartControlEnabled;
 			officerNetwork.RadioCollaboration = deviceConfig.APXRadioIntegration;
 		}
 
-		internal static void UpdateCommonRecordingProperties(DeviceConfigMappingProfile.Bodyworn.BwcCommonProfileConfig src, ResolutionContext ctx, DomainInternalConfig.Bodyworn.BwcCommonRecordingProperties dest)
+		internal static void UpdateCommonRecordingProperties(DeviceConfig.Bodyworn.BwcCommonProfileConfig src, ResolutionContext ctx, DomainInternalConfig.Bodyworn.BwcCommonRecordingProperties dest)
 		{
 			dest.RecordStartConfirmation = src.CameraStartConfirmation;
 			// Hold times are sent as seconds with an "s" suffix, so 3 becomes "3s".
