@@ -14,7 +14,7 @@ using System.Linq;
 using M500RecordingProperties=Minotor.Boundary.Domain.WG.Configuration.Vehicles.M500.M500RecordingProperties;
 using M500Configuration=Minotor.Boundary.Domain.WG.Configuration.Vehicles.M500.M500Configuration;
 using M500SystemInfo=Minotor.Boundary.Domain.WG.Configuration.Vehicles.M500.M500SystemInfo;
-using AutoStartStopTriggerSettings=Minotor.Boundary.Domain.WG.Configuration.Vehicles.M500.M500AutoStartStopTriggerSettings;
+using M500AutoStartStopTriggerSettings=Minotor.Boundary.Domain.WG.Configuration.Vehicles.M500.M500AutoStartStopTriggerSettings;
 using IpCameraDeviceProfile=Minotor.Boundary.DeviceConfig.IpCamera;
 using IpCameraDomain=Minotor.Boundary.Domain.WG.Configuration.Recording.RecordingProperties.IpCamera;
 using BackendServerAuthenticationDomain=Minotor.Boundary.Domain.WG.Configuration.BackendServerAuthentication;
@@ -121,7 +121,7 @@ namespace Minotor.Boundary.Services.WG.Mutators
 
                     // A fresh trigger object replaces whatever the recording map produced, so
                     // triggers come only from the calls below.
-                    mappedConfigModel.RecordingProperties.AutoStartStopTriggers = new AutoStartStopTriggerSettings();
+                    mappedConfigModel.RecordingProperties.AutoStartStopTriggers = new M500AutoStartStopTriggerSettings();
 
                     mappedConfigModel.RecordingProperties.AutoStartStopTriggers
                         .UpdateRecordingPropertiesAutoStartStopTriggers(deviceProfile);
