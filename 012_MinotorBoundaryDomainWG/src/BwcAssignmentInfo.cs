@@ -54,9 +54,9 @@ public class BwcAssignmentInfo : AssignmentInfoBase
     protected override IList<(AssignmentEntityFlags, Guid?)> GetEntityIds() =>
         new List<(AssignmentEntityFlags, Guid?)>
         {
-            (AssignmentEntityFlags.Basestation, BasestationUuid)!,
-            (AssignmentEntityFlags.AssignedOperator, AssignedOperatorUuid)!,
-            (AssignmentEntityFlags.DeviceProfile, DeviceProfileUuid)!,
-            (AssignmentEntityFlags.WifiProfile, WifiProfileUuid)!
+            (AssignmentEntityFlags.Basestation, BasestationUuid),
+            (AssignmentEntityFlags.AssignedOperator, AssignedOperatorUuid),
+            (AssignmentEntityFlags.DeviceProfile, DeviceProfileUuid),
+            (AssignmentEntityFlags.WifiProfile, WifiProfileUuid)
         };
 }

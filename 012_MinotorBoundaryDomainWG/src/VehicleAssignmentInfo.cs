@@ -60,10 +60,10 @@ public class VehicleAssignmentInfo : AssignmentInfoBase
     protected override IList<(AssignmentEntityFlags, Guid?)> GetEntityIds() =>
         new List<(AssignmentEntityFlags, Guid?)>
         {
-            (AssignmentEntityFlags.Basestation, BasestationUuid)!,
-            (AssignmentEntityFlags.DefaultOwner, DefaultOwnerUuid)!,
-            (AssignmentEntityFlags.AssignedOperator, AssignedOperatorUuid)!,
-            (AssignmentEntityFlags.DeviceProfile, DeviceProfileUuid)!,
-            (AssignmentEntityFlags.VehicleNetworkProfile, VehicleNetworkProfileUuid)!
+            (AssignmentEntityFlags.Basestation, BasestationUuid),
+            (AssignmentEntityFlags.DefaultOwner, DefaultOwnerUuid),
+            (AssignmentEntityFlags.AssignedOperator, AssignedOperatorUuid),
+            (AssignmentEntityFlags.DeviceProfile, DeviceProfileUuid),
+            (AssignmentEntityFlags.VehicleNetworkProfile, VehicleNetworkProfileUuid)
         };
 }
