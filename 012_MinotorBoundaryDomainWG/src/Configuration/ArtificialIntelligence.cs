@@ -24,10 +24,10 @@ namespace Minotor.Boundary.Domain.WG.Configuration
         /// </summary>
         [XmlElement]
         public string DisplayALPRBoundingBoxes { get; set; } = null!;
-        };
+    }
 
-        public class BackseatOccupantDetection
-        {
+    public class BackseatOccupantDetection
+    {
         [XmlElement]
         public string CabinCameraAutoOn { get; set; } = null!;
 
