@@ -47,7 +47,7 @@ public class PublicUriBuilder(
             return new UriBuilder(
                     UriUtils.ConvertToWebsocketSchema(baseUri.Scheme),
                     baseUri.Host,
-                    (int)baseUri.Port,
+                    baseUri.Port,
                     baseUri.AbsolutePath,
                     baseUri.Query
                 )
