@@ -128,16 +128,16 @@ namespace Minotor.Boundary.DeviceConfig.Mutators
         private static WebServerConfig.ListenAddress GetListenAddress(
             WebServerConfig webServerConfig, string function)
         {
-            var eMapiEndpoint = webServerConfig.ListenAddresses.FirstOrDefault(
+            var listenAddress = webServerConfig.ListenAddresses.FirstOrDefault(
                 x => x.Functions.Contains(function));
 
-            if (eMapiEndpoint == null)
+            if (listenAddress == null)
             {
                 throw new DataIntegrityException(
                     $"Web server config has no {function} Listen address URL");
             }
 
-            return eMapiEndpoint;
+            return listenAddress;
         }
     }
 }
