@@ -73,16 +73,16 @@ namespace Minotor.Boundary.DeviceConfig.Helpers
         /// </summary>
         private static string GetHexStringFromBase64(string data)
         {
-            byte[] saltValue;
+            byte[] bytes;
             try
             {
-                saltValue = Convert.FromBase64String(data);
+                bytes = Convert.FromBase64String(data);
             }
             catch (FormatException ex)
             {
                 throw new ArgumentException("Invalid base64 encoding in passwordV2.", ex);
             }
-            return Convert.ToHexString(saltValue).ToLowerInvariant();
+            return Convert.ToHexString(bytes).ToLowerInvariant();
         }
     }
 }
