@@ -14,8 +14,6 @@ public class NetworkSettingsBuilderFactory(IServiceScopeFactory serviceScopeFact
     /// </summary>
     public virtual INetworkSettingsBuilder Create(DeviceProfileConfiguration configuration)
     {
-        _ = configuration.WGConfig;
-
         // Each call makes a new scope, so scoped builders are never shared between calls.
         var scope = serviceScopeFactory.CreateScope();
 
