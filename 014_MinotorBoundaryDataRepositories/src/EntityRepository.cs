@@ -67,8 +67,7 @@ public class EntityRepository<T> : IEntityRepository<T> where T : RecordBase
         {
             _context.Entry(stale).State = EntityState.Detached;
         }
-        var result = Task.FromResult(_entities.Update(entity).Entity);
-        return result;
+        return Task.FromResult(_entities.Update(entity).Entity);
     }
 
     public async Task DeleteAsync(long id)
