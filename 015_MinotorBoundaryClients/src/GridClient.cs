@@ -309,7 +309,7 @@ namespace Minotor.Boundary.Clients
                 case DeviceType.v300:
                     return BoundaryRegisterDeviceType.BWC;
                 default:
-                    return (BoundaryRegisterDeviceType?)null;
+                    return null;
             }
         }
 
