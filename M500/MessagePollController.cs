@@ -15,7 +15,7 @@ namespace Minotor.Boundary.M500
         /// <summary>
         /// With a delay of 0 the next receive starts as soon as the previous iteration ends.
         /// </summary>
-        public const int DefaultPollTimeout = 0;
+        public const int DefaultPollInterval = 0;
         /// <summary>
         /// The receive timeout equals the default ping delay, so an idle link times out about every
         /// 15 s before the ping age is checked.
@@ -27,7 +27,7 @@ namespace Minotor.Boundary.M500
 
         private readonly IJsonSerializer _jsonSerializer;
         private readonly ILogger<MessagePollController> _logger;
-        private readonly int _pollTimeout;
+        private readonly int _pollInterval;
         private readonly int _pongTimeout;
 
         public MessagePollController(
@@ -35,14 +35,14 @@ namespace Minotor.Boundary.M500
             IDeviceSessionFailureHandler deviceSessionFailureHandler,
             IJsonSerializer jsonSerializer,
             ILogger<MessagePollController> logger,
-            int pollTimeout = DefaultPollTimeout,
+            int pollInterval = DefaultPollInterval,
             int pongTimeout = DefaultPongTimeout)
         {
             _messageHandlerFactory = messageHandlerFactory;
             _deviceSessionFailureHandler = deviceSessionFailureHandler;
             _jsonSerializer = jsonSerializer;
             _logger = logger;
-            _pollTimeout = pollTimeout;
+            _pollInterval = pollInterval;
             _pongTimeout = pongTimeout;
         }
 
@@ -131,7 +131,7 @@ namespace Minotor.Boundary.M500
                     _logger.LogError(ex, $"Error occurred: {ex.Message}");
                     pendingReceive = null;
                 }
-            }, TimeSpan.FromMilliseconds(_pollTimeout), cancellationTokenSource.Token);
+            }, TimeSpan.FromMilliseconds(_pollInterval), cancellationTokenSource.Token);
         }
 
         private async Task CancelDeviceSessionAsync(DeviceSession deviceSession, CancellationTokenSource cancellationTokenSource)
