@@ -5,7 +5,7 @@ namespace Minotor.Boundary.Domain.M500.Configuration;
 public class LteConfiguration
 {
     /// <summary>
-    /// Nullable, so a null value leaves the element out of the XML.
+    /// Nullable with no ShouldSerialize method, so null is written as a nil element, not left out.
     /// </summary>
     [XmlElement]
     public bool? RoamingEnable { get; set; }

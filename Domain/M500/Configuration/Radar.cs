@@ -5,7 +5,7 @@ namespace Minotor.Boundary.Domain.M500.Configuration;
 public class Radar
 {
     /// <summary>
-    /// Written as a "Type" element, and left out when null.
+    /// Written as a "Type" element, with xsi:nil when null.
     /// </summary>
     [XmlElement("Type")]
     public int? RadarType { get; set; }
