@@ -144,9 +144,9 @@ namespace Minotor.Boundary.WebAPI.Mutators
             // or flag bits pass through unchanged.
             var state = (DeviceAssignmentState)Enum.ToObject(typeof(DeviceAssignmentState), BitConverter.ToInt16(savedAssignmentInfo.Slice(1, 2)));
             var entityFlags = (AssignmentEntityFlags)Enum.ToObject(typeof(AssignmentEntityFlags), BitConverter.ToInt16(savedAssignmentInfo.Slice(3, 2)));
-            var convertedBytes = 5;
-            var (basestationUuid, bytesRead) = ParseUuid(entityFlags, AssignmentEntityFlags.Basestation, savedAssignmentInfo, convertedBytes);
-            convertedBytes = bytesRead;
+            var offset = 5;
+            var (basestationUuid, bytesRead) = ParseUuid(entityFlags, AssignmentEntityFlags.Basestation, savedAssignmentInfo, offset);
+            offset = bytesRead;
 
             // A basestation identifier is required; without it the whole assignment is treated as
             // damaged.
@@ -155,21 +155,21 @@ namespace Minotor.Boundary.WebAPI.Mutators
 
             // The read order must match the write order of the flags; reordering these calls
             // shifts every later offset.
-            var (defaultOwnerUuid, defaultOwnerBytesRead) = ParseUuid(entityFlags, AssignmentEntityFlags.DefaultOwner, savedAssignmentInfo, convertedBytes);
-            convertedBytes = defaultOwnerBytesRead;
-            var (assignedOperatorUuid, assignedOperatorBytesRead) = ParseUuid(entityFlags, AssignmentEntityFlags.AssignedOperator, savedAssignmentInfo, convertedBytes);
-            convertedBytes = assignedOperatorBytesRead;
-            var (deviceProfileUuid, devProfileBytesRead) = ParseUuid(entityFlags, AssignmentEntityFlags.DeviceProfile, savedAssignmentInfo, convertedBytes);
-            convertedBytes = devProfileBytesRead;
+            var (defaultOwnerUuid, defaultOwnerBytesRead) = ParseUuid(entityFlags, AssignmentEntityFlags.DefaultOwner, savedAssignmentInfo, offset);
+            offset = defaultOwnerBytesRead;
+            var (assignedOperatorUuid, assignedOperatorBytesRead) = ParseUuid(entityFlags, AssignmentEntityFlags.AssignedOperator, savedAssignmentInfo, offset);
+            offset = assignedOperatorBytesRead;
+            var (deviceProfileUuid, devProfileBytesRead) = ParseUuid(entityFlags, AssignmentEntityFlags.DeviceProfile, savedAssignmentInfo, offset);
+            offset = devProfileBytesRead;
 
             // An all-zero profile id counts as missing, just like an absent one.
             if (!deviceProfileUuid.HasValue || deviceProfileUuid.Equals(Guid.Empty))
                 throw new DataIntegrityException("Device Profile UUID is missing from AssignmentInfo.");
 
-            var (vehicleNetworkProfileUuid, vehicleNetworkProfileBytesRead) = ParseUuid(entityFlags, AssignmentEntityFlags.VehicleNetworkProfile, savedAssignmentInfo, convertedBytes);
-            convertedBytes = vehicleNetworkProfileBytesRead;
-            var (wifiProfileUuid, wifiProfileBytesRead) = ParseUuid(entityFlags, AssignmentEntityFlags.WifiProfile, savedAssignmentInfo, convertedBytes);
-            convertedBytes = wifiProfileBytesRead;
+            var (vehicleNetworkProfileUuid, vehicleNetworkProfileBytesRead) = ParseUuid(entityFlags, AssignmentEntityFlags.VehicleNetworkProfile, savedAssignmentInfo, offset);
+            offset = vehicleNetworkProfileBytesRead;
+            var (wifiProfileUuid, wifiProfileBytesRead) = ParseUuid(entityFlags, AssignmentEntityFlags.WifiProfile, savedAssignmentInfo, offset);
+            offset = wifiProfileBytesRead;
             var vehicleAssociationChangedTime = new DateTime(0);
 
             try
@@ -177,7 +177,7 @@ namespace Minotor.Boundary.WebAPI.Mutators
                 // The ticks field is optional: if fewer than 8 bytes remain after the last
                 // identifier, Slice throws and the time stays at DateTime(0) instead of failing
                 // the whole parse.
-                vehicleAssociationChangedTime = new DateTime(BitConverter.ToInt64(savedAssignmentInfo.Slice(convertedBytes, 8).ToArray()));
+                vehicleAssociationChangedTime = new DateTime(BitConverter.ToInt64(savedAssignmentInfo.Slice(offset, 8).ToArray()));
             }
             catch (Exception ex)
             {
@@ -191,18 +191,18 @@ namespace Minotor.Boundary.WebAPI.Mutators
         /// Returns the offset unchanged and a null id when the flag is not set, so absent entities
         /// take no space in the buffer.
         /// </summary>
-        private static (Guid? uuid, int bytesRead) ParseUuid(AssignmentEntityFlags entityFlags, AssignmentEntityFlags entityFlag, ReadOnlySpan<byte> converted, int convertedBytes)
+        private static (Guid? uuid, int bytesRead) ParseUuid(AssignmentEntityFlags entityFlags, AssignmentEntityFlags entityFlag, ReadOnlySpan<byte> converted, int offset)
         {
             Guid? uuid = null;
 
             if (entityFlags.HasFlag(entityFlag))
             {
                 // Throws if fewer than 16 bytes remain at the offset.
-                uuid = new Guid(converted.Slice(convertedBytes, 16));
-                convertedBytes += 16;
+                uuid = new Guid(converted.Slice(offset, 16));
+                offset += 16;
             }
 
-            return (uuid, convertedBytes);
+            return (uuid, offset);
         }
     }
 }
