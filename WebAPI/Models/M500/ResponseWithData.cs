@@ -15,9 +15,9 @@ namespace Minotor.Boundary.WebAPI.Models.M500
         public T Data { get; init; }
 
         /// <summary>
-        /// Hides BaseResponse.Success so callers get the typed envelope with Data filled in.
+        /// Overloads BaseResponse.Success so callers get the typed envelope with Data filled in.
         /// </summary>
-        new public static ResponseWithData<T> Success(T data)
+        public static ResponseWithData<T> Success(T data)
         {
             return new ResponseWithData<T>(data)
             {
