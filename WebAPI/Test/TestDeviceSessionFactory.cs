@@ -17,9 +17,9 @@ namespace Minotor.Boundary.WebAPI.Test
             var deviceIdProvider = _serviceScopeFactory.CreateScope().ServiceProvider.GetRequiredService<TestDeviceIdProvider>();
             // Guid.Empty here means no test id was supplied, and the registration is passed on
             // unchanged.
-            var isDeviceRegistered = deviceIdProvider.GetDeviceId(deviceRegistration.Device) != Guid.Empty;
+            var hasTestDeviceId = deviceIdProvider.GetDeviceId(deviceRegistration.Device) != Guid.Empty;
 
-            return isDeviceRegistered ?
+            return hasTestDeviceId ?
             base.Create(
                 new DeviceRegistration(deviceIdProvider.GetDeviceId(deviceRegistration.Device), deviceRegistration.Device, deviceRegistration.Did)) :
             base.Create(deviceRegistration);
