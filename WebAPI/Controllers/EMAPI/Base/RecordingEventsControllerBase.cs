@@ -168,14 +168,14 @@ public abstract class RecordingEventsControllerBase : ControllerBase
 
         // Captures the route values so the shared upload routine only has to supply the file name
         // and stream.
-        Func<(string, Stream), Task<Domain.WG.RecordingEventAssetStatus>> CreateMultipartFormFunc(string recordingEventId, string assetId)
+        Func<(string FileName, Stream FileStream), Task<Domain.WG.RecordingEventAssetStatus>> CreateMultipartFormFunc(string recordingEventId, string assetId)
         {
             return fileStream => _recordingEventService.UploadAssetAsync(
                 AgencyId,
                 Guid.Parse(recordingEventId),
                 Guid.Parse(assetId),
-                fileStream.Item1,
-                fileStream.Item2);
+                fileStream.FileName,
+                fileStream.FileStream);
         }
     }
     
@@ -189,15 +189,15 @@ public abstract class RecordingEventsControllerBase : ControllerBase
 
         return await UploadAssetAsync(assetId, CreateMultipartFormFunc(recordingEventId, streamNumber, assetId));
 
-        Func<(string, Stream), Task<Domain.WG.RecordingEventAssetStatus>> CreateMultipartFormFunc(string recordingEventId, int streamNumber, string assetId)
+        Func<(string FileName, Stream FileStream), Task<Domain.WG.RecordingEventAssetStatus>> CreateMultipartFormFunc(string recordingEventId, int streamNumber, string assetId)
         {
             return fileStream => _recordingEventService.UploadAssetAsync(
                 AgencyId,
                 Guid.Parse(recordingEventId),
                 streamNumber,
                 Guid.Parse(assetId),
-                fileStream.Item1,
-                fileStream.Item2);
+                fileStream.FileName,
+                fileStream.FileStream);
         }
     }
 
@@ -205,7 +205,7 @@ public abstract class RecordingEventsControllerBase : ControllerBase
     /// Shared upload routine: exactly the first file part is passed to the service; a request with
     /// no file part gets 400.
     /// </summary>
-    private async Task<ObjectResult> UploadAssetAsync(string assetId, Func<(string, Stream), Task<Domain.WG.RecordingEventAssetStatus>> uploadFunc)
+    private async Task<ObjectResult> UploadAssetAsync(string assetId, Func<(string FileName, Stream FileStream), Task<Domain.WG.RecordingEventAssetStatus>> uploadFunc)
     {
         // The enumerator reads the request body in order, so each part must be consumed before
         // moving to the next.
@@ -233,7 +233,7 @@ public abstract class RecordingEventsControllerBase : ControllerBase
         // the response.
         while (await fileStreamsEnumerator.MoveNextAsync())
         {
-            _logger.LogWarning("Unexpected file in multipart form data: {FileName}", fileStreamsEnumerator.Current.Item1);
+            _logger.LogWarning("Unexpected file in multipart form data: {FileName}", fileStreamsEnumerator.Current.FileName);
         }
 
         return BuildObjectResult(response, System.Net.HttpStatusCode.Created);
