@@ -170,12 +170,12 @@ public abstract class RecordingEventsControllerBase : ControllerBase
         // and stream.
         Func<(string FileName, Stream FileStream), Task<Domain.WG.RecordingEventAssetStatus>> CreateMultipartFormFunc(string recordingEventId, string assetId)
         {
-            return fileStream => _recordingEventService.UploadAssetAsync(
+            return file => _recordingEventService.UploadAssetAsync(
                 AgencyId,
                 Guid.Parse(recordingEventId),
                 Guid.Parse(assetId),
-                fileStream.FileName,
-                fileStream.FileStream);
+                file.FileName,
+                file.FileStream);
         }
     }
     
@@ -191,13 +191,13 @@ public abstract class RecordingEventsControllerBase : ControllerBase
 
         Func<(string FileName, Stream FileStream), Task<Domain.WG.RecordingEventAssetStatus>> CreateMultipartFormFunc(string recordingEventId, int streamNumber, string assetId)
         {
-            return fileStream => _recordingEventService.UploadAssetAsync(
+            return file => _recordingEventService.UploadAssetAsync(
                 AgencyId,
                 Guid.Parse(recordingEventId),
                 streamNumber,
                 Guid.Parse(assetId),
-                fileStream.FileName,
-                fileStream.FileStream);
+                file.FileName,
+                file.FileStream);
         }
     }
 
@@ -217,11 +217,11 @@ public abstract class RecordingEventsControllerBase : ControllerBase
             return BuildErrorObjectResult(System.Net.HttpStatusCode.BadRequest);
         }
 
-        var fileStream = fileStreamsEnumerator.Current;
+        var file = fileStreamsEnumerator.Current;
 
         // The upload must finish before the enumerator advances, since moving on reads past this
         // part's stream.
-        var status = await uploadFunc(fileStream);
+        var status = await uploadFunc(file);
 
         var response = new UploadAssetResponseModel
         {
