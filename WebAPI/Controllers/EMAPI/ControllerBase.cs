@@ -1,4 +1,5 @@
 using Minotor.Boundary.Serialization;
+using Minotor.Boundary.WebAPI.Filters;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Minotor.Boundary.WebAPI.Models.EMAPI;
@@ -18,7 +19,7 @@ namespace Minotor.Boundary.WebAPI.Controllers.EMAPI
                 .Value;
 
         protected Guid AgencyId => 
-            Guid.Parse(Request.Headers["X-WG-Tenant-Id"]!);
+            Guid.Parse(Request.Headers[WGAgencyAuthorizationFilter.HeaderNameAgencyId]!);
 
         protected string? ApiVersion => 
             Request.Query["api-version"];

@@ -7,6 +7,7 @@ using Minotor.Boundary.M500.Messages;
 using Minotor.Boundary.Serialization;
 using Minotor.Boundary.Validation;
 using Minotor.Boundary.WebAPI.Exceptions;
+using Minotor.Boundary.WebAPI.Filters;
 using Minotor.Boundary.WebAPI.Models.M500;
 using Minotor.Boundary.WebAPI.Models.M500.Device;
 using Microsoft.AspNetCore.Authorization;
@@ -24,7 +25,7 @@ namespace Minotor.Boundary.WebAPI.Controllers.M500
 
         protected string SerialNumber => User?.Claims.FirstOrDefault(x => x.Type == ClaimTypes.SerialNumber)?.Value;
 
-        protected Guid AgencyId => Guid.Parse(Request.Headers["X-WG-Tenant-Id"]);
+        protected Guid AgencyId => Guid.Parse(Request.Headers[WGAgencyAuthorizationFilter.HeaderNameAgencyId]);
         protected string ApiVersion => Request.Query["api-version"];
 
         protected ControllerBase(IJsonSerializer jsonSerializer)

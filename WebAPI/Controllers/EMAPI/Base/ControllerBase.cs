@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Security.Claims;
 using Minotor.Boundary.Serialization;
+using Minotor.Boundary.WebAPI.Filters;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 
@@ -25,7 +26,7 @@ public abstract class ControllerBase : Microsoft.AspNetCore.Mvc.ControllerBase
     /// Throws when the tenant header is absent or not a GUID, so every action that reads it fails
     /// before calling the service.
     /// </summary>
-    protected Guid AgencyId => Guid.Parse(Request.Headers["X-WG-Tenant-Id"]);
+    protected Guid AgencyId => Guid.Parse(Request.Headers[WGAgencyAuthorizationFilter.HeaderNameAgencyId]);
 
     protected string ApiVersion => Request.Query["api-version"];
 
