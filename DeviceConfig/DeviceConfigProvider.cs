@@ -190,26 +190,21 @@ namespace Minotor.Boundary.DeviceConfig
 		private async Task<NetworkSettings> CreateNetworkSettingsAsync(DeviceRecord deviceRecord, DeviceProfile deviceProfile)
 		{
 			var networkSettingsBuilder = _networkSettingsBuilderFactory.Create(deviceProfile.Configuration);
-			var networkSettings = await networkSettingsBuilder.BuildAsync(deviceRecord, deviceProfile.Configuration.WGConfig);
-			return networkSettings;
+			return await networkSettingsBuilder.BuildAsync(deviceRecord, deviceProfile.Configuration.WGConfig);
 		}
 
 		private async Task<DeviceRecord> GetDeviceRecordAsync(long deviceId)
 		{
-			var deviceRecord = await _entityRepositoryFactory
+			return await _entityRepositoryFactory
 				.CreateDeviceRepository()
 				.GetDeviceAsync(deviceId);
-
-			return deviceRecord;
 		}
 
 		private async Task<DeviceRecord> GetDeviceRecordAsync(string did)
 		{
-			var deviceRecord = await _entityRepositoryFactory
+			return await _entityRepositoryFactory
 				.CreateDeviceRepository()
 				.GetDeviceAsync(did);
-
-			return deviceRecord;
 		}
 
 		/// <summary>
