@@ -28,9 +28,7 @@ public class SettingsProvider(
 
     public async Task<SettingsRecord> GetSettingsRecordAsync()
     {
-        var settingsRecord = await settingsRepository.GetAsync();
-
-        return settingsRecord;
+        return await settingsRepository.GetAsync();
     }
 
     public async Task<Guid> GetAgencyIdAsync()
