@@ -23,15 +23,15 @@ public class VehicleNetworkSettingsBuilder(
         // therefore surfaces before a missing network profile.
         var publicUri = await BuildPublicUriAsync(deviceProfileConfig);
         var dnsSettings = BuildDnsSettings(deviceProfileConfig);
-        var vehicleNetworkProfile = deviceRecord.VehicleNetworkProfile;
-        if (vehicleNetworkProfile == null)
+        var vehicleNetworkProfileRecord = deviceRecord.VehicleNetworkProfile;
+        if (vehicleNetworkProfileRecord == null)
         {
             var errorMessage = $"No vehicle network profile exists for device did '{deviceRecord.LongId}'";
             logger.LogError(errorMessage);
             throw new DataIntegrityException(errorMessage);
         }
 
-        var networkProfile = CreateVehicleNetworkProfile(vehicleNetworkProfile);
+        var networkProfile = CreateVehicleNetworkProfile(vehicleNetworkProfileRecord);
         // Only the host and port of the public URI are kept, and scheme and path are dropped. A
         // URI with no explicit port reports the scheme default, for example 443 for https.
         return new VehicleNetworkSettings(publicUri.Host, publicUri.Port, dnsSettings,
