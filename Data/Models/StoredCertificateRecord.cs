@@ -3,7 +3,7 @@ using System.ComponentModel.DataAnnotations.Schema;
 namespace Minotor.Boundary.Data.Models;
 
 /// <summary>
-/// Represents a row in the <c>stored_certificate</c> table within the database.
+/// Represents a row in the <c>certificate</c> table within the database.
 /// </summary>
 /// <param name="Id">Unique identifier of the row.</param>
 /// <param name="Version">Version number for OCC purposes.</param>

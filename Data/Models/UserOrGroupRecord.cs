@@ -4,7 +4,7 @@ using Minotor.Boundary.Domain;
 namespace Minotor.Boundary.Data.Models;
 
 /// <summary>
-/// Represents a row in the <c>user_or_group</c> table within the database.
+/// Represents a row in the <c>pss_user</c> table within the database.
 /// </summary>
 /// <param name="Id">Unique identifier of the row.</param>
 /// <param name="Version">Version number for OCC purposes.</param>
