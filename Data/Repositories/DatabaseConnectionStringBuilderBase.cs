@@ -150,5 +150,5 @@ public abstract class DatabaseConnectionStringBuilderBase : IDatabaseConnectionS
     /// Dialect-specific conversions from JBDC keys to ADO.NET keys, called as part of HandlePart;
     /// null drops the key
     /// </summary>
-    protected abstract string ConvertJdbcKeyToAdoNet(string input);
+    protected abstract string ConvertJdbcKeyToAdoNet(string key);
 }

@@ -83,11 +83,11 @@ public class PostgreSQLConnectionStringBuilder : DatabaseConnectionStringBuilder
         return connectionStringBuilder.ToString();
     }
 
-    protected override string ConvertJdbcKeyToAdoNet(string part)
+    protected override string ConvertJdbcKeyToAdoNet(string key)
     {
         // Postgres stays the same, except "user" -> "Username" and "currentSchema" -> "Search Path";
         // JDBC-only keys that Npgsql does not know (e.g. "ssl") are dropped
-        switch (part.ToLower())
+        switch (key.ToLower())
         {
             case "user":
                 return "Username";
@@ -95,6 +95,6 @@ public class PostgreSQLConnectionStringBuilder : DatabaseConnectionStringBuilder
                 return "Search Path";
         }
 
-        return new NpgsqlConnectionStringBuilder().ContainsKey(part) ? part : null;
+        return new NpgsqlConnectionStringBuilder().ContainsKey(key) ? key : null;
     }
 }

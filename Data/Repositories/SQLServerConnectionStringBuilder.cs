@@ -76,10 +76,10 @@ public class SQLServerConnectionStringBuilder : DatabaseConnectionStringBuilderB
         return connectionStringBuilder.ToString();
     }
 
-    protected override string ConvertJdbcKeyToAdoNet(string part)
+    protected override string ConvertJdbcKeyToAdoNet(string key)
     {
         // Keys without an ADO.NET counterpart are dropped
-        return part.ToLower() switch
+        return key.ToLower() switch
         {
             "databasename" or "database" => "Database",
             "user" => "User Id",
