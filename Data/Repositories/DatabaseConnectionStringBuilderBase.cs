@@ -147,7 +147,7 @@ public abstract class DatabaseConnectionStringBuilderBase : IDatabaseConnectionS
     }
 
     /// <summary>
-    /// Dialect-specific conversions from JBDC keys to ADO.NET keys, called as part of HandlePart;
+    /// Dialect-specific conversions from JDBC keys to ADO.NET keys, called as part of HandlePart;
     /// null drops the key
     /// </summary>
     protected abstract string ConvertJdbcKeyToAdoNet(string key);
