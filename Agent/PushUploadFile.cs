@@ -206,9 +206,9 @@ namespace Minotor.Boundary.Agent
             Digest = new DigestModel(hash, digestType.Value, DigestedRegion.FILE, DigestedSource.ORIGINAL);
         }
 
-        private static DigestType? ConvertDigestTypeForVm(HashType deviceType)
+        private static DigestType? ConvertDigestTypeForVm(HashType hashType)
         {
-            return deviceType switch
+            return hashType switch
             {
                 HashType.MD5 => DigestType.MD5,
                 HashType.SHA256 => DigestType.SHA_256,
