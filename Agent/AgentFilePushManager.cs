@@ -169,7 +169,7 @@ namespace Minotor.Boundary.Agent
         public async Task CreateAssetAsync(
             Guid recordingEventId,
             RecordingEventAsset asset,
-            int? stream)
+            int? streamNumber)
         {
             var deviceLogger = this.GetDeviceLogger();
 
@@ -180,7 +180,7 @@ namespace Minotor.Boundary.Agent
             lock (this._pendingUploadsCache)
             {
                 eventUpload = this.GetEventUpload(recordingEventId);
-                assetUpload = eventUpload.AddAsset(asset, stream);
+                assetUpload = eventUpload.AddAsset(asset, streamNumber);
                 previousState = assetUpload.UploadState;
 
                 // Creating is not listed, so an asset that is already being declared lands in the

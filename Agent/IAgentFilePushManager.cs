@@ -14,9 +14,9 @@ public interface IAgentFilePushManager
     Task<CreatePushResult> CreateMultifilePushAsync(RecordingEvent recordingEvent);
 
     /// <summary>
-    /// stream is optional and null by default.
+    /// streamNumber is optional and null by default.
     /// </summary>
-    Task CreateAssetAsync(Guid recordingEventId, RecordingEventAsset asset, int? stream = null);
+    Task CreateAssetAsync(Guid recordingEventId, RecordingEventAsset asset, int? streamNumber = null);
 
     Task AddTagsAsync(Guid recordingEventId, IList<RecordingEventTag> tags);
 

@@ -47,15 +47,15 @@ namespace Minotor.Boundary.Agent
             TotalSize = totalSize;
         }
 
-        public void AddAssets(IEnumerable<RecordingEventAsset> assets, int? stream = null)
+        public void AddAssets(IEnumerable<RecordingEventAsset> assets, int? streamNumber = null)
         {
             foreach (var asset in assets)
             {
-                AddAsset(asset, stream);
+                AddAsset(asset, streamNumber);
             }
         }
 
-        public PushUploadAsset AddAsset(RecordingEventAsset asset, int? stream)
+        public PushUploadAsset AddAsset(RecordingEventAsset asset, int? streamNumber)
         {
             // Assets are keyed by file name. Adding the same file again refreshes its size and
             // digest in place instead of creating a second entry, so repeated calls with the same
@@ -72,7 +72,7 @@ namespace Minotor.Boundary.Agent
                 // The videomanager id is the key in AssetsByVideomanagerId and in the digest map,
                 // so it must not change once an asset is registered. Re-adding a file under a
                 // different stream number throws rather than leaving that map out of step.
-                var newVmId = PushUploadAsset.GetVideomanagerId(asset.FileName, stream);
+                var newVmId = PushUploadAsset.GetVideomanagerId(asset.FileName, streamNumber);
                 if (pushUploadAsset.VideomanagerId != newVmId)
                     throw new DataIntegrityException(
                         $"VideoManager ID for asset {asset.FileName} has changed from {pushUploadAsset.VideomanagerId} to {newVmId}, can't continue");
@@ -81,7 +81,7 @@ namespace Minotor.Boundary.Agent
             }
 
             var newPushUploadAsset =
-                new PushUploadAsset(asset.FileName, asset.FileSize, asset.DigitalHashType, asset.DigitalHash, stream);
+                new PushUploadAsset(asset.FileName, asset.FileSize, asset.DigitalHashType, asset.DigitalHash, streamNumber);
             // AssetsById is never filled here; only the file-name and videomanager-id maps are
             // kept in step.
             AssetsByFilename[newPushUploadAsset.Filename] = newPushUploadAsset;
@@ -161,12 +161,12 @@ namespace Minotor.Boundary.Agent
 
         public string VideomanagerId { get; }
 
-        public PushUploadAsset(string filename, long size, HashType hashType, string hash, int? stream)
+        public PushUploadAsset(string filename, long size, HashType hashType, string hash, int? streamNumber)
         {
             Filename = filename;
             Size = size;
 
-            VideomanagerId = GetVideomanagerId(filename, stream);
+            VideomanagerId = GetVideomanagerId(filename, streamNumber);
 
             if (hash == null)
                 return;
