@@ -56,11 +56,11 @@ namespace Minotor.Boundary.Agent.Mutators
             // mapped, so callers can send a mode without profile details.
             CreateMap<(DeviceRoamingMode roamingMode, RoamingProfiles roamingProfiles), RoamingInfoModel>()
                 .ForMember(dest => dest.RoamingMode, opts => opts.MapFrom(src => src.roamingMode))
-                .ForMember(dest => dest.AssignedOperatorId, opts => opts.MapFrom(src => src.roamingProfiles == null ? null : (long?) src.roamingProfiles.AssignedOperatorId ))
+                .ForMember(dest => dest.AssignedOperatorId, opts => opts.MapFrom(src => src.roamingProfiles == null ? null : src.roamingProfiles.AssignedOperatorId ))
                 .ForMember(dest => dest.DeviceProfileId, opts => opts.MapFrom(src => src.roamingProfiles == null ? null : (long?) src.roamingProfiles.DeviceProfileId))
-                .ForMember(dest => dest.WifiProfileId, opts => opts.MapFrom(src => src.roamingProfiles == null ? null : (long?) src.roamingProfiles.WifiProfileId))
-                .ForMember(dest => dest.DefaultOwnerId, opts => opts.MapFrom(src => src.roamingProfiles == null ? null : (long?) src.roamingProfiles.DefaultOwnerId))
-                .ForMember(dest => dest.VehicleNetworkProfileId, opts => opts.MapFrom(src => src.roamingProfiles == null ? null : (long?) src.roamingProfiles.VehicleNetworkProfileId))
+                .ForMember(dest => dest.WifiProfileId, opts => opts.MapFrom(src => src.roamingProfiles == null ? null : src.roamingProfiles.WifiProfileId))
+                .ForMember(dest => dest.DefaultOwnerId, opts => opts.MapFrom(src => src.roamingProfiles == null ? null : src.roamingProfiles.DefaultOwnerId))
+                .ForMember(dest => dest.VehicleNetworkProfileId, opts => opts.MapFrom(src => src.roamingProfiles == null ? null : src.roamingProfiles.VehicleNetworkProfileId))
                 .ForMember(dest => dest.VehicleConfigChangeTime, opts => opts.MapFrom(src =>
                     src.roamingProfiles == null ? null : src.roamingProfiles.VehicleConfigChangeTime));
 
