@@ -420,7 +420,6 @@ namespace Minotor.Boundary.Agent
                     cancelledUploads = eventIds
                         .Select(x => this._pendingUploadsCache.TryGetValue(x, out PushUploadFile cancelledUpload) ? cancelledUpload : null)
                         .Where(x => x != null)
-                        .Select(x => x)
                         .ToArray();
                     // Only the per-event entries are removed here. The device key itself is
                     // removed just below, whether or not it existed.
