@@ -389,7 +389,7 @@ namespace Minotor.Boundary.Clients
             {
                 message = x as T;
                 waitHandle.Set();
-            }, (e, t) => x => {
+            }, (key, previousHandler) => x => {
                 message = x as T;
                 waitHandle.Set();
             });
