@@ -131,8 +131,7 @@ public class DeviceService : IDeviceService
         // policy check, unlike the Guid overload.
         _logger.LogInformation($"Retrieving configuration by device ID: {deviceId} ...");
         var config = await _deviceConfigProvider.GetDeviceConfigAsync(deviceId, passwordVersion);
-        var result = _deviceConfigMutator.Convert(config, passwordVersion);
-        return result;
+        return _deviceConfigMutator.Convert(config, passwordVersion);
     }
 
     /// <summary>
@@ -155,8 +154,7 @@ public class DeviceService : IDeviceService
         _logger.LogInformation($"Retrieving configuration by agencyId: {agencyId} and did: {did} ({deviceId}) ...");
 
         var config = await _deviceConfigProvider.GetDeviceConfigAsync(did, passwordVersion);
-        var result = _deviceConfigMutator.Convert(config, passwordVersion);
-        return result;
+        return _deviceConfigMutator.Convert(config, passwordVersion);
     }
     
     public async Task<FirmwareDetails> GetFirmwareDetailsAsync(Guid deviceId)
