@@ -203,8 +203,7 @@ namespace Minotor.Boundary.Services.WG.Mutators
                 _ => BwcPrefsLevel.Low
             };
 
-            var officers = new[] { result };
-            return officers;
+            return new[] { result };
         }
 
         /// <summary>
@@ -291,7 +290,7 @@ namespace Minotor.Boundary.Services.WG.Mutators
         {
             // Several names differ from the enum: NONE becomes "None", RECORDING becomes
             // "Recording", and PRIVACY becomes "PrivacyMode". Unknown functions throw.
-            var mappedFunction = function switch
+            return function switch
             {
                 DeviceProfileSvxConfig.ProgrammableButtonFunction.NONE => "None",
                 DeviceProfileSvxConfig.ProgrammableButtonFunction.MUTE => "Mute",
@@ -300,8 +299,6 @@ namespace Minotor.Boundary.Services.WG.Mutators
                 DeviceProfileSvxConfig.ProgrammableButtonFunction.PRIVACY => "PrivacyMode",
                 _ => throw new ArgumentOutOfRangeException()
             };
-
-            return mappedFunction;
         }
 
         private static BwcCommonNetworkConfiguration CreateNetworkConfiguration(DeviceConfig.DeviceConfig src, ResolutionContext ctx)
