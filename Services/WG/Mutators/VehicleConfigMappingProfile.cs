@@ -178,15 +178,15 @@ internal static class VehicleConfigMappingProfileHelper {
 	}
 	
 	/// <summary>
-	/// The camera name comes from the dictionary key, while the settings come from cs, which is
+	/// The camera name comes from the dictionary key, while the settings come from camera, which is
 	/// passed separately. A null UserPermissions maps to a null SelectPermissions, but an unknown
 	/// value throws.
 	/// </summary>
-	internal static Domain.WG.Configuration.Recording.RecordingProperties.Camera CreateCamera(KeyValuePair<string, DeviceConfig.DeviceProfileWGConfig.Camera> entry, DeviceConfig.DeviceProfileWGConfig.Camera cs, IRuntimeMapper mapper)
+	internal static Domain.WG.Configuration.Recording.RecordingProperties.Camera CreateCamera(KeyValuePair<string, DeviceConfig.DeviceProfileWGConfig.Camera> entry, DeviceConfig.DeviceProfileWGConfig.Camera camera, IRuntimeMapper mapper)
 	{
 		return new Domain.WG.Configuration.Recording.RecordingProperties.Camera {
 			Name = entry.Key,
-			SelectPermissions = cs.UserPermissions switch {
+			SelectPermissions = camera.UserPermissions switch {
 				DeviceConfig.DeviceProfileWGConfig.CameraUserPermissions.On => "ForceOn",
 				DeviceConfig.DeviceProfileWGConfig.CameraUserPermissions.OnOff => "AllowOnOrOff",
 				DeviceConfig.DeviceProfileWGConfig.CameraUserPermissions.OnBackground => "AllowOnOrBackground",
@@ -195,7 +195,7 @@ internal static class VehicleConfigMappingProfileHelper {
 				null => null,
 				_ => throw new ArgumentOutOfRangeException()
 			},
-			PrimaryStream = mapper.Map<Domain.WG.Configuration.Recording.RecordingProperties.CameraStream>(cs.Primary)
+			PrimaryStream = mapper.Map<Domain.WG.Configuration.Recording.RecordingProperties.CameraStream>(camera.Primary)
 		};
 	}
 	
