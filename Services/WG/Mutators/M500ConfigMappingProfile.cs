@@ -15,7 +15,7 @@ using M500RecordingProperties=Minotor.Boundary.Domain.WG.Configuration.Vehicles.
 using M500Configuration=Minotor.Boundary.Domain.WG.Configuration.Vehicles.M500.M500Configuration;
 using M500SystemInfo=Minotor.Boundary.Domain.WG.Configuration.Vehicles.M500.M500SystemInfo;
 using M500AutoStartStopTriggerSettings=Minotor.Boundary.Domain.WG.Configuration.Vehicles.M500.M500AutoStartStopTriggerSettings;
-using IpCameraDeviceProfile=Minotor.Boundary.DeviceConfig.IpCamera;
+using IpCameraNetworkProfile=Minotor.Boundary.DeviceConfig.IpCamera;
 using IpCameraDomain=Minotor.Boundary.Domain.WG.Configuration.Recording.RecordingProperties.IpCamera;
 using BackendServerAuthenticationDomain=Minotor.Boundary.Domain.WG.Configuration.BackendServerAuthentication;
 using Minotor.Boundary.Utils;
@@ -263,7 +263,7 @@ namespace Minotor.Boundary.Services.WG.Mutators
                 });
         }
 
-        private static IpCameraDomain CreateIpCamera(IpCameraDeviceProfile networkProfileIpCamera, DeviceProfileM500Config deviceProfile, ResolutionContext ctx)
+        private static IpCameraDomain CreateIpCamera(IpCameraNetworkProfile networkProfileIpCamera, DeviceProfileM500Config deviceProfile, ResolutionContext ctx)
         {
             // Only ordinals 1 to 4 have matching profile slots. Any other ordinal throws, which
             // aborts the whole VideoSettings mapping.
