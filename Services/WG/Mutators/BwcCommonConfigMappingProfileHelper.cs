@@ -41,10 +41,10 @@ namespace Minotor.Boundary.Services.WG.Mutators
 			network.BackendServerAuthentication = mapper.Map<DomainInternalConfig.BackendServerAuthentication>(certificateSecurityConfig);
 		}
 
-		internal static void UpdateCommonOfficerNetworkProperties(DomainInternalConfig.OfficerNetwork officerNetwork, DeviceConfig.Bodyworn.BwcCommonProfileConfig deviceConfig)
+		internal static void UpdateCommonOfficerNetworkProperties(DomainInternalConfig.OfficerNetwork officerNetwork, DeviceConfig.Bodyworn.BwcCommonProfileConfig profile)
 		{
-			officerNetwork.SmartControlEnabled = deviceConfig.SmartControlEnabled;
-			officerNetwork.RadioCollaboration = deviceConfig.APXRadioIntegration;
+			officerNetwork.SmartControlEnabled = profile.SmartControlEnabled;
+			officerNetwork.RadioCollaboration = profile.APXRadioIntegration;
 		}
 
 		internal static void UpdateCommonRecordingProperties(DeviceConfig.Bodyworn.BwcCommonProfileConfig src, ResolutionContext ctx, DomainInternalConfig.Bodyworn.BwcCommonRecordingProperties dest)
