@@ -69,15 +69,15 @@ public class ConfigurationService: IConfigurationService
     /// The configuration id is used as the principal, and as the cache key, for the permission
     /// lookup.
     /// </summary>
-    private async Task<IList<UserOrGroupRecord>> FetchUsers(Guid assignedOperatorUuid)
+    private async Task<IList<UserOrGroupRecord>> FetchUsers(Guid deviceConfigurationId)
     {
-        var users = await _userRepository.GetByPrincipalAndPermissionAsync(assignedOperatorUuid, Permission.VIEW_DEVICE_USERS_AND_GROUPS);
+        var users = await _userRepository.GetByPrincipalAndPermissionAsync(deviceConfigurationId, Permission.VIEW_DEVICE_USERS_AND_GROUPS);
         // Copied into an array so the cached value does not re-run a lazy repository query.
         var result = users.ToArray();
         
         if (_cachingEnabled)
         {
-            _officerDetailsCache.CacheUsers(assignedOperatorUuid, result);
+            _officerDetailsCache.CacheUsers(deviceConfigurationId, result);
         }
 
         return result;
