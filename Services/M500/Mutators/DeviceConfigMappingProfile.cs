@@ -17,7 +17,7 @@ using ShowPlateDetections = Minotor.Boundary.DeviceConfig.DeviceProfileM500Confi
 using Stream = Minotor.Boundary.Domain.M500.Configuration.RecordingProperties.CameraStream;
 using TemperatureUnitTypes = Minotor.Boundary.DeviceConfig.DeviceProfileM500Config.TemperatureUnitTypes;
 using Video = Minotor.Boundary.Domain.M500.Configuration.RecordingProperties.VideoSettings;
-using WatermarkSettings = Minotor.Boundary.Domain.M500.Configuration.RecordingProperties.CameraSettings;
+using CameraSettings = Minotor.Boundary.Domain.M500.Configuration.RecordingProperties.CameraSettings;
 
 namespace Minotor.Boundary.Services.M500.Mutators
 {
@@ -507,7 +507,7 @@ namespace Minotor.Boundary.Services.M500.Mutators
                     {
                         StreamUpload = src.CameraUseCriticalRulesForQuality ? "tagged" : "primary",
                         EnableStream = src.CameraUseCriticalRulesForQuality ? "all" : "primary",
-                        CameraSettings = new WatermarkSettings
+                        CameraSettings = new CameraSettings
                         {
                             EnableHdr = src.CameraAllowHighQuality,
                             LensDistortionCorrection = src.CameraLensDistortionCorrection,
