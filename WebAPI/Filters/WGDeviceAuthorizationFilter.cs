@@ -3,6 +3,7 @@ using System.Security.Claims;
 using Minotor.Boundary.Configuration;
 using Minotor.Boundary.Services;
 using Minotor.Boundary.WG;
+using Minotor.Boundary.WebAPI.Services;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Filters;
 using Microsoft.Extensions.Logging;
@@ -48,7 +49,7 @@ namespace Minotor.Boundary.WebAPI.Filters
 
             switch (connectionType.Value)
             {
-                case "device":
+                case DeviceCertificateAuthenticationHandler.DeviceRole:
                     OnDeviceAuthorization(context);
                     break;
                 case "app":
